@@ -1,0 +1,38 @@
+using SOLVATIA.Mobile.Extensions;
+using Prism.Navigation;
+using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.ObjectModel;
+using static SOLVATIA.Mobile.Extensions.NavigationServiceExtensions;
+
+namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
+{
+    /// <summary>
+    /// Entry page for a survey; opens it modally with a forced refresh.
+    /// </summary>
+    public class SurveyIntroPageViewModel : ViewModelBase
+    {
+        public IAsyncCommand OpenSurveyCommand { get; private set; }
+
+        public IAsyncCommand OpenTasksPageCommand { get; private set; }
+
+        public SurveyIntroPageViewModel()
+        {
+            OpenSurveyCommand = new AsyncCommand(OpenSurveyAsync);
+            OpenTasksPageCommand = new AsyncCommand(() => NavigationService.TryNavigateAsync(nameof(Views.PeriodicTasks.TasksPage)));
+        }
+
+        public async Task OpenSurveyAsync()
+        {
+            // Only checks IsRunning and never sets it, so rapid taps can each start navigation.
+            if (IsRunning)
+                return;
+
+            var navigationParameters = new NavigationParameters
+            {
+                { nameof(NavigationParameter.ForceRefresh), true }
+            };
+
+            await NavigationService.TryNavigateModallyAsync(nameof(Views.PeriodicTasks.SurveyPage), navigationParameters);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace SOLVATIA.Mobile.Views.News
+{
+    using Xamarin.Forms.Xaml;
+
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class NewsItemPage : global::Xamarin.Forms.ContentPage
+    {
+        public NewsItemPage()
+        {
+            // Builds the compiled XAML; Prism's autowire attaches the view model here.
+            this.InitializeComponent();
+        }
+    }
+}

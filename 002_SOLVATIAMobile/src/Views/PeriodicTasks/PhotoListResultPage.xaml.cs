@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace SOLVATIA.Mobile.Views.PeriodicTasks {
+    public partial class PhotoListResultPage : global::Xamarin.Forms.ContentPage {
+        public PhotoListResultPage() {
+            // Loads the XAML layout, where Prism autowiring sets the view model.
+            this.InitializeComponent();
+        }
+    }
+}

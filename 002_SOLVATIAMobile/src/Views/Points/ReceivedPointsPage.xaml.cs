@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace SOLVATIA.Mobile.Views.Points
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ReceivedPointsPage
+    {
+        public ReceivedPointsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

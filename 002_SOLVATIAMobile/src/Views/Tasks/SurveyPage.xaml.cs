@@ -1,0 +1,54 @@
+using SOLVATIA.Common.Dto;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SOLVATIA.Mobile.Views.Tasks
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SurveyPage : ContentPage
+    {
+        public SurveyPage()
+        {
+            InitializeComponent();
+            MessagingCenter.Subscribe<object>(this, "UpdateWebView", (_) =>
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    webViewComponent.Source = webViewComponent.Source;
+                });
+            });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<object>(this, "UpdateWebView");
+        }
+
+        private void AddCookie(SurveyResultDataDto data)
+        {
+            if (data is null || data.Cookie is null)
+            {
+                return;
+            }
+
+            var cookieContainer = new System.Net.CookieContainer();
+
+            var uri = new System.Uri(data.IframeUrl, System.UriKind.RelativeOrAbsolute);
+            var cookie = new System.Net.Cookie
+            {
+                Name = data.Cookie.Name,
+                Value = data.Cookie.Value
+            };
+
+            cookieContainer.Add(uri, cookie);
+
+            webViewComponent.Cookies = cookieContainer;
+
+            webViewComponent.Source = new UrlWebViewSource
+            {
+                Url = uri.ToString()
+            };
+        }
+    }
+}

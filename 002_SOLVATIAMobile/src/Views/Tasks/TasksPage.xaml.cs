@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace SOLVATIA.Mobile.Views.Tasks
+{
+    public partial class TasksPage : ContentPage
+    {
+         
+        public TasksPage()
+        {
+            InitializeComponent();
+            NavigationPage.SetHasBackButton(this, false);
+        }
+    }
+}
