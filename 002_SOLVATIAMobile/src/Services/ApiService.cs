@@ -10,7 +10,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Constants = SOLVATIA.Mobile.Services.Auth.Constants;
 
 namespace SOLVATIA.Mobile.Services
 {

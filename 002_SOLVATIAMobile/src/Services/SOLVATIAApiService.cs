@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using TaskType = SOLVATIA.Mobile.Models.Tables.TaskType;
 
 namespace SOLVATIA.Mobile.Services
 {
@@ -207,10 +208,10 @@ namespace SOLVATIA.Mobile.Services
                     var taskType = taskTypeItems.FirstOrDefault(t => t.Id == x.TaskTypeId);
                     // An expired QR task with no report files is reset to New. Tasks that already
                     // have files, and non-QR tasks, keep their server status.
-                    if (taskType?.Type == TaskTypeType.QrCode && x.PeriodicStatus == PeriodicTaskStatusType.Expired && !x.HasTaskReportFiles)
+                    if (taskType?.Type == Common.Enums.TaskType.Scanning && x.EndDate < DateTime.UtcNow && !x.HasTaskReportFiles)
                     {
                         // в кабинете QR-анкета, которая была просрочена отображается как "Выполняется", а не "Просрочена"
-                        x.PeriodicStatus = PeriodicTaskStatusType.New;
+                        x.PeriodicStatus = PeriodicTaskStatusType.Created;
                     }
                     return x;
                 }).ToList();

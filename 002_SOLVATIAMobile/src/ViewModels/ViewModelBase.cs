@@ -9,7 +9,6 @@ using SOLVATIA.Mobile.Views;
 using SOLVATIA.Mobile.Views.Popups;
 using Prism;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Ioc;
 using Prism.Logging;
 using Prism.Mvvm;
@@ -20,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Prism.AppModel;
 
 namespace SOLVATIA.Mobile.ViewModels
 {

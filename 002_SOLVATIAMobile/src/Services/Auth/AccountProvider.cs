@@ -1,4 +1,3 @@
-using SOLVATIA.Common.Dto.Protected;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Services;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using SOLVATIA.Mobile.Interfaces.Auth;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Services.Auth;
-using SOLVATIA.Mobile.Validators;
 using Xamarin.Essentials;
 
 namespace SOLVATIA.Mobile.Services.Auth

@@ -1,5 +1,3 @@
-using SOLVATIA.Common.Requests;
-using SOLVATIA.Common.Requests.Contacts;
 using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;

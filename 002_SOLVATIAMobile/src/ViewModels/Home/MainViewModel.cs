@@ -5,13 +5,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using SOLVATIA.Common.Dto;
 using SOLVATIA.Common.Enums;
-using SOLVATIA.Mobile.Constants;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;
-using SOLVATIA.Mobile.Plugins;
-using SOLVATIA.Mobile.Resources.AppResources;
 using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Views;
 using SOLVATIA.Mobile.Views.Home;
@@ -22,6 +19,7 @@ using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
+using SOLVATIA.Mobile.Views.Points;
 
 namespace SOLVATIA.Mobile.ViewModels.Home
 {
@@ -187,7 +185,7 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                         // equal keys. Tasks whose type is missing from the local table sort after
                         // every known type.
                         var result = items
-                            .OrderByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.Open)
+                            .OrderByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.Created)
                             .ThenByDescending(t =>
                             {
                                 var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);

@@ -81,7 +81,7 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
             if (PinCode == account.PinCode)
             {
                 IsOldPinCorrect = true;
-                NewPinStatus = NewPinStatus.IsFirstTime;
+                NewPinStatus = NewPinStatus.EnterNewPin;
                 // Replacing the command raises its own property change so the bound button picks
                 // up the next step.
                 NextCommand = new AsyncCommand(ExecuteEnterNewPinAsync, CanExecuteSavePinCommand);
@@ -98,7 +98,7 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
         {
             // Kept so the repeat step has something to compare against after PinCode is cleared.
             NewPinCode = PinCode;
-            NewPinStatus = NewPinStatus.IsSecondTime;
+            NewPinStatus = NewPinStatus.RepeatNewPin;
             NextCommand = new AsyncCommand(ExecuteRepeatNewPinAsync, CanExecuteSavePinCommand);
 
             PinCode = string.Empty;
@@ -117,7 +117,7 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
                 // A mismatch stays on the repeat step with the stored NewPinCode, so only the
                 // repeat is asked again.
                 IsNewPinCorrect = false;
-                NewPinStatus = NewPinStatus.NotFirstTime;
+                NewPinStatus = NewPinStatus.ConfirmNewPin;
                 PinCode = string.Empty;
             }
         }

@@ -5,6 +5,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
+using Enums = SOLVATIA.Common.Enums;
 
 namespace SOLVATIA.Mobile.ViewModels.Notifications
 {
@@ -54,7 +55,7 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
                 // no subpage.
                 var pageUri = string.Empty;
 
-                if (Notification.EventType == Enums.NotificationEventType.RedirectLink)
+                if (Notification.EventType == Enums.NotificationEventType.Link)
                 {
                     if (!string.IsNullOrEmpty(Notification.RedirectLink))
                         await Browser.OpenAsync(new Uri(Notification.RedirectLink), BrowserLaunchMode.SystemPreferred);
@@ -101,7 +102,7 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
                 // Set locally before the call, so the item shows as read even if the update fails.
                 notification.IsRead = true;
 
-                var isReadDto = new IsReadDto<bool>(notification.IsRead);
+                var isReadDto = new { notification.IsRead };
 
                 await ApiService.UpdateNotificationAsync(notification, isReadDto);
             }

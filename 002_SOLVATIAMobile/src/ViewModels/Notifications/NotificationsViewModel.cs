@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.Common;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Models.Tables;
 using Prism.Navigation;
@@ -102,7 +101,7 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
                     var currentIndex = Items.IndexOf(notification);
 
                     notification.IsRead = true;
-                    var isReadDto = new IsReadDto<bool>(notification.IsRead);
+                    var isReadDto = new { notification.IsRead };
 
                     await ApiService.UpdateNotificationAsync(notification, isReadDto);
 

@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.Common;
 using SOLVATIA.Mobile.Models.Tables;
 using Prism.Navigation;
 using System.Runtime.CompilerServices;

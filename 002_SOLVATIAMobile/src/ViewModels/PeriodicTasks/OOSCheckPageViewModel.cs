@@ -12,7 +12,6 @@ using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Views.Popups;
 using Newtonsoft.Json;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Logging;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
@@ -308,7 +307,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                 // object stays marked Completed while the retry popup is shown.
                 PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.Completed;
 
-                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, new SOLVATIA.Common.ValueWithModifiers<PeriodicTaskStatusType>(PeriodicTask.PeriodicStatus));
+                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, new { PeriodicTask.PeriodicStatus });
 
                 var parameters = new NavigationParameters
                 {

@@ -216,9 +216,9 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
                 // The status is set locally before the update call, and the merge builder is given
                 // the new status value.
-                PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.PeriodicTask4;
+                PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.OnVerification;
 
-                var mergeExpressionBuilder = new ModelMergeExpressionBuilder<PeriodicTaskStatusType>(PeriodicTask.PeriodicStatus);
+                var mergeExpressionBuilder = new { PeriodicTask.PeriodicStatus };
                 await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, mergeExpressionBuilder);
 
                 await ShowSuccessPageAsync();

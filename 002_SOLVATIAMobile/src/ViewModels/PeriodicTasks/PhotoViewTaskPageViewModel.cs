@@ -392,9 +392,9 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
                 // The status is set only after the report call returns, so a failed upload leaves
                 // the task unsent.
-                PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.SENT_NOT_CONFIRMED;
+                PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.OnVerification;
 
-                var taskStates = new PeriodicTaskStates<PeriodicTaskStatusType>(PeriodicTask.PeriodicStatus);
+                var taskStates = new { PeriodicTask.PeriodicStatus };
                 await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, taskStates);
                 await ShowSuccessPageAsync();
             }

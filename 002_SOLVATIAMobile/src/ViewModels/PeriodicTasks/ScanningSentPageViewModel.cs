@@ -6,6 +6,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using static SOLVATIA.Mobile.Extensions.NavigationServiceExtensions;
+using Enums = SOLVATIA.Common.Enums;
 
 namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Services.Auth;
 using Prism.Logging;
-using Prism.Logging.AppCenter;
 using Prism.Navigation;
 using Xamarin.CommunityToolkit.ObjectModel;
 

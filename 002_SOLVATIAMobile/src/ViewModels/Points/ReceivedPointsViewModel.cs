@@ -1,11 +1,8 @@
-using SOLVATIA.Common.Dtos;
 using SOLVATIA.Common.Enums;
-using SOLVATIA.Common.Models.Pagination;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;
 using SOLVATIA.Mobile.Services;
-using SOLVATIA.Mobile.Views.Popup;
 using Prism.Logging;
 using Prism.Navigation;
 using Prism.Navigation.Xaml;
@@ -223,7 +220,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                         // first point of each type is added and later ones add their Amount to it,
                         // e.g. credits of 10 and 15 show as one credit of 25. Debit corrections
                         // are skipped here but still count in pointCount.
-                        if (item.OperationType == OperationType.Debit)
+                        if (item.OperationType == OperationType.WriteOff)
                         {
                             if (!item.IsCorrection.GetValueOrDefault())
                             {
@@ -244,7 +241,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                             }
                         }
 
-                        if (item.OperationType == OperationType.Credit)
+                        if (item.OperationType == OperationType.Accrual)
                         {
                             bool exist = pointGroup.Any(x => x.OperationType == item.OperationType);
                             if (!exist)
@@ -300,7 +297,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
             // Only credit points linked to a task report open a summary; debits and points without
             // a report are ignored.
-            if (string.IsNullOrEmpty(point?.TaskReportId) || point.OperationType == OperationType.Debit)
+            if (string.IsNullOrEmpty(point?.TaskReportId) || point.OperationType == OperationType.WriteOff)
             {
                 return;
             }

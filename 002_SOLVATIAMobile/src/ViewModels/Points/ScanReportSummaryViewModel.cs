@@ -3,6 +3,7 @@ using Prism.Logging;
 using Prism.Navigation;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
+using SOLVATIA.Mobile.Extensions;
 
 namespace SOLVATIA.Mobile.ViewModels.Points
 {

@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.Commands;
 using SOLVATIA.Mobile.Models;
 using Prism.Navigation;
 using System.Windows.Input;

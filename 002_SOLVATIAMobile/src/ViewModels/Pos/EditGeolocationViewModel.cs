@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using SOLVATIA.Mobile.Commands;
 using SOLVATIA.Mobile.Interfaces;
 using SOLVATIA.Mobile.Services;
 using Prism.Commands;

@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.Commands;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Interfaces;
 using SOLVATIA.Mobile.Localization;
@@ -23,6 +22,12 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using PosDto = SOLVATIA.Common.Dto.PosDto;
+using SOLVATIA.Common.Enums;
+using SOLVATIA.Mobile.Views.Home;
+using SOLVATIA.Mobile.Views.Intro;
+using SOLVATIA.Mobile.Views.Notifications;
+using SOLVATIA.Mobile.Views.Pos;
+using Xamarin.Forms;
 
 namespace SOLVATIA.Mobile.ViewModels.Pos
 {
@@ -149,7 +154,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
 
                 var pushPage = await App.GetPushNotificationEventUriAsync();
 
-                var notification = (await ApiService.GetNotificationItemsAsync(true)).FirstOrDefault(n => n.NotificationType == NotificationType.Gerenal && n.IsRead == false);
+                var notification = (await ApiService.GetNotificationItemsAsync(true)).FirstOrDefault(n => n.NotificationType == NotificationType.Pushnotifications && n.IsRead == false);
 
                 string notificationPage = string.Empty;
                 var parameters = new NavigationParameters();
@@ -307,7 +312,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
         /// </summary>
         private async Task ShowActualNotificationAsync()
         {
-            var notification = (await ApiService.GetNotificationItemsAsync(true)).FirstOrDefault(n => n.NotificationType == NotificationType.Gerenal && n.IsRead == false);
+            var notification = (await ApiService.GetNotificationItemsAsync(true)).FirstOrDefault(n => n.NotificationType == NotificationType.Pushnotifications && n.IsRead == false);
 
             if (IntroLaunchSettings.IsNotificationIntroReady && notification != null)
             {

@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.Commands;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Interfaces;
 using SOLVATIA.Mobile.Localization;
@@ -23,6 +22,9 @@ using System.Windows.Input;
 using Prism.Commands;
 using SOLVATIA.Mobile.Models;
 using Prism.Ioc;
+using SOLVATIA.Mobile.Views.Home;
+using SOLVATIA.Mobile.Views.Notifications;
+using Xamarin.Forms;
 
 namespace SOLVATIA.Mobile.ViewModels.Pos
 {
@@ -166,7 +168,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
 
                 GlobalSettings.IsAtWork = true;
 
-                var notification = (await ApiService.GetNotificationItemsAsync(true)).Where(n => n.NotificationType == Models.Enums.NotificationType.Gerenal && n.IsRead == false).FirstOrDefault();
+                var notification = (await ApiService.GetNotificationItemsAsync(true)).Where(n => n.NotificationType == Common.Enums.NotificationType.Pushnotifications && n.IsRead == false).FirstOrDefault();
 
                 if (IntroLaunchSettings.IsNotificationIntroReady && notification != null)
                 {

@@ -1,6 +1,5 @@
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Models.Tables;
-using Prism.Common;
 using Prism.Navigation;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;

@@ -7,7 +7,6 @@ using SOLVATIA.Mobile.Models.Tables;
 using SOLVATIA.Mobile.Services.Auth;
 using SOLVATIA.Mobile.Views.Popups;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Logging;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;

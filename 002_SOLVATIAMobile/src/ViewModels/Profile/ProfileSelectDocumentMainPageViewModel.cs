@@ -4,7 +4,6 @@ using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Enums;
 using SOLVATIA.Mobile.Models.Tables;
-using Prism.Common;
 using Prism.Logging;
 using Prism.Navigation;
 using System;
@@ -79,7 +78,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
 
                 // An Empty status stays Empty; any other status becomes NotVerified so the record
                 // is checked again.
-                if (Contact.VerificationStatus != VerificationStatusType.Empty)
+                if (Contact.VerificationStatus != VerificationStatusType.None)
                 {
                     Contact.VerificationStatus = VerificationStatusType.NotVerified;
                 }

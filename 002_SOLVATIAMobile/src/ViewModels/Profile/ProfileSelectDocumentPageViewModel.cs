@@ -9,6 +9,7 @@ using Prism.Navigation;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.CommunityToolkit.UI.Views.Options;
+using SOLVATIA.Mobile.Views.Profile;
 
 namespace SOLVATIA.Mobile.ViewModels.Profile
 {

@@ -8,6 +8,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
+using SOLVATIA.Mobile.Extensions;
 
 namespace SOLVATIA.Mobile.ViewModels.Profile
 {

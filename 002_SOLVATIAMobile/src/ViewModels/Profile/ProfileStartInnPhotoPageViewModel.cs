@@ -8,6 +8,7 @@ using Prism.Logging;
 using Prism.Navigation;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
+using SOLVATIA.Mobile.Extensions;
 
 namespace SOLVATIA.Mobile.ViewModels.Profile
 {

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using SOLVATIA.Mobile.Extensions;
 
 namespace SOLVATIA.Mobile.ViewModels.Profile
 {

@@ -1,11 +1,9 @@
 using SOLVATIA.Mobile.Helpers;
 using SOLVATIA.Mobile.Interfaces;
-using SOLVATIA.Mobile.Interfaces.Navigation;
 using SOLVATIA.Mobile.Models.Enums;
 using SOLVATIA.Mobile.Models.Tables;
 using Prism.Logging;
 using Prism.Navigation;
-using Prism.Services;
 using System;
 using System.IO;
 using System.Threading.Tasks;

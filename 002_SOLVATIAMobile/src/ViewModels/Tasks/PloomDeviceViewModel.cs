@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
-using SOLVATIA.Mobile.Abstract;
 using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;

@@ -9,13 +9,10 @@ using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;
 using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Views.Popups;
-using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Logging;
 using Prism.Navigation;
-using Prism.Services;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
@@ -168,7 +165,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 					// tasks come next, and the newest are first within each group. A task whose
 					// type is not in the local table falls through every type key as false.
 					var sortedPeriodicItems = items
-						.OrderByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.InProgress)
+						.OrderByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.Created)
 						.ThenByDescending(t => 
 						{
 							var taskType = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);

@@ -1,4 +1,3 @@
-using SOLVATIA.Common.Interfaces;
 using Prism.Navigation;
 using Xamarin.Forms;
 

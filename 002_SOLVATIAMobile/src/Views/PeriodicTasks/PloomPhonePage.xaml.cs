@@ -1,4 +1,3 @@
-using SOLVATIA.Mobile.ViewModels.PeriodicTasks.Ploom;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

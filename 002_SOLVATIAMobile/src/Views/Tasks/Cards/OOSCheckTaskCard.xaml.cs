@@ -66,20 +66,20 @@ public partial class OOSCheckTaskCard : ContentView
         string periodicStatusString = string.Empty;
         switch (periodicStatus)
         {
-            case PeriodicTaskStatusType.ACTIVE:
+            case PeriodicTaskStatusType.Created:
                 periodicStatusString = $"{Translation.ActiveUntilTitle} {expirationDate.ToLocalTime().ToString("HH:mm")}";
                 break;
-            case PeriodicTaskStatusType.COMPLETED:
-            case PeriodicTaskStatusType.COMPLETED_ALTERNATE:
+            case PeriodicTaskStatusType.Completed:
+            case PeriodicTaskStatusType.ExecutedByAnotherMemberOfPOS:
             	periodicStatusString = Translation.CompletedTitle;
                 break;
-            case PeriodicTaskStatusType.NOT_VERIFIED:
+            case PeriodicTaskStatusType.NotVerified:
                 periodicStatusString = Translation.NotVerifiedTitle;
                 break;
-            case PeriodicTaskStatusType.ON_VERIFICATION:
+            case PeriodicTaskStatusType.OnVerification:
                 periodicStatusString = Translation.OnVerificationTitle;
                 break;
-            case PeriodicTaskStatusType.VERIFIED:
+            case PeriodicTaskStatusType.Verified:
                 periodicStatusString = Translation.Verified;
                 break;
         }
@@ -92,26 +92,26 @@ public partial class OOSCheckTaskCard : ContentView
 
         switch (periodicStatus)
         {
-            case PeriodicTaskStatusType.ACTIVE:
+            case PeriodicTaskStatusType.Created:
                 // Only ACTIVE depends on the clock. Once the local end date has passed, the card
                 // switches to Expired, and that state hides the status text. Both sides are local
                 // time.
                 state = expirationDate < DateTime.Now ? "Expired" : "Created";
                 break;
-            case PeriodicTaskStatusType.COMPLETED:
-            case PeriodicTaskStatusType.COMPLETED_ALTERNATE:
+            case PeriodicTaskStatusType.Completed:
+            case PeriodicTaskStatusType.ExecutedByAnotherMemberOfPOS:
                 state = "Completed";
                 break;
-            case PeriodicTaskStatusType.NOT_VERIFIED:
+            case PeriodicTaskStatusType.NotVerified:
                 state = "NotVerified";
                 break;
-            case PeriodicTaskStatusType.ON_VERIFICATION:
+            case PeriodicTaskStatusType.OnVerification:
                 state = "OnVerification";
                 break;
-            case PeriodicTaskStatusType.VERIFIED:
+            case PeriodicTaskStatusType.Verified:
                 state = "Verified";
                 break;
-            case PeriodicTaskStatusType.CANCELED:
+            case PeriodicTaskStatusType.Canceled:
                 state = "Canceled";
                 break;
             default:

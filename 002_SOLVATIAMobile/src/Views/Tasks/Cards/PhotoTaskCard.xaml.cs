@@ -54,11 +54,11 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
             // hides this label.
             switch (periodicStatus)
             {
-                case PeriodicTaskStatusType.Active:
+                case PeriodicTaskStatusType.Created:
                     statusText = Translation.ActiveUntilTitle + " " + expirationDate.ToLocalTime().ToString("HH:mm");
                     break;
-                case PeriodicTaskStatusType.SendSuccessfully:
-                case PeriodicTaskStatusType.SendWithError:
+                case PeriodicTaskStatusType.Completed:
+                case PeriodicTaskStatusType.ExecutedByAnotherMemberOfPOS:
                     statusText = Translation.CompletedTitle;
                     break;
                 case PeriodicTaskStatusType.NotVerified:
@@ -84,14 +84,14 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
             switch (periodicStatus)
             {
-                case PeriodicTaskStatusType.Active:
+                case PeriodicTaskStatusType.Created:
                     // Both sides are local time. The task turns Expired once its end time has
                     // passed, though the status text still reads "active until".
                     if (expirationDate < DateTime.Now) statusStateVariable = "Expired";
                     else statusStateVariable = "Created";
                     break;
-                case PeriodicTaskStatusType.SendSuccessfully:
-                case PeriodicTaskStatusType.SendWithError:
+                case PeriodicTaskStatusType.Completed:
+                case PeriodicTaskStatusType.ExecutedByAnotherMemberOfPOS:
                     statusStateVariable = "Completed";
                     break;
                 case PeriodicTaskStatusType.NotVerified:

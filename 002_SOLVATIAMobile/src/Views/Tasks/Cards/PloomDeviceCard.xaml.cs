@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SOLVATIA.Common.FormFramework.OfflineModel.OfflineTables;
 using SOLVATIA.Common.Enums;
 
 namespace SOLVATIA.Mobile.Views.Tasks.Cards
@@ -67,13 +66,13 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
             string state;
             switch (periodicStatus)
             {
-                case PeriodicTaskStatusType.Active:
+                case PeriodicTaskStatusType.Created:
                     // Both sides are local time, so the comparison is consistent.
                     state = (expirationDate < DateTime.Now) ? "Expired" : "Created";
                     break;
 
                 case PeriodicTaskStatusType.Completed:
-                    if (taskType == Common.Enums.TaskType.Plan)
+                    if (taskType == Common.Enums.TaskType.PlannedScanning)
                     {
                         state = "PlanCompleted";
                     }

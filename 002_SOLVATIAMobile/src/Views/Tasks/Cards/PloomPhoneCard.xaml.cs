@@ -74,12 +74,12 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
             string state;
             switch (periodicStatus)
             {
-                case PeriodicTaskStatusType.Open:
+                case PeriodicTaskStatusType.Created:
                     // An expiry exactly equal to now still counts as Created.
                     state = expirationDate < DateTime.Now ? "Expired" : "Created";
                     break;
-                case PeriodicTaskStatusType.Closed:
-                    if (taskType == SOLVATIA.Common.Enums.TaskType.KitUPPL1)
+                case PeriodicTaskStatusType.Completed:
+                    if (taskType == SOLVATIA.Common.Enums.TaskType.PloomPhoneSiteDevice)
                     {
                         state = "PlanCompleted";
                     }

@@ -54,12 +54,12 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards {
       string visualState;
 
       switch(periodicStatus) {
-        case PeriodicTaskStatusType.PendingActivity:
+        case PeriodicTaskStatusType.Created:
           visualState = expirationDate < DateTime.Now ? "Expired" : "Created";
           break;
-        case PeriodicTaskStatusType.CompletedActivity:
+        case PeriodicTaskStatusType.Completed:
           // Only the Configuration task type counts as a plan completion.
-          if(taskType == SOLVATIA.Common.Enums.TaskType.Configuration)
+          if(taskType == SOLVATIA.Common.Enums.TaskType.PloomSiteEcom)
             visualState = "PlanCompleted";
           else
             visualState = "Completed";

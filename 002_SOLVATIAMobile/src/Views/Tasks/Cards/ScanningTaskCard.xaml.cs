@@ -70,7 +70,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
             switch (periodicStatus)
             {
-                case PeriodicTaskStatusType.Inactive:
+                case PeriodicTaskStatusType.Created:
 
                     // A missing EndDate becomes DateTime.MinValue, so an inactive task without one
                     // shows as Expired.
@@ -78,9 +78,9 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
                     break;
 
-                case PeriodicTaskStatusType.Complited:
+                case PeriodicTaskStatusType.Completed:
 
-                    string stringStatus = taskType == TaskTypeEnum.Plan ? "PlanCompleted" : "Completed";
+                    string stringStatus = taskType == TaskTypeEnum.PlannedScanning ? "PlanCompleted" : "Completed";
 
                     statesStr = stringStatus;
 
@@ -118,7 +118,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                 var taskType = await SQLiteDatabaseService.Current.Table<TaskTypeTable>().FirstOrDefaultAsync(x => x.Id == periodicTask.TaskTypeId);
 
                 // The ring appears only for Plan tasks.
-                if (taskType == null || taskType.Type != TaskTypeEnum.Plan)
+                if (taskType == null || taskType.Type != TaskTypeEnum.PlannedScanning)
                 {
                     doubleCircleProcessBar.IsVisible = false;
                     return;
