@@ -1,0 +1,26 @@
+// Stands in for the app's servers (field-service-api and app-backend): starts the backend
+// stand-in on the address given with --urls (default http://127.0.0.1:5080) until stopped.
+using System;
+using System.Threading.Tasks;
+
+namespace SOLVATIA.Backend
+{
+    public static class Program
+    {
+        public static async Task Main(string[] args)
+        {
+            var url = "http://127.0.0.1:5080";
+            string seed = null;
+            for (int i = 0; i + 1 < args.Length; i++)
+            {
+                if (args[i] == "--urls")
+                    url = args[i + 1];
+                else if (args[i] == "--seed")
+                    seed = args[i + 1];
+            }
+            var server = await BackendServer.StartAsync(url, seed);
+            Console.WriteLine($"Backend listening on {server.BaseUrl} (Ctrl+C to stop)");
+            await server.WaitForShutdownAsync();
+        }
+    }
+}
