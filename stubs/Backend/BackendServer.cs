@@ -327,8 +327,11 @@ namespace SOLVATIA.Backend
             var page = items.Skip(Math.Max(0, skip)).Take(Math.Max(0, top));
 
             var array = new JsonArray();
-            foreach (var item in page)
-                array.Add(shape != null ? shape(item) : item.DeepClone());
+            lock (Store.SyncRoot)
+            {
+                foreach (var item in page)
+                    array.Add(shape != null ? shape(item) : item.DeepClone());
+            }
             return Results.Content(array.ToJsonString(Store.JsonOptions), "application/json");
         }
 
