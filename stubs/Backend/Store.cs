@@ -121,6 +121,8 @@ namespace SOLVATIA.Backend
         {
             if (string.IsNullOrEmpty(text))
                 return null;
+            // A "+" of an offset sent unescaped in a query string arrives as a space.
+            text = text.Replace(' ', '+');
             if (DateTimeOffset.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var d))
                 return d.UtcDateTime;
             return null;
