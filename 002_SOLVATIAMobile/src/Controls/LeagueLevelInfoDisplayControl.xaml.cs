@@ -1,5 +1,4 @@
 using SOLVATIA.Common.Enums;
-using SOLVATIA.Common.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -9,8 +9,8 @@ namespace SOLVATIA.Mobile.Converters
 public class PloomImageConverter : IValueConverter
 {
 /// <summary>
-/// Picks an icon name for a registered device's status. Every status other than Accepted or Sent
-/// gets the not-accepted icon.
+/// Picks an icon name for a registered device's status. Every status other than NumberEntered or
+/// RegisteredByConsumer gets the not-accepted icon.
 /// </summary>
 public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 {
@@ -21,10 +21,10 @@ return null;
 
 switch (device.DeviceStatusCode)
 {
-case DeviceStatusCodeType.Accepted:
+case DeviceStatusCodeType.NumberEntered:
 return "ic_dowload";
 
-case DeviceStatusCodeType.Sent:
+case DeviceStatusCodeType.RegisteredByConsumer:
 return "ic_green_check";
 
 default:

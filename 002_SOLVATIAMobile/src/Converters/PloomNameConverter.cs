@@ -10,8 +10,8 @@ namespace SOLVATIA.Mobile.Converters
 public class PloomNameConverter : IValueConverter
 {
 /// <summary>
-/// Picks the caption for a registered device. Accepted shows the number-sent text and Sent shows
-/// the registered text.
+/// Picks the caption for a registered device. NumberEntered shows the number-sent text and
+/// RegisteredByConsumer shows the registered text.
 /// </summary>
 public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 {
@@ -22,10 +22,10 @@ return null;
 
 switch (device.DeviceStatusCode)
 {
-case DeviceStatusCodeType.Accepted:
+case DeviceStatusCodeType.NumberEntered:
 return Translation.DeviceNumberSent;
 
-case DeviceStatusCodeType.Sent:
+case DeviceStatusCodeType.RegisteredByConsumer:
 return Translation.UserHasRegisteredDeviceTitle;
 
 default:

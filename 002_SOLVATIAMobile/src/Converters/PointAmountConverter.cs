@@ -3,6 +3,7 @@ using SOLVATIA.Mobile.Models.Tables;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
+using Point = SOLVATIA.Mobile.Models.Tables.Point;
 
 namespace SOLVATIA.Mobile.Converters
 {
@@ -24,7 +25,7 @@ if (point.OperationType == OperationType.None && point.Amount == 0)
 return null;
 }
 
-if (point.OperationType == OperationType.Credit)
+if (point.OperationType == OperationType.Accrual)
 {
 if (point.Amount > 0)
 {

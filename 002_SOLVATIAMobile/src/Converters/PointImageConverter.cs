@@ -3,6 +3,7 @@ using SOLVATIA.Mobile.Models.Tables;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
+using Point = SOLVATIA.Mobile.Models.Tables.Point;
 
 namespace SOLVATIA.Mobile.Converters
 {
@@ -20,7 +21,7 @@ return null;
 
 switch (point.OperationType)
 {
-case OperationType.Credit:
+case OperationType.Accrual:
 {
 // A negative credit shares the debit icon so it matches the sign shown by PointAmountConverter.
 if (point.Amount < 0)
@@ -31,7 +32,7 @@ return "ic_minus";
 return "ic_received";
 }
 
-case OperationType.Debit:
+case OperationType.WriteOff:
 return "ic_minus";
 
 default:

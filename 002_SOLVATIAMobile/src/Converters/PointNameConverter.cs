@@ -4,6 +4,7 @@ using SOLVATIA.Mobile.Models.Tables;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
+using Point = SOLVATIA.Mobile.Models.Tables.Point;
 
 namespace SOLVATIA.Mobile.Converters
 {
@@ -33,7 +34,7 @@ return $"{Translation.PointCorrection}. {point.Name}";
 
 switch (point.OperationType)
 {
-case OperationType.Credit:
+case OperationType.Accrual:
 {
 // A name replaces the generic title for both credit and debit.
 if (string.IsNullOrEmpty(point.Name))
@@ -44,7 +45,7 @@ return Translation.PointsReceivedTitle;
 return $"{point.Name}";
 }
 
-case OperationType.Debit:
+case OperationType.WriteOff:
 {
 if (string.IsNullOrEmpty(point.Name))
 {
