@@ -3,8 +3,8 @@ using Xamarin.Forms;
 namespace SOLVATIA.Mobile.Controls
 {
     /// <summary>
-    /// Entry drawn with an underline. The line takes FocusedLineColor while the entry has focus and
-    /// LineColor otherwise; a platform renderer draws it.
+    /// Entry with an underline that takes FocusedLineColor while the entry has focus and LineColor
+    /// otherwise. Only a platform renderer draws the line; without one the colours are just held.
     /// </summary>
     public class ColoredEntry : Entry
     {

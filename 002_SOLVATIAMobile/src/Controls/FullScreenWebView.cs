@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace SOLVATIA.Mobile.Controls
 {
     /// <summary>
-    /// WebView that fills the space it is given; a platform renderer may hide the system bars.
+    /// WebView of the survey page; it adds nothing to WebView (Source and Cookies are its own).
     /// </summary>
     public class FullScreenWebView : WebView
     {
