@@ -18,6 +18,7 @@ namespace Prism
             NavigationRegistry.Clear();
             _containerExtension = new UnityContainerExtension();
             NavigationService = new PageNavigationService(null);
+            ModalPopped += (sender, e) => PageNavigationService.OnModalPopped(e.Modal);
             RegisterTypes(_containerExtension);
             OnInitialized();
         }

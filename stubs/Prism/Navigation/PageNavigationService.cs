@@ -32,6 +32,8 @@ namespace Prism.Navigation
         private const string SelectedTabKey = "selectedTab";
 
         private static readonly ConditionalWeakTable<TabbedPage, Page[]> HookedTabbedPages = new ConditionalWeakTable<TabbedPage, Page[]>();
+        private static readonly ConditionalWeakTable<NavigationPage, object> HookedNavigationPages = new ConditionalWeakTable<NavigationPage, object>();
+        private static readonly HashSet<Page> PagesPoppedHere = new HashSet<Page>();
 
         public PageNavigationService(Page page)
         {
@@ -81,7 +83,7 @@ namespace Prism.Navigation
                 var canPopHost = host != null && host.Navigation.NavigationStack.Count > 1;
                 var modal = useModalNavigation ?? (!canPopHost && IsModal(page));
 
-                Page removed;
+                List<object> destroyed;
                 if (modal)
                 {
                     var modalStack = ModalStack();
@@ -90,10 +92,11 @@ namespace Prism.Navigation
                         return Fail(new InvalidOperationException("There is no modal page to go back from."));
                     }
 
-                    removed = modalStack[modalStack.Count - 1];
-                    InvokeNavigatedFrom(VisibleChain(removed), navigationParameters);
-                    await TopPage().Navigation.PopModalAsync(animated);
-                    InvokeNavigatedTo(VisibleChain(TopPage()), navigationParameters);
+                    var removed = modalStack[modalStack.Count - 1];
+                    destroyed = Targets(AllPages(removed));
+                    InvokeNavigatedFrom(Targets(VisibleChain(removed)), navigationParameters);
+                    await PopAsync(removed, () => TopPage().Navigation.PopModalAsync(animated));
+                    InvokeNavigatedTo(Targets(VisibleChain(TopPage())), navigationParameters);
                 }
                 else
                 {
@@ -102,18 +105,76 @@ namespace Prism.Navigation
                         return Fail(new InvalidOperationException("There is no page to go back to."));
                     }
 
-                    removed = host.CurrentPage;
-                    InvokeNavigatedFrom(VisibleChain(removed), navigationParameters);
-                    await host.PopAsync(animated);
-                    InvokeNavigatedTo(VisibleChain(host.CurrentPage), navigationParameters);
+                    var removed = host.CurrentPage;
+                    destroyed = Targets(AllPages(removed));
+                    InvokeNavigatedFrom(Targets(VisibleChain(removed)), navigationParameters);
+                    await PopAsync(removed, () => host.PopAsync(animated));
+                    InvokeNavigatedTo(Targets(VisibleChain(host.CurrentPage)), navigationParameters);
                 }
 
-                Destroy(AllPages(removed));
+                Destroy(destroyed);
                 return new NavigationResult { Success = true };
             }
             catch (Exception ex)
             {
                 return Fail(ex);
+            }
+        }
+
+        /// <summary>
+        /// Pops through Xamarin.Forms, marking the page so the pop is not taken for the system
+        /// back button.
+        /// </summary>
+        private static async Task PopAsync(Page page, Func<Task> pop)
+        {
+            PagesPoppedHere.Add(page);
+            try
+            {
+                await pop();
+            }
+            finally
+            {
+                PagesPoppedHere.Remove(page);
+            }
+        }
+
+        /// <summary>
+        /// A page popped outside this service (the system back button) is left like a GoBack
+        /// with empty parameters: OnNavigatedFrom, OnNavigatedTo on the page shown, Destroy.
+        /// </summary>
+        private static void OnPoppedBySystem(Page popped, Page shown)
+        {
+            if (popped == null || PagesPoppedHere.Contains(popped) || IsPopup(popped))
+            {
+                return;
+            }
+
+            var parameters = new NavigationParameters();
+            var destroyed = Targets(AllPages(popped));
+            InvokeNavigatedFrom(Targets(VisibleChain(popped)), parameters);
+            InvokeNavigatedTo(Targets(VisibleChain(shown)), parameters);
+            Destroy(destroyed);
+        }
+
+        /// <summary>
+        /// Called by the application when a modal page was popped.
+        /// </summary>
+        internal static void OnModalPopped(Page modal)
+        {
+            OnPoppedBySystem(modal, TopPage());
+        }
+
+        private static void HookNavigationPages(Page page)
+        {
+            foreach (var navigationPage in AllPages(page).OfType<NavigationPage>())
+            {
+                if (HookedNavigationPages.TryGetValue(navigationPage, out _))
+                {
+                    continue;
+                }
+
+                HookedNavigationPages.Add(navigationPage, null);
+                navigationPage.Popped += (sender, e) => OnPoppedBySystem(e.Page, navigationPage.CurrentPage);
             }
         }
 
@@ -154,37 +215,30 @@ namespace Prism.Navigation
                     }
 
                     HookTabbedPages(page);
+                    HookNavigationPages(page);
                     pages.Add(page);
                 }
 
-                foreach (var page in pages)
-                {
-                    InvokeInitialize(AllPages(page), navigationParameters);
-                }
+                InvokeInitialize(Targets(pages.SelectMany(AllPages)), navigationParameters);
 
                 var application = Application.Current;
                 var absolute = name.StartsWith("/", StringComparison.Ordinal) || Page == null || application.MainPage == null;
-                List<Page> leaving;
-                var removed = new List<Page>();
+                List<object> leaving;
+                var destroyed = new List<object>();
                 NavigationPage host;
                 var index = 0;
 
                 if (absolute)
                 {
-                    leaving = VisibleChain(TopPage());
+                    leaving = Targets(VisibleChain(TopPage()));
                     var oldModals = ModalStack().ToList();
-                    if (application.MainPage != null)
+                    destroyed = Targets(AllPages(application.MainPage).Concat(oldModals.Where(p => !IsPopup(p)).SelectMany(AllPages)));
+                    foreach (var modalPage in Enumerable.Reverse(oldModals))
                     {
-                        removed.AddRange(AllPages(application.MainPage));
+                        await PopAsync(modalPage, () => application.MainPage.Navigation.PopModalAsync(false));
                     }
 
-                    removed.AddRange(oldModals.Where(p => !IsPopup(p)).SelectMany(AllPages));
-                    for (var i = 0; i < oldModals.Count; i++)
-                    {
-                        await application.MainPage.Navigation.PopModalAsync(false);
-                    }
-
-                    index = FillNavigationPage(pages, 0);
+                    index = await FillNavigationPageAsync(pages, 0);
                     application.MainPage = pages[0];
                     host = pages[0] as NavigationPage;
 
@@ -197,14 +251,14 @@ namespace Prism.Navigation
                 else
                 {
                     host = useModalNavigation == true ? null : FindHostNavigationPage(Page);
-                    leaving = host != null ? VisibleChain(host.CurrentPage) : VisibleChain(TopPage());
+                    leaving = Targets(VisibleChain(host != null ? host.CurrentPage : TopPage()));
                     index = -1;
                 }
 
                 for (var i = index + 1; i < pages.Count; i++)
                 {
                     var page = pages[i];
-                    var last = FillNavigationPage(pages, i);
+                    var last = await FillNavigationPageAsync(pages, i);
                     if (host != null && !(page is NavigationPage))
                     {
                         await host.PushAsync(page, animated);
@@ -230,13 +284,8 @@ namespace Prism.Navigation
 
                 InvokeNavigatedFrom(leaving, navigationParameters);
 
-                var notified = new HashSet<object>();
-                foreach (var page in pages)
-                {
-                    InvokeNavigatedTo(page is NavigationPage ? new List<Page> { page } : VisibleChain(page), navigationParameters, notified);
-                }
-
-                Destroy(removed);
+                InvokeNavigatedTo(Targets(pages.SelectMany(p => p is NavigationPage ? new List<Page> { p } : VisibleChain(p))), navigationParameters);
+                Destroy(destroyed);
                 return new NavigationResult { Success = true };
             }
             catch (Exception ex)
@@ -250,14 +299,14 @@ namespace Prism.Navigation
         /// the follower as its root before the NavigationPage is shown. Returns the index of the
         /// last page used.
         /// </summary>
-        private static int FillNavigationPage(List<Page> pages, int index)
+        private static async Task<int> FillNavigationPageAsync(List<Page> pages, int index)
         {
             if (pages[index] is NavigationPage navigationPage
                 && navigationPage.Navigation.NavigationStack.Count == 0
                 && index + 1 < pages.Count
                 && !(pages[index + 1] is NavigationPage))
             {
-                navigationPage.PushAsync(pages[index + 1], false).GetAwaiter().GetResult();
+                await navigationPage.PushAsync(pages[index + 1], false);
                 return index + 1;
             }
 
@@ -551,42 +600,60 @@ namespace Prism.Navigation
 
         #region View model calls
 
-        private static void Invoke<T>(IEnumerable<Page> pages, Action<T> action, HashSet<object> done = null)
-            where T : class
+        /// <summary>
+        /// The pages and their own view models, each once, in order. Taken while the pages are
+        /// still in place, because a removed page loses the parent its BindingContext came from.
+        /// </summary>
+        private static List<object> Targets(IEnumerable<Page> pages)
         {
-            done = done ?? new HashSet<object>();
+            var targets = new List<object>();
             foreach (var page in pages.ToList())
             {
-                if (page is T pageTarget && done.Add(page))
+                if (!targets.Contains(page))
                 {
-                    action(pageTarget);
+                    targets.Add(page);
                 }
 
-                if (OwnViewModel(page) is T viewModel && done.Add(viewModel))
+                var viewModel = OwnViewModel(page);
+                if (viewModel != null && !targets.Contains(viewModel))
                 {
-                    action(viewModel);
+                    targets.Add(viewModel);
                 }
+            }
+
+            return targets;
+        }
+
+        private static void InvokeInitialize(List<object> targets, INavigationParameters parameters)
+        {
+            foreach (var target in targets.OfType<IInitialize>())
+            {
+                target.Initialize(parameters);
             }
         }
 
-        private static void InvokeInitialize(IEnumerable<Page> pages, INavigationParameters parameters)
+        private static void InvokeNavigatedFrom(List<object> targets, INavigationParameters parameters)
         {
-            Invoke<IInitialize>(pages, target => target.Initialize(parameters));
+            foreach (var target in targets.OfType<INavigatedAware>())
+            {
+                target.OnNavigatedFrom(parameters);
+            }
         }
 
-        private static void InvokeNavigatedFrom(IEnumerable<Page> pages, INavigationParameters parameters)
+        private static void InvokeNavigatedTo(List<object> targets, INavigationParameters parameters)
         {
-            Invoke<INavigatedAware>(pages, target => target.OnNavigatedFrom(parameters));
+            foreach (var target in targets.OfType<INavigatedAware>())
+            {
+                target.OnNavigatedTo(parameters);
+            }
         }
 
-        private static void InvokeNavigatedTo(IEnumerable<Page> pages, INavigationParameters parameters, HashSet<object> done = null)
+        private static void Destroy(List<object> targets)
         {
-            Invoke<INavigatedAware>(pages, target => target.OnNavigatedTo(parameters), done);
-        }
-
-        private static void Destroy(IEnumerable<Page> pages)
-        {
-            Invoke<IDestructible>(pages, target => target.Destroy());
+            foreach (var target in targets.OfType<IDestructible>())
+            {
+                target.Destroy();
+            }
         }
 
         #endregion View model calls
