@@ -336,11 +336,11 @@ namespace Prism.Navigation
                 page = (Page)PrismApplicationBase.Current.Container.Resolve(viewType);
             }
 
-            // Pages (and the tabs and roots they hold) without an AutowireViewModel value get
-            // their view model too.
+            // Pages (and the tabs and roots they hold) without an AutowireViewModel value and
+            // without a BindingContext of their own get their view model too.
             foreach (var child in AllPages(page))
             {
-                if (!(child is NavigationPage) && ViewModelLocator.GetAutowireViewModel(child) == null)
+                if (!(child is NavigationPage) && ViewModelLocator.GetAutowireViewModel(child) == null && OwnViewModel(child) == null)
                 {
                     ViewModelLocator.SetAutowireViewModel(child, true);
                 }
@@ -477,12 +477,11 @@ namespace Prism.Navigation
         }
 
         /// <summary>
-        /// The top modal page, else MainPage.
+        /// The top modal page (popups left aside), else MainPage.
         /// </summary>
         private static Page TopPage()
         {
-            var modalStack = ModalStack();
-            return modalStack.Count > 0 ? modalStack[modalStack.Count - 1] : Application.Current?.MainPage;
+            return ModalStack().LastOrDefault(p => !IsPopup(p)) ?? Application.Current?.MainPage;
         }
 
         private static Page LastOf(List<Page> pages) => pages.Count > 0 ? pages[pages.Count - 1] : null;
