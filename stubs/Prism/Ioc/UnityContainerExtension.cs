@@ -20,7 +20,7 @@ namespace Prism.Ioc
             Instance.RegisterFactory<INavigationService>(c => new PageNavigationService(ViewModelLocator.PageBeingBuilt));
         }
 
-        public IUnityContainer Instance { get; }
+        private IUnityContainer Instance { get; }
 
         public object Resolve(Type type) => Instance.Resolve(type);
 

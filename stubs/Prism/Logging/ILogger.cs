@@ -31,8 +31,6 @@ namespace Prism.Logging
     {
         private readonly List<IAggregableLogger> _loggers = new List<IAggregableLogger>();
 
-        public IReadOnlyList<IAggregableLogger> Loggers => _loggers;
-
         public void AddLoggers(params IAggregableLogger[] loggers)
         {
             _loggers.AddRange(loggers);

@@ -12,10 +12,6 @@ namespace Prism.Navigation
     /// </summary>
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
-        int Count { get; }
-
-        IEnumerable<string> Keys { get; }
-
         void Add(string key, object value);
 
         bool ContainsKey(string key);
@@ -56,12 +52,6 @@ namespace Prism.Navigation
                 Add(key, value);
             }
         }
-
-        public int Count => _entries.Count;
-
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
-
-        public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
 
         public void Add(string key, object value)
         {
