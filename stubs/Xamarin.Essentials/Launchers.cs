@@ -1,0 +1,81 @@
+// Stand-in for Xamarin.Essentials (Browser, PhoneDialer, Clipboard, Connectivity): what the phone
+// would open or copy is printed as one line ("[browser] URL", "[dialer] NUMBER",
+// "[clipboard] TEXT"); the network is always reachable.
+using System;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public enum BrowserLaunchMode
+    {
+        SystemPreferred,
+        External
+    }
+
+    public static class Browser
+    {
+        public static Task OpenAsync(Uri uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
+
+        public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode)
+        {
+            if (uri == null)
+            {
+                throw new ArgumentNullException(nameof(uri));
+            }
+            PhoneSettings.Announce("browser", uri.AbsoluteUri);
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class PhoneDialer
+    {
+        public static void Open(string number)
+        {
+            if (string.IsNullOrWhiteSpace(number))
+            {
+                throw new ArgumentNullException(nameof(number));
+            }
+            PhoneSettings.Announce("dialer", number);
+        }
+    }
+
+    public static class Clipboard
+    {
+        public static Task SetTextAsync(string text)
+        {
+            PhoneSettings.Announce("clipboard", text ?? string.Empty);
+            return Task.CompletedTask;
+        }
+    }
+
+    public enum NetworkAccess
+    {
+        Unknown,
+        None,
+        Local,
+        ConstrainedInternet,
+        Internet
+    }
+
+    public class ConnectivityChangedEventArgs : EventArgs
+    {
+        public ConnectivityChangedEventArgs(NetworkAccess access)
+        {
+            NetworkAccess = access;
+        }
+
+        public NetworkAccess NetworkAccess { get; }
+    }
+
+    public static class Connectivity
+    {
+        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+
+        /// <summary>The network never changes here, so this is never raised.</summary>
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
+        {
+            add { }
+            remove { }
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for Xamarin.Essentials (Permissions): runtime permissions. Every permission is granted,
+// unless PHONE_PERMISSIONS=deny, when every check and request answers Denied.
+using System;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public enum PermissionStatus
+    {
+        Unknown,
+        Denied,
+        Disabled,
+        Granted,
+        Restricted
+    }
+
+    public static class Permissions
+    {
+        public static Task<PermissionStatus> CheckStatusAsync<TPermission>()
+            where TPermission : BasePermission, new() => new TPermission().CheckStatusAsync();
+
+        public static Task<PermissionStatus> RequestAsync<TPermission>()
+            where TPermission : BasePermission, new() => new TPermission().RequestAsync();
+
+        /// <summary>A permission; the phone's answer comes from PHONE_PERMISSIONS.</summary>
+        public abstract class BasePermission
+        {
+            public virtual Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(Answer());
+
+            public virtual Task<PermissionStatus> RequestAsync() => Task.FromResult(Answer());
+
+            static PermissionStatus Answer() =>
+                string.Equals(PhoneSettings.Get("PHONE_PERMISSIONS"), "deny", StringComparison.OrdinalIgnoreCase)
+                    ? PermissionStatus.Denied
+                    : PermissionStatus.Granted;
+        }
+
+        public class Camera : BasePermission
+        {
+        }
+
+        public class LocationWhenInUse : BasePermission
+        {
+        }
+
+        public class StorageRead : BasePermission
+        {
+        }
+
+        public class StorageWrite : BasePermission
+        {
+        }
+    }
+}
