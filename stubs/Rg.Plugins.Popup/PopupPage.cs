@@ -16,11 +16,6 @@ namespace Rg.Plugins.Popup.Pages
         public static readonly BindableProperty AnimationProperty =
             BindableProperty.Create(nameof(Animation), typeof(IPopupAnimation), typeof(PopupPage), null);
 
-        public PopupPage()
-        {
-            BackgroundColor = Color.FromRgba(0, 0, 0, 0.5);
-        }
-
         /// <summary>Whether a tap on the background closes the popup.</summary>
         public bool CloseWhenBackgroundIsClicked
         {
