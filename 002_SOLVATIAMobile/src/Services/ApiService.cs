@@ -29,9 +29,9 @@ namespace SOLVATIA.Mobile.Services
             return InvokeApiAsync<ICollection<PosDto>, NearestPosDto>("/api/pos/nearest", HttpMethod.Post, nearestPos);
         }
 
-        public Task<ICollection<ContactDto>> GetPosContactItemsAsync(string posId)
+        public Task<ICollection<ContactResultDto>> GetPosContactItemsAsync(string posId)
         {
-            return InvokeApiAsync<ICollection<ContactDto>>($"/api/pos/contacts/{posId}", HttpMethod.Get);
+            return InvokeApiAsync<ICollection<ContactResultDto>>($"/api/pos/contacts/{posId}", HttpMethod.Get);
         }
 
         public Task<QrCodeActivityResultDto> CreateQrCodeReportAsync(string periodicTaskId, ICollection<string> qrCodeItems)

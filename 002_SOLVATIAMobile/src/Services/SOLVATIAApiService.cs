@@ -529,7 +529,7 @@ namespace SOLVATIA.Mobile.Services
             return null;
         }
 
-        public async Task<ICollection<ContactDto>> GetPosContactItemsAsync(string posId)
+        public async Task<ICollection<ContactResultDto>> GetPosContactItemsAsync(string posId)
         {
             try
             {

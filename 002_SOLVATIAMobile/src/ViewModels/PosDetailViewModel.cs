@@ -61,7 +61,7 @@ namespace SOLVATIA.Mobile.ViewModels
                     return;
                 }
 
-                PosContactItem create(ContactDto c, int index) => new PosContactItem
+                PosContactItem create(ContactResultDto c, int index) => new PosContactItem
                 {
                     Index = index,
                     FirstName = c.FirstName,
