@@ -20,6 +20,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using SOLVATIA.Mobile.Views.Points;
+using TaskType = SOLVATIA.Mobile.Models.Tables.TaskType;
 
 namespace SOLVATIA.Mobile.ViewModels.Home
 {
@@ -180,8 +181,8 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                     if (items != null)
                     {
                         var taskTypes = await SQLiteDatabaseService.Current.Table<TaskType>().ToListAsync();
-                        // Ordering: open tasks first, then by type (photo or visit info, scan,
-                        // test, checklist, POS data), then completed tasks, newest first within
+                        // Ordering: open tasks first, then by type (photo, scanning, OOS check),
+                        // then completed tasks, newest first within
                         // equal keys. Tasks whose type is missing from the local table sort after
                         // every known type.
                         var result = items
@@ -190,31 +191,19 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                             {
                                 var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
                                 if (task == null) return false;
-                                return task.Type == TaskTypes.UploadPhoto || task.Type == TaskTypes.VisitInfo;
+                                return task.Type == Common.Enums.TaskType.Photo;
                             })
                             .ThenByDescending(t =>
                             {
                                 var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
                                 if (task == null) return false;
-                                return task.Type == TaskTypes.ScanBarcode;
+                                return task.Type == Common.Enums.TaskType.Scanning || task.Type == Common.Enums.TaskType.PlannedScanning;
                             })
                             .ThenByDescending(t =>
                             {
                                 var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
                                 if (task == null) return false;
-                                return task.Type == TaskTypes.Test;
-                            })
-                            .ThenByDescending(t =>
-                            {
-                                var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
-                                if (task == null) return false;
-                                return task.Type == TaskTypes.ProductCheckList;
-                            })
-                            .ThenByDescending(t =>
-                            {
-                                var task = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
-                                if (task == null) return false;
-                                return task.Type == TaskTypes.GetDataPos;
+                                return task.Type == Common.Enums.TaskType.OOSCheck;
                             })
                             .ThenByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.Completed)
                             .ThenByDescending(t => t.CreatedAt);

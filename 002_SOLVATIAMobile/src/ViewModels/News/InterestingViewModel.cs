@@ -86,18 +86,18 @@ namespace SOLVATIA.Mobile.ViewModels.News
             // Categories not listed here navigate nowhere, but still pass through the busy flag.
             switch (newsItemType)
             {
-                case NewsCategoryType.Instructions:
-                case NewsCategoryType.Rules:
-                case NewsCategoryType.Recipes:
+                case NewsCategoryType.News:
+                case NewsCategoryType.SeasonalMenu:
+                case NewsCategoryType.Legislation:
                 case NewsCategoryType.Tips:
                     await NavigationService.TryNavigateModallyAsync(PageNames.NewsPage, navigationParameters);
                     break;
 
-                case NewsCategoryType.Horoscopes:
+                case NewsCategoryType.Horoscope:
                     await NavigationService.TryNavigateModallyAsync(PageNames.HoroscopePage, navigationParameters);
                     break;
 
-                case NewsCategoryType.Events:
+                case NewsCategoryType.Poster:
                     await NavigationService.TryNavigateModallyAsync(PageNames.CalendarPage, navigationParameters);
                     break;
             }

@@ -67,7 +67,7 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
 
                 // The absolute path resets the stack to NavigationPage/TabbedHomePage, with
                 // pageUri appended as a further segment.
-                await NavigationService.NavigateAsync($"/{nameof(Views.NavigationPage)}/{nameof(Views.TabbedHomePage)}{pageUri}");
+                await NavigationService.NavigateAsync($"/{nameof(Xamarin.Forms.NavigationPage)}/{nameof(Views.Home.TabbedHomePage)}{pageUri}");
             }
             catch (FeatureNotSupportedException fnsEx)
             {

@@ -93,12 +93,12 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                     { nameof(TaskType), taskType }
                 };
 
-                // Points maps to ScanReportSummaryPage and every other type to PointsSummaryPage;
+                // Planned scanning maps to ScanReportSummaryPage and every other type to PointsSummaryPage;
                 // keep this mapping in step with those pages.
-                if (taskType.Type == Enums.TaskType.Points)
-                    await NavigationService.TryNavigateModallyAsync(nameof(Views.PeriodicTasks.ScanReportSummaryPage), navigationParameters);
+                if (taskType.Type == Enums.TaskType.PlannedScanning)
+                    await NavigationService.TryNavigateModallyAsync(nameof(Views.Points.ScanReportSummaryPage), navigationParameters);
                 else
-                    await NavigationService.TryNavigateModallyAsync(nameof(Views.PeriodicTasks.PointsSummaryPage), navigationParameters);
+                    await NavigationService.TryNavigateModallyAsync(nameof(Views.Points.PointsSummaryPage), navigationParameters);
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
         public SurveyIntroPageViewModel()
         {
             OpenSurveyCommand = new AsyncCommand(OpenSurveyAsync);
-            OpenTasksPageCommand = new AsyncCommand(() => NavigationService.TryNavigateAsync(nameof(Views.PeriodicTasks.TasksPage)));
+            OpenTasksPageCommand = new AsyncCommand(() => NavigationService.TryNavigateAsync(nameof(Views.Tasks.TasksPage)));
         }
 
         public async Task OpenSurveyAsync()
@@ -32,7 +32,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                 { nameof(NavigationParameter.ForceRefresh), true }
             };
 
-            await NavigationService.TryNavigateModallyAsync(nameof(Views.PeriodicTasks.SurveyPage), navigationParameters);
+            await NavigationService.TryNavigateModallyAsync(nameof(Views.Tasks.SurveyPage), navigationParameters);
         }
     }
 }

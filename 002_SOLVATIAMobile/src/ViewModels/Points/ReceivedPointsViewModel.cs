@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
+using TaskType = SOLVATIA.Mobile.Models.Tables.TaskType;
 
 namespace SOLVATIA.Mobile.ViewModels.Points
 {
@@ -325,9 +326,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 TaskType taskType = await SQLiteDatabaseService.Current.Table<TaskType>().FirstOrDefaultAsync(x => x.Id == taskReport.PeriodicTask.TaskTypeId);
 
                 // Other task types do nothing, without any message to the user.
-                if (taskType.Type == TaskTypeEnums.CertificateOfWork ||
-                    taskType.Type == TaskTypeEnums.PhotographicReport ||
-                    taskType.Type == TaskTypeEnums.Scan)
+                if (taskType.Type == Common.Enums.TaskType.PlannedScanning ||
+                    taskType.Type == Common.Enums.TaskType.Photo ||
+                    taskType.Type == Common.Enums.TaskType.Scanning)
                 {
                     NavigationParameters navigationParameters = new NavigationParameters()
                     {

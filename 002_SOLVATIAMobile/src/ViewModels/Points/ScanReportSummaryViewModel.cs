@@ -136,7 +136,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
             // Scan task reports have no accepted or declined details page, so both detail commands
             // do nothing for them.
-            if (TaskType.Type == Common.Enums.TaskTypeEnums.Scan)
+            if (TaskType.Type == Common.Enums.TaskType.Scanning)
             {
                 return;
             }
@@ -183,7 +183,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 return;
             }
 
-            if (TaskType.Type == Common.Enums.TaskTypeEnums.Scan)
+            if (TaskType.Type == Common.Enums.TaskType.Scanning)
             {
                 return;
             }

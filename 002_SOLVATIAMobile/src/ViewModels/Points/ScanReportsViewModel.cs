@@ -12,6 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Prism;
+using TaskType = SOLVATIA.Mobile.Models.Tables.TaskType;
 
 namespace SOLVATIA.Mobile.ViewModels.Points
 {
@@ -128,9 +129,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 var items = await ApiService.GetTaskReportItemsAsync();
                 if (items == null) return;
 
-                // Keeps only reports whose periodic task has a selection or multiple product type;
+                // Keeps only reports whose periodic task has a scanning or planned scanning type;
                 // all other reports are skipped.
-                var taskTypes = await Services.SQLiteDatabaseService.Current.Table<TaskType>().Where(x => x.Type == (TaskTypeType)SelectProductsMultipleTaskTypeEnum.Selection || x.Type == (TaskTypeType)SelectProductsMultipleTaskTypeEnum.Multiple).ToListAsync();
+                var taskTypes = await Services.SQLiteDatabaseService.Current.Table<TaskType>().Where(x => x.Type == Common.Enums.TaskType.Scanning || x.Type == Common.Enums.TaskType.PlannedScanning).ToListAsync();
                 // Descending order makes groups appear newest day first, because each new day is
                 // appended when first seen.
                 foreach (var item in items.OrderByDescending(x => x.CreatedAt))

@@ -17,6 +17,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using SOLVATIA.Mobile.Localization;
+using TaskType = SOLVATIA.Mobile.Models.Tables.TaskType;
 
 namespace SOLVATIA.Mobile.ViewModels.Tasks
 {
@@ -160,8 +161,8 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 				{
 					var taskTypes = await SQLiteDatabaseService.Current.Table<TaskType>().ToListAsync();
 
-					// Tasks in progress come first. Then come task types in this order: POSM/SOS
-					// checks, price control, visual monitoring and OOS brand checks. Completed
+					// Tasks in progress come first. Then come task types in this order: photo,
+					// scanning and OOS checks. Completed
 					// tasks come next, and the newest are first within each group. A task whose
 					// type is not in the local table falls through every type key as false.
 					var sortedPeriodicItems = items
@@ -174,7 +175,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 								return false;
 							}	
 
-							return taskType.Type == RouteTaskType.POSMVisualCheck || taskType.Type == RouteTaskType.SOSMonthlyCheck;
+							return taskType.Type == Common.Enums.TaskType.Photo;
 						})
 						.ThenByDescending(t => 
 						{ 
@@ -184,7 +185,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 								return false;
 							}	
 
-							return taskType.Type == RouteTaskType.PriceControl;
+							return taskType.Type == Common.Enums.TaskType.Scanning || taskType.Type == Common.Enums.TaskType.PlannedScanning;
 						})
 						.ThenByDescending(t => 
 						{ 
@@ -194,17 +195,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 								return false;
 							}	
 
-							return taskType.Type == RouteTaskType.VisualMonitoring;
-						})
-						.ThenByDescending(t => 
-						{ 
-							var taskType = taskTypes.FirstOrDefault(x => x.Id == t.TaskTypeId);
-							if (taskType == null)
-							{
-								return false;
-							}	
-
-							return taskType.Type == RouteTaskType.OOSCheckCDBrands;
+							return taskType.Type == Common.Enums.TaskType.OOSCheck;
 						})
 						.ThenByDescending(t => t.PeriodicStatus == PeriodicTaskStatusType.Completed)
 						.ThenByDescending(t => t.CreatedAt);

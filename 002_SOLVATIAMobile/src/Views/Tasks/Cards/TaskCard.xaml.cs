@@ -52,7 +52,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                     {
                         // Both scanning task types share the scanning card.
                         case TaskType.Scanning:
-                        case TaskType.OOSCheckViaScanning:
+                        case TaskType.PlannedScanning:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     // GoToState swaps Content for this state's card, so the type
@@ -64,7 +64,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                                         scannerView.PeriodicTask = task;
                                 });
                             break;
-                        case TaskType.TakePhoto:
+                        case TaskType.Photo:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     VisualStateManager.GoToState(taskCardView, "Photo");
@@ -72,7 +72,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                                         photoView.PeriodicTask = task;
                                 });
                             break;
-                        case TaskType.OutOfStockCheck:
+                        case TaskType.OOSCheck:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     VisualStateManager.GoToState(taskCardView, "OOSCheck");
@@ -80,8 +80,8 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                                         oosCheckView.PeriodicTask = task;
                                 });
                             break;
-                        case TaskType.CaptureSite:
-                        case TaskType.ComplaintSite:
+                        case TaskType.PloomSite:
+                        case TaskType.PloomSiteEcom:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     VisualStateManager.GoToState(taskCardView, "PloomSite");
@@ -89,7 +89,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                                         siteCardView.PeriodicTask = task;
                                 });
                             break;
-                        case TaskType.CaptureDevice:
+                        case TaskType.PloomDevice:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     VisualStateManager.GoToState(taskCardView, "PloomDevice");
@@ -97,8 +97,8 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                                         deviceCardView.PeriodicTask = task;
                                 });
                             break;
-                        case TaskType.CapturePhone:
-                        case TaskType.ComplaintPhone:
+                        case TaskType.PloomPhoneSite:
+                        case TaskType.PloomPhoneSiteDevice:
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     VisualStateManager.GoToState(taskCardView, "PloomPhone");
