@@ -1,13 +1,19 @@
 using SOLVATIA.Mobile.Controls;
 using SOLVATIA.Mobile.Localization.Extensions;
 using SOLVATIA.Mobile.TriggerActions;
-using Prism.Behaviors;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SOLVATIA.Mobile.Views.Auth {
     public partial class LoginPage : ContentPage {
+        private ColoredEntry Username, Password;
+        private ShowPasswordTriggerAction ShowPasswordActualTrigger;
+
+        public LoginPage() {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Both entries are created first because Username points to Password as its next element.
         /// </summary>

@@ -1,4 +1,5 @@
 using SOLVATIA.Common.Dto;
+using SOLVATIA.Mobile.ViewModels.Points;
 using System;
 using System.Net;
 
@@ -10,10 +11,32 @@ namespace SOLVATIA.Mobile.Views.Points
 	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OutputPointsPage : ContentPage
 	{
+		private OutputPointsPageViewModel viewModel;
+
 		public OutputPointsPage()
 		{
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// Follows the view model's AddCookieAction, so the web page opens with the session cookie.
+		/// </summary>
+		protected override void OnBindingContextChanged()
+		{
+			if (viewModel != null)
+			{
+				viewModel.AddCookieAction -= AddCookie;
+			}
+
+			base.OnBindingContextChanged();
+
+			viewModel = BindingContext as OutputPointsPageViewModel;
+			if (viewModel != null)
+			{
+				viewModel.AddCookieAction += AddCookie;
+			}
+		}
+
 		private void AddCookie(OutputPointsResultDataDto data)
         {
             // Without a cookie, the page keeps its bound URL.
@@ -23,7 +46,7 @@ namespace SOLVATIA.Mobile.Views.Points
             }
             var cookies = new CookieContainer();
             var uri = new Uri(data.IframeUrl, UriKind.RelativeOrAbsolute);
-            var cookie =  new Cookie()
+            var cookie =  new System.Net.Cookie()
             {
                 Name = data.Cookie.Name,
                 Value = data.Cookie.Value

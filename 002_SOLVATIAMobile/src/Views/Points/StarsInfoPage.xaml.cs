@@ -1,12 +1,17 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SOLVATIA.Mobile.Views.Points
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StarsInfoPage : ContentPage
     {
         public StarsInfoPage()
         {
             InitializeComponent();
+            collectionView.GroupHeaderTemplate = CreateDateHeaderTemplate();
+            collectionView.ItemTemplate = CreateStarItemTemplate();
+            monthlyCollectionView.ItemTemplate = CreateStarsItemTemplate();
         }
 
         /// <summary>
@@ -136,6 +141,161 @@ namespace SOLVATIA.Mobile.Views.Points
             }
 
             return Application.Current.Resources[key];
+        }
+
+        internal static DataTemplate CreateStarsItemTemplate()
+        {
+            // The template calls CreateStarsItemView once per realized item, so each row gets its
+            // own view tree and bindings.
+            return new DataTemplate(CreateStarsItemView);
+        }
+
+        private static object CreateStarsItemView()
+        {
+            var descriptionLabel = new Label
+            {
+                Padding = new Thickness(10, 5),
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 20
+            };
+            descriptionLabel.SetBinding(Label.TextProperty, "Description");
+            descriptionLabel.TextColor = GetResourceColor("BlackColor");
+
+            var starImage = new Image
+            {
+                HeightRequest = 40,
+                Source = "star.png",
+                WidthRequest = 40
+            };
+            // The image, operation name and stars count all span both rows of the operation grid,
+            // so each is centred across the full row height.
+            Grid.SetRowSpan(starImage, 2);
+
+            var operationLabel = new Label
+            {
+                FontSize = 16
+            };
+            Grid.SetRowSpan(operationLabel, 2);
+            Grid.SetColumn(operationLabel, 1);
+            operationLabel.SetBinding(Label.TextProperty, "OperationName");
+            operationLabel.TextColor = GetResourceColor("BlackColor");
+            operationLabel.VerticalOptions = LayoutOptions.Center;
+
+            // Only this span is bound, so the fixed "+" prefix stays in front of the count, e.g.
+            // StarsCount 5 shows "+5".
+            var starsSpan = new Span();
+            starsSpan.SetBinding(Span.TextProperty, "StarsCount");
+            var starsText = new FormattedString();
+            starsText.Spans.Add(new Span { Text = "+" });
+            starsText.Spans.Add(starsSpan);
+
+            var starsLabel = new Label
+            {
+                Margin = new Thickness(0, 0, 20, 0),
+                FontSize = 16,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                TextColor = GetResourceColor("BlackColor"),
+                TextDecorations = TextDecorations.None,
+                VerticalOptions = LayoutOptions.Center,
+                FormattedText = starsText
+            };
+            Grid.SetRowSpan(starsLabel, 2);
+            Grid.SetColumn(starsLabel, 2);
+
+            var operationGrid = new Grid
+            {
+                Padding = new Thickness(10, 5, 5, 0),
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = GridLength.Auto },
+                    new ColumnDefinition { Width = GridLength.Star },
+                    new ColumnDefinition { Width = GridLength.Auto }
+                },
+                ColumnSpacing = 5,
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Auto }
+                },
+                RowSpacing = 5
+            };
+            operationGrid.Children.Add(starImage);
+            operationGrid.Children.Add(operationLabel);
+            operationGrid.Children.Add(starsLabel);
+
+            var separator = new BoxView
+            {
+                Margin = new Thickness(10, 0, 20, 0),
+                BackgroundColor = GetResourceColor("GrayColor"),
+                HeightRequest = 1
+            };
+            // Row 1 places the divider below the operation grid, which defaults to row 0.
+            Grid.SetRow(separator, 1);
+
+            // The second row is fixed at 1 unit to match the divider's HeightRequest, so the thin
+            // line does not stretch.
+            var itemGrid = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1) }
+                },
+                RowSpacing = 5
+            };
+            itemGrid.Children.Add(operationGrid);
+            itemGrid.Children.Add(separator);
+
+            var itemLayout = new StackLayout();
+            itemLayout.Children.Add(descriptionLabel);
+            itemLayout.Children.Add(itemGrid);
+            return itemLayout;
+        }
+
+        /// <summary>
+        /// Throws if the key is missing from the application resources or holds a non-Color value;
+        /// Application.Current must already be set when a template item is built.
+        /// </summary>
+        private static Color GetResourceColor(string key)
+        {
+            return (Color)Application.Current.Resources[key];
+        }
+
+        private global::Xamarin.Forms.DataTemplate CreateDateHeaderTemplate() {
+            return new global::Xamarin.Forms.DataTemplate(() => {
+                var label = new global::Xamarin.Forms.Label {
+                    Padding = new global::Xamarin.Forms.Thickness(10d, 5d),
+                    FontAttributes = global::Xamarin.Forms.FontAttributes.Bold,
+                    FontSize = 20d
+                };
+                // The header shows CreatedAt formatted by the converter with "d MMMM", so a date
+                // such as the fifth of March shows as day then month name, with no year.
+                label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding(
+                    "CreatedAt",
+                    converter: (global::Xamarin.Forms.IValueConverter)this.FindStaticResource("PointsHistoryDateTimeConverter"),
+                    converterParameter: "d MMMM"));
+                // The colour is read from resources each time the template creates a label; if the
+                // resource is not a Color, the cast throws.
+                label.TextColor = (global::Xamarin.Forms.Color)this.FindStaticResource("BlackColor");
+                return label;
+            });
+        }
+
+        /// <summary>
+        /// Looks the key up in the page's own resources first, then in the application's, so a
+        /// page-level entry overrides an app-wide one with the same key.
+        /// </summary>
+        private object FindStaticResource(string key) {
+            object value;
+            if (this.Resources != null && this.Resources.TryGetValue(key, out value)) {
+                return value;
+            }
+            if (global::Xamarin.Forms.Application.Current != null && global::Xamarin.Forms.Application.Current.Resources.TryGetValue(key, out value)) {
+                return value;
+            }
+            // A missing key throws rather than returning null, so a misspelt resource name fails
+            // when the template is built instead of showing a blank or default value.
+            throw new global::System.Collections.Generic.KeyNotFoundException("StaticResource not found for key " + key);
         }
     }
 }

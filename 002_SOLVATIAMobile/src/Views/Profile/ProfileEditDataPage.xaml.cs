@@ -1,13 +1,13 @@
-using Xamarin.Forms;
-
 namespace SOLVATIA.Mobile.Views.Profile
 {
-    public partial class ProfileEditDataPage : ContentPage
+    /// <summary>
+    /// Same form as ProfileEditPage, whose constructor builds it. Autowiring looks up the view
+    /// model by this page's own type, so it binds ProfileEditDataPageViewModel.
+    /// </summary>
+    public partial class ProfileEditDataPage : ProfileEditPage
     {
         public ProfileEditDataPage() : base()
         {
-            // Loads the XAML layout; named elements stay null until it runs.
-            InitializeComponent();
         }
     }
 }
