@@ -118,7 +118,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
             Username.Validations.Add(new ConditionRule<string>
             {
                 Condition = (x) => GetDigits(x).Length == Constants.NumberLength,
-                ValidationMessage = Translation.IncorrectPhoneNumberMessage
+                ValidationMessage = Translation.CheckData
             });
 
             Password.Validations.Add(new ConditionRule<string>
@@ -168,7 +168,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
                 var user = await authorizationService.LoginAsync(PhonePrefix + GetDigits(Username.Value), Password.Value);
                 if (user == null)
                 {
-                    Errors = new List<string> { Translation.WrongLoginOrPasswordMessage };
+                    Errors = new List<string> { Translation.CheckData };
                     IsValid = false;
                     return;
                 }
