@@ -5,6 +5,7 @@ using SOLVATIA.Common.Enums;
 using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Interfaces;
 using SOLVATIA.Mobile.Interfaces.Auth;
+using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Services.Auth;
@@ -151,9 +152,11 @@ namespace SOLVATIA.Mobile
             containerRegistry.RegisterSingleton<IAppSettingsService, AppSettingsService>();
             containerRegistry.RegisterSingleton<ICallPhoneNumberService, CallPhoneNumberService>();
             containerRegistry.RegisterSingleton<IImageService, ImageService>();
-            containerRegistry.RegisterSingleton<DebugHttpLoggingService>();
-            containerRegistry.RegisterSingleton<FirebaseLoggingService>();
-            containerRegistry.RegisterSingleton<ILogger, AggregateLogger>();
+
+            // The platform initializer has registered ILogEventService before this runs.
+            var logger = new AggregateLogger();
+            logger.AddLoggers(new DebugHttpLoggingService(), new FirebaseLoggingService(Container.Resolve<ILogEventService>()));
+            containerRegistry.RegisterInstance<ILogger>(logger);
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<OnboardingPage, OnboardingViewModel>();

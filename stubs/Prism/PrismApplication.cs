@@ -13,12 +13,13 @@ namespace Prism
     {
         private readonly UnityContainerExtension _containerExtension;
 
-        protected PrismApplicationBase()
+        protected PrismApplicationBase(IPlatformInitializer initializer = null)
         {
             NavigationRegistry.Clear();
             _containerExtension = new UnityContainerExtension();
             NavigationService = new PageNavigationService(null);
             ModalPopped += (sender, e) => PageNavigationService.OnModalPopped(e.Modal);
+            initializer?.RegisterTypes(_containerExtension);
             RegisterTypes(_containerExtension);
             OnInitialized();
         }
@@ -42,5 +43,17 @@ namespace Prism
 
     public abstract class PrismApplication : PrismApplicationBase
     {
+        protected PrismApplication(IPlatformInitializer initializer = null) : base(initializer)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Registrations that only the platform project can make, handed to the application's
+    /// constructor.
+    /// </summary>
+    public interface IPlatformInitializer
+    {
+        void RegisterTypes(IContainerRegistry containerRegistry);
     }
 }
