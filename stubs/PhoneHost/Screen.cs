@@ -1,0 +1,661 @@
+// Stands in for the phone's renderer (the Xamarin.Forms Android/iOS renderers): instead of drawing the
+// visible elements it writes them as text lines, and it finds the element a tap, a typed text or a pick hits.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Input;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneHost
+{
+    /// <summary>One shown line and what it stands for.</summary>
+    sealed class Line
+    {
+        public string Text;
+        public object Target;
+        public Element Element;
+        public List<string> Names = new List<string>();
+        public int Layer;
+        public int? ItemNumber;
+        public Action Select;
+        public bool Continuation;
+    }
+
+    /// <summary>A list item made from an ItemTemplate.</summary>
+    sealed class ItemRef
+    {
+        public Element List;
+        public object Item;
+        public int Index;
+        public int Group = -1;
+        public int InGroup;
+        public Cell Cell;
+        public Element Root;
+    }
+
+    /// <summary>The screen as lines: the page, then popup and alert layers on top.</summary>
+    sealed class Screen
+    {
+        static readonly ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>> s_itemViews =
+            new ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>>();
+
+        public readonly List<Line> Lines = new List<Line>();
+        public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
+        public int TopLayer;
+        int _layer;
+        int _entries;
+        int _items;
+        readonly HashSet<Element> _seen = new HashSet<Element>();
+
+        public static Screen Read(Phone phone)
+        {
+            var s = new Screen();
+            var app = Application.Current;
+            if (app?.MainPage == null)
+            {
+                s.Add("(no page)", null, null);
+                return s;
+            }
+            var modals = app.MainPage.Navigation.ModalStack.ToList();
+            Page basePage = app.MainPage;
+            var popups = new List<Page>();
+            foreach (var m in modals)
+            {
+                if (StandIns.IsPopup(m))
+                {
+                    popups.Add(m);
+                }
+                else
+                {
+                    basePage = m;
+                    popups.Clear();
+                }
+            }
+            s.Page(basePage);
+            if (popups.Count > 0)
+            {
+                var top = popups[popups.Count - 1];
+                s._layer = 1;
+                s._entries = 0;
+                s.Add($"--- popup {top.GetType().Name} ---", top, null);
+                s.Walk(top is ContentPage cp ? cp.Content : top);
+            }
+            var alert = phone.Alert;
+            if (alert != null)
+            {
+                s._layer = 2;
+                s.Add("--- alert ---", null, null);
+                alert.Show(s);
+            }
+            s.TopLayer = s._layer;
+            return s;
+        }
+
+        public string Text()
+        {
+            var b = new StringBuilder();
+            foreach (var l in Lines.Where(x => x.Text != null))
+            {
+                b.Append(l.Text).Append('\n');
+            }
+            return b.ToString();
+        }
+
+        public Line Add(string text, object target, Element element, params string[] names)
+        {
+            var line = new Line { Text = text, Target = target, Element = element, Layer = _layer };
+            foreach (var n in names)
+            {
+                if (!string.IsNullOrWhiteSpace(n))
+                {
+                    line.Names.Add(n.Trim());
+                }
+            }
+            Lines.Add(line);
+            return line;
+        }
+
+        void Page(Page page)
+        {
+            var chain = new List<Page>();
+            var p = page;
+            while (p != null)
+            {
+                chain.Add(p);
+                if (p is NavigationPage np)
+                {
+                    p = np.CurrentPage;
+                }
+                else if (p is TabbedPage tp)
+                {
+                    p = tp.CurrentPage;
+                }
+                else if (p is CarouselPage cp)
+                {
+                    p = cp.CurrentPage;
+                }
+                else if (p is FlyoutPage fp)
+                {
+                    p = fp.IsPresented ? fp.Flyout : fp.Detail;
+                }
+                else
+                {
+                    p = null;
+                }
+            }
+            var current = chain[chain.Count - 1];
+            Add($"=== {current.Title} ({current.GetType().Name}) ===", current, null);
+            foreach (var tp in chain.OfType<TabbedPage>())
+            {
+                var tabs = new StringBuilder("tabs:");
+                foreach (var child in tp.Children)
+                {
+                    var title = TabTitle(child);
+                    tabs.Append(child == tp.CurrentPage ? $" [*{title}*]" : $" [{title}]");
+                }
+                Add(tabs.ToString(), tp, tp);
+                foreach (var child in tp.Children)
+                {
+                    var tabbed = tp;
+                    var c = child;
+                    var line = new Line { Text = null, Target = child, Layer = _layer, Select = () => tabbed.CurrentPage = c };
+                    line.Names.Add(TabTitle(child));
+                    line.Names.Add(ImageName(child.IconImageSource));
+                    line.Names.Add(child.AutomationId);
+                    line.Names.RemoveAll(string.IsNullOrEmpty);
+                    Lines.Add(line);
+                }
+            }
+            var toolbar = chain.SelectMany(x => x.ToolbarItems).ToList();
+            if (toolbar.Count > 0)
+            {
+                Add("toolbar: " + string.Join(" ", toolbar.Select(t => $"<{(string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) : t.Text)}>")), null, null);
+                foreach (var t in toolbar)
+                {
+                    var item = t;
+                    var line = new Line { Target = t, Layer = _layer, Select = () => ((IMenuItemController)item).Activate() };
+                    line.Names.AddRange(new[] { t.Text, t.AutomationId, ImageName(t.IconImageSource) }.Where(n => !string.IsNullOrEmpty(n)));
+                    Lines.Add(line);
+                }
+            }
+            if (current is ContentPage content)
+            {
+                Walk(content.Content);
+            }
+        }
+
+        static string TabTitle(Page child)
+        {
+            if (!string.IsNullOrEmpty(child.Title))
+            {
+                return child.Title;
+            }
+            if (child is NavigationPage np && np.CurrentPage != null)
+            {
+                return TabTitle(np.CurrentPage);
+            }
+            return child.GetType().Name;
+        }
+
+        public static string ImageName(ImageSource source)
+        {
+            switch (source)
+            {
+                case null:
+                    return null;
+                case FileImageSource f:
+                    return f.File;
+                case UriImageSource u:
+                    return u.Uri?.ToString();
+                case FontImageSource font:
+                    return font.Glyph;
+                default:
+                    return source.GetType().Name;
+            }
+        }
+
+        static string LabelText(Label label)
+        {
+            if (label.FormattedText != null)
+            {
+                return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
+            }
+            return label.Text;
+        }
+
+        public void Walk(Element element)
+        {
+            if (element == null || !_seen.Add(element))
+            {
+                return;
+            }
+            if (element is VisualElement ve && (!ve.IsVisible || ve.Opacity <= 0))
+            {
+                return;
+            }
+            var view = element as View;
+            string text;
+            if (StandIns.Describe(element, out text))
+            {
+                Add(text, element, element, element.AutomationId);
+                return;
+            }
+            switch (element)
+            {
+                case Label label:
+                {
+                    var t = LabelText(label);
+                    if (!string.IsNullOrWhiteSpace(t))
+                    {
+                        var line = Add(t, label, label, t, label.AutomationId);
+                        if (label.FormattedText != null)
+                        {
+                            line.Names.AddRange(label.FormattedText.Spans.Select(s => s.Text).Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
+                        }
+                    }
+                    return;
+                }
+                case Button button:
+                {
+                    var t = string.IsNullOrEmpty(button.Text) ? ImageName(button.ImageSource) : button.Text;
+                    Add($"<{t}>{(button.IsEnabled ? "" : " (disabled)")}", button, button, button.Text, button.AutomationId, ImageName(button.ImageSource));
+                    return;
+                }
+                case ImageButton imageButton:
+                    Add($"<img {ImageName(imageButton.Source)}>{(imageButton.IsEnabled ? "" : " (disabled)")}", imageButton, imageButton, ImageName(imageButton.Source), imageButton.AutomationId);
+                    return;
+                case Image image:
+                    if (image.Source != null)
+                    {
+                        Add($"(img {ImageName(image.Source)})", image, image, ImageName(image.Source), image.AutomationId);
+                    }
+                    return;
+                case Entry _:
+                case Editor _:
+                case SearchBar _:
+                {
+                    var input = (InputView)element;
+                    _entries++;
+                    var name = !string.IsNullOrEmpty(input.AutomationId) ? input.AutomationId : !string.IsNullOrEmpty(input.Placeholder) ? input.Placeholder : $"#{_entries}";
+                    var value = input.Text ?? "";
+                    if (input is Entry e && e.IsPassword)
+                    {
+                        value = new string('*', value.Length);
+                    }
+                    var line = Add($"[entry {name}: {value}]{(input.IsEnabled && !input.IsReadOnly ? "" : " (read-only)")}", input, input, input.AutomationId, input.Placeholder, $"#{_entries}");
+                    return;
+                }
+                case Picker picker:
+                {
+                    _entries++;
+                    var name = !string.IsNullOrEmpty(picker.AutomationId) ? picker.AutomationId : !string.IsNullOrEmpty(picker.Title) ? picker.Title : $"#{_entries}";
+                    var options = picker.Items.Select((x, i) => $"{i + 1}:{x}");
+                    Add($"[picker {name}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}] ({string.Join(", ", options)})", picker, picker, picker.AutomationId, picker.Title, $"#{_entries}");
+                    return;
+                }
+                case DatePicker date:
+                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId);
+                    return;
+                case TimePicker time:
+                    Add($"[time: {time.Time}]", time, time, time.AutomationId);
+                    return;
+                case Switch sw:
+                    Add($"[switch {(sw.IsToggled ? "on" : "off")}]", sw, sw, sw.AutomationId, "switch");
+                    return;
+                case CheckBox box:
+                    Add(box.IsChecked ? "[x]" : "[ ]", box, box, box.AutomationId, "checkbox");
+                    return;
+                case RadioButton radio:
+                {
+                    var t = radio.Content is View v ? null : radio.Content?.ToString();
+                    Add($"({(radio.IsChecked ? "o" : " ")}) {t}", radio, radio, t, radio.AutomationId, radio.Value?.ToString());
+                    if (radio.Content is View content)
+                    {
+                        Walk(content);
+                    }
+                    return;
+                }
+                case WebView web:
+                    switch (web.Source)
+                    {
+                        case UrlWebViewSource url:
+                            Add($"{{web {url.Url}}}", web, web, url.Url, web.AutomationId);
+                            break;
+                        case HtmlWebViewSource html:
+                            Add("{web html}", web, web, web.AutomationId);
+                            foreach (var l in HtmlText(html.Html))
+                            {
+                                Add(l, web, web, l);
+                            }
+                            break;
+                        default:
+                            Add("{web}", web, web, web.AutomationId);
+                            break;
+                    }
+                    return;
+                case ActivityIndicator busy:
+                    if (busy.IsRunning)
+                    {
+                        Add("(busy)", busy, busy);
+                    }
+                    return;
+                case ProgressBar progress:
+                    Add($"[progress {progress.Progress * 100:0}%]", progress, progress);
+                    return;
+                case IndicatorView _:
+                case BoxView _:
+                    return;
+                case CarouselView carousel:
+                    Carousel(carousel);
+                    return;
+                case ItemsView items:
+                    Items(items);
+                    return;
+                case ListView list:
+                    List(list);
+                    return;
+            }
+            if (element is Layout<View> layout && BindableLayout.GetItemsSource(layout) != null)
+            {
+                foreach (var child in layout.Children)
+                {
+                    var start = Lines.Count;
+                    Walk(child);
+                    var c = child;
+                    Number(start, layout, c, () => { if (!Tapper.FireDown(c)) Tapper.TapUp(null, c, null); });
+                }
+                return;
+            }
+            IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
+            if (element is Grid grid)
+            {
+                children = grid.Children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn).ToList();
+            }
+            foreach (var child in children.ToList())
+            {
+                Walk(child);
+            }
+        }
+
+        static IEnumerable<string> HtmlText(string html)
+        {
+            if (string.IsNullOrEmpty(html))
+            {
+                yield break;
+            }
+            var text = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, @"<(br|/p|/div|/h\d|/li|/tr)[^>]*>", "\n", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]+>", "");
+            text = System.Net.WebUtility.HtmlDecode(text);
+            foreach (var l in text.Split('\n'))
+            {
+                var t = Regex.Replace(l, @"\s+", " ").Trim();
+                if (t.Length > 0)
+                {
+                    yield return t;
+                }
+            }
+        }
+
+        /// <summary>Numbers the lines added since start as one list item.</summary>
+        void Number(int start, Element list, Element root, Action select, bool selected = false)
+        {
+            _items++;
+            var number = _items;
+            if (Lines.Count == start)
+            {
+                Add("", root, root);
+            }
+            for (int i = start; i < Lines.Count; i++)
+            {
+                var l = Lines[i];
+                l.Text = i == start ? $"{number}){(selected ? "*" : "")} {l.Text}" : $"   {l.Text}";
+                l.Continuation = i != start;
+                l.ItemNumber = number;
+            }
+            Lines[start].Select = select;
+            Lines[start].Names.Add(number.ToString());
+        }
+
+        Element ItemView(Element list, object item, DataTemplate template)
+        {
+            if (template is DataTemplateSelector selector)
+            {
+                template = selector.SelectTemplate(item, list);
+            }
+            if (template == null)
+            {
+                return null;
+            }
+            var cache = s_itemViews.GetOrCreateValue(list);
+            if (!cache.TryGetValue((item, template), out var view))
+            {
+                view = (Element)template.CreateContent();
+                view.BindingContext = item;
+                view.Parent = list;
+                cache[(item, template)] = view;
+            }
+            else if (view.BindingContext != item)
+            {
+                view.BindingContext = item;
+            }
+            return view;
+        }
+
+        void Template(Element list, object item, DataTemplate template)
+        {
+            if (item is View v)
+            {
+                Walk(v);
+                return;
+            }
+            var view = ItemView(list, item, template);
+            if (view == null)
+            {
+                if (item != null)
+                {
+                    Add(item.ToString(), list, list, item.ToString());
+                }
+                return;
+            }
+            WalkCellOrView(view);
+        }
+
+        void WalkCellOrView(Element view)
+        {
+            switch (view)
+            {
+                case ViewCell cell:
+                    Walk(cell.View);
+                    break;
+                case TextCell text:
+                    Add(text.Text ?? "", text, text, text.Text);
+                    if (!string.IsNullOrEmpty(text.Detail))
+                    {
+                        Add(text.Detail, text, text, text.Detail);
+                    }
+                    break;
+                case SwitchCell sw:
+                    Add($"{sw.Text} [switch {(sw.On ? "on" : "off")}]", sw, sw, sw.Text);
+                    break;
+                case EntryCell entry:
+                    Add($"{entry.Label} [entry {entry.Placeholder}: {entry.Text}]", entry, entry, entry.Label);
+                    break;
+                default:
+                    Walk(view);
+                    break;
+            }
+        }
+
+        void HeaderOrFooter(Element list, object content, DataTemplate template)
+        {
+            if (content == null)
+            {
+                return;
+            }
+            if (content is View v)
+            {
+                Walk(v);
+            }
+            else if (template != null)
+            {
+                Template(list, content, template);
+            }
+            else
+            {
+                Add(content.ToString(), list, list, content.ToString());
+            }
+        }
+
+        void Items(ItemsView items)
+        {
+            var structured = items as StructuredItemsView;
+            if (structured != null)
+            {
+                HeaderOrFooter(items, structured.Header, structured.HeaderTemplate);
+            }
+            var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var grouped = items as GroupableItemsView;
+            var selectable = items as SelectableItemsView;
+            if (source.Count == 0)
+            {
+                HeaderOrFooter(items, items.EmptyView, items.EmptyViewTemplate);
+            }
+            int index = 0;
+            void Item(object item, int group, int inGroup)
+            {
+                var start = Lines.Count;
+                Template(items, item, items.ItemTemplate);
+                var it = item;
+                var selected = selectable != null && (Equals(selectable.SelectedItem, item) || (selectable.SelectedItems?.Contains(item) ?? false));
+                var root = Lines.Count > start ? ItemRootOf(items, item) : null;
+                var reference = new ItemRef { List = items, Item = item, Index = index++, Group = group, InGroup = inGroup, Root = root };
+                if (root != null)
+                {
+                    ItemRoots[root] = reference;
+                }
+                Number(start, items, root, () => Tapper.SelectItem(reference), selected);
+            }
+            if (grouped != null && grouped.IsGrouped)
+            {
+                int g = 0;
+                foreach (var group in source)
+                {
+                    if (grouped.GroupHeaderTemplate != null)
+                    {
+                        Template(items, group, grouped.GroupHeaderTemplate);
+                    }
+                    int i = 0;
+                    foreach (var item in (group as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                    {
+                        Item(item, g, i++);
+                    }
+                    if (grouped.GroupFooterTemplate != null)
+                    {
+                        Template(items, group, grouped.GroupFooterTemplate);
+                    }
+                    g++;
+                }
+            }
+            else
+            {
+                foreach (var item in source)
+                {
+                    Item(item, -1, 0);
+                }
+            }
+            if (structured != null)
+            {
+                HeaderOrFooter(items, structured.Footer, structured.FooterTemplate);
+            }
+        }
+
+        Element ItemRootOf(Element list, object item)
+        {
+            var cache = s_itemViews.GetOrCreateValue(list);
+            return cache.Where(kv => kv.Key.Item1 == item).Select(kv => kv.Value).LastOrDefault();
+        }
+
+        void Carousel(CarouselView carousel)
+        {
+            var source = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (source.Count == 0)
+            {
+                HeaderOrFooter(carousel, carousel.EmptyView, carousel.EmptyViewTemplate);
+                return;
+            }
+            var position = Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
+            Add($"[slide {position + 1}/{source.Count}]", carousel, carousel);
+            var start = Lines.Count;
+            Template(carousel, source[position], carousel.ItemTemplate);
+            var root = ItemRootOf(carousel, source[position]);
+            if (root != null)
+            {
+                ItemRoots[root] = new ItemRef { List = carousel, Item = source[position], Index = position };
+            }
+            var c = carousel;
+            for (int i = 0; i < source.Count; i++)
+            {
+                var n = i;
+                var line = new Line { Target = carousel, Element = carousel, Layer = _layer, ItemNumber = -1, Select = () => { c.Position = n; c.CurrentItem = source[n]; } };
+                line.Names.Add($"slide {i + 1}");
+                Lines.Add(line);
+            }
+        }
+
+        void List(ListView list)
+        {
+            HeaderOrFooter(list, list.Header, list.HeaderTemplate);
+            var source = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            void Item(object item, int group, int inGroup, int flat)
+            {
+                var start = Lines.Count;
+                Element view = ItemView(list, item, list.ItemTemplate);
+                if (view == null)
+                {
+                    Add(item?.ToString() ?? "", list, list, item?.ToString());
+                }
+                else
+                {
+                    WalkCellOrView(view);
+                    ItemRoots[view is ViewCell vc && vc.View != null ? vc.View : view] = new ItemRef { List = list, Item = item, Index = flat, Group = group, InGroup = inGroup, Cell = view as Cell };
+                }
+                var reference = new ItemRef { List = list, Item = item, Index = flat, Group = group, InGroup = inGroup, Cell = view as Cell, Root = view };
+                Number(start, list, view, () => Tapper.SelectItem(reference), Equals(list.SelectedItem, item));
+            }
+            if (list.IsGroupingEnabled)
+            {
+                int g = 0;
+                foreach (var group in source)
+                {
+                    if (list.GroupHeaderTemplate != null)
+                    {
+                        Template(list, group, list.GroupHeaderTemplate);
+                    }
+                    int i = 0;
+                    foreach (var item in (group as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                    {
+                        Item(item, g, i, i);
+                        i++;
+                    }
+                    g++;
+                }
+            }
+            else
+            {
+                int i = 0;
+                foreach (var item in source)
+                {
+                    Item(item, -1, i, i);
+                    i++;
+                }
+            }
+            HeaderOrFooter(list, list.Footer, list.FooterTemplate);
+        }
+    }
+}
