@@ -10,13 +10,7 @@ namespace PhoneHost
     {
         static int Main(string[] args)
         {
-            var appType = Type.GetType("SOLVATIA.Mobile.App, SOLVATIA.Mobile");
-            if (appType == null)
-            {
-                Console.Error.WriteLine("SOLVATIA.Mobile.App is missing");
-                return 1;
-            }
-            using (var phone = Phone.Start(() => (Application)Activator.CreateInstance(appType)))
+            using (var phone = Phone.Start(() => new SOLVATIA.Mobile.App(new PhonePlatformInitializer())))
             {
                 Console.Out.Write(phone.Screen());
                 string line;

@@ -19,7 +19,7 @@ namespace SOLVATIA.Mobile.Services
         {
             // Paths below begin with "/", so new Uri(base, path) resolves them from the host root
             // and drops any path segment set here.
-            ApplicationUri = new Uri("https://field-service-api.example/");
+            ApplicationUri = ServerUri("https://field-service-api.example/");
         }
 
         public Task<ICollection<PosDto>> FindNearestPosItemsAsync(double latitude, double longitude, double radius)

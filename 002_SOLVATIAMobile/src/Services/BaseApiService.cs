@@ -15,6 +15,15 @@ namespace SOLVATIA.Mobile.Services
         {
         }
 
+        /// <summary>
+        /// The server's address. The setting SOLVATIA_API_URL, when set, points every server the
+        /// app calls at that one address, e.g. a stand-in on this machine.
+        /// </summary>
+        protected static Uri ServerUri(string defaultAddress)
+        {
+            return new Uri(Environment.GetEnvironmentVariable("SOLVATIA_API_URL") ?? defaultAddress);
+        }
+
         public async Task<string> InvokeApiAsync(string uriPathAndQuery
             , HttpMethod method
             , HttpContent content = null, bool handleUnauthorized = true)

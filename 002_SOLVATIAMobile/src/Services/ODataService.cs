@@ -28,7 +28,7 @@ namespace SOLVATIA.Mobile.Services
         public ODataService() : base()
         {
             // All relative paths below resolve against this base address.
-            ApplicationUri = new System.Uri("https://app-backend.example/");
+            ApplicationUri = ServerUri("https://app-backend.example/");
         }
 
         #region Tasks

@@ -19,7 +19,7 @@ namespace SOLVATIA.Mobile.Services.Auth
         {
             this.logger = logger;
             this.apiService = apiService;
-            this.ApplicationUri = new System.Uri("https://app-backend.example/");
+            this.ApplicationUri = ServerUri("https://app-backend.example/");
         }
 
         /// <summary>
