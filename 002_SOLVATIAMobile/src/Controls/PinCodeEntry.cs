@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
 namespace SOLVATIA.Mobile.Controls
@@ -116,6 +117,29 @@ namespace SOLVATIA.Mobile.Controls
         {
             get => GetValue(OnSuccessCommandParameterProperty);
             set => SetValue(OnSuccessCommandParameterProperty, value);
+        }
+
+        /// <summary>
+        /// Once PinLength characters are typed and an ExpectedPin is set, a match runs
+        /// OnSuccessCommand; a miss clears the entry for the next try and runs OnEnteredCommand.
+        /// </summary>
+        protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+
+            if (propertyName != TextProperty.PropertyName || ExpectedPin == null || Text?.Length != PinLength)
+            {
+                return;
+            }
+
+            if (Text == ExpectedPin)
+            {
+                OnSuccessCommand?.Execute(OnSuccessCommandParameter);
+                return;
+            }
+
+            Text = string.Empty;
+            OnEnteredCommand?.Execute(OnEnteredCommandParameter);
         }
     }
 }
