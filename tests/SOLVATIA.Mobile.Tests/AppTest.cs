@@ -1,0 +1,113 @@
+using PhoneHost;
+using SOLVATIA.Backend;
+using SOLVATIA.Mobile;
+using SOLVATIA.Mobile.Services;
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SOLVATIA.Mobile.Tests
+{
+    /// <summary>
+    /// Base of the job tests: a fresh backend on a free loopback port and a fresh phone folder per
+    /// test; the real App runs on PhoneHost's platform and is driven through its screen.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        public const string UserPhone = "501234567";
+        public const string UserPassword = "Passw0rd1";
+        public const string AdminPhone = "671234567";
+        public const string AdminPassword = "Admin1234";
+        public const string Pin = "1234";
+
+        private readonly TextWriter consoleOut = Console.Out;
+
+        protected AppTest()
+        {
+            Backend = BackendServer.StartAsync().GetAwaiter().GetResult();
+            Home = Path.Combine(Path.GetTempPath(), "solvatia-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SOLVATIA_API_URL", Backend.BaseUrl);
+            Environment.SetEnvironmentVariable("PHONE_HOME", Home);
+            Environment.SetEnvironmentVariable("PHONE_LOCATION", "50.4501,30.5234");
+            Environment.SetEnvironmentVariable("PHONE_PHOTO", null);
+            Environment.SetEnvironmentVariable("PHONE_PERMISSIONS", null);
+            Console.SetOut(Printed);
+        }
+
+        protected BackendServer Backend { get; }
+
+        protected string Home { get; }
+
+        protected Phone Phone { get; private set; }
+
+        /// <summary>What the phone's stand-ins printed: "[browser] URL", "[dialer] NUMBER" and so on.</summary>
+        protected StringWriter Printed { get; } = new StringWriter();
+
+        /// <summary>
+        /// Starts (or restarts) the app on the stored state. The local database outlives a phone in
+        /// this process, so a test's first start empties it, as a new install would be.
+        /// </summary>
+        protected string StartApp(bool newInstall = true)
+        {
+            Phone?.Dispose();
+            if (newInstall)
+            {
+                SQLiteDatabaseService.Current.DeleteAllAsync().GetAwaiter().GetResult();
+            }
+
+            Phone = Phone.Start(() => new App(new PhonePlatformInitializer()));
+            return Phone.Screen();
+        }
+
+        /// <summary>From a new install to the PIN page: onboarding, login, rules, a new PIN.</summary>
+        protected string SignIn(string phone = UserPhone, string password = UserPassword)
+        {
+            StartApp();
+            Phone.Tap("Got it");
+            Phone.Tap("Got it");
+            Phone.Tap("Got it");
+            Phone.Type("LoginField", phone);
+            var screen = Phone.Type("PasswordField", password);
+            if (screen.Contains("(UserAgreementPage)"))
+            {
+                screen = Phone.Tap("Accept");
+            }
+
+            if (screen.Contains("(NewPinCodePage)"))
+            {
+                Phone.Type("PinField", Pin);
+                screen = Phone.Type("PinField", Pin);
+            }
+
+            return screen;
+        }
+
+        /// <summary>Signs in, unlocks and picks the first point of sale: the home tabs.</summary>
+        protected string ToHome(string phone = UserPhone, string password = UserPassword)
+        {
+            SignIn(phone, password);
+            var screen = Phone.Type("EnterPinField", Pin);
+            if (screen.Contains("(PosSelectionPage)"))
+            {
+                Phone.Tap("1 Khreshchatyk St, Kyiv (Kiosk Central)");
+                screen = Phone.Tap("Next");
+            }
+
+            if (screen.Contains("--- popup OnboardingPopup"))
+            {
+                screen = Phone.Tap("Thanks");
+            }
+
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            Phone?.Dispose();
+            Console.SetOut(consoleOut);
+            Backend.StopAsync().GetAwaiter().GetResult();
+        }
+    }
+}
