@@ -43,6 +43,8 @@ namespace PhoneHost
     {
         static readonly ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>> s_itemViews =
             new ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>>();
+        static readonly ConditionalWeakTable<ItemsView, StrongBox<object>> s_scrolledTo = new ConditionalWeakTable<ItemsView, StrongBox<object>>();
+        static readonly ConditionalWeakTable<object, ItemsView> s_replaceHooked = new ConditionalWeakTable<object, ItemsView>();
 
         public readonly List<Line> Lines = new List<Line>();
         public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
@@ -324,7 +326,9 @@ namespace PhoneHost
                     switch (web.Source)
                     {
                         case UrlWebViewSource url:
-                            Add($"{{web {url.Url}}}", web, web, url.Url, web.AutomationId);
+                            // The cookies the app gave the web view for this address go with the page's request.
+                            var cookies = Uri.TryCreate(url.Url, UriKind.Absolute, out var address) ? web.Cookies?.GetCookieHeader(address) : null;
+                            Add($"{{web {url.Url}}}{(string.IsNullOrEmpty(cookies) ? "" : $" (cookie {cookies})")}", web, web, url.Url, web.AutomationId);
                             break;
                         case HtmlWebViewSource html:
                             Add("{web html}", web, web, web.AutomationId);
@@ -500,6 +504,11 @@ namespace PhoneHost
             }
             if (content is View v)
             {
+                // As the renderers do: a header or footer view is the list's logical child, so it takes the list's BindingContext.
+                if (v.Parent == null && list is ItemsView itemsView)
+                {
+                    itemsView.AddLogicalChild(v);
+                }
                 Walk(v);
             }
             else if (template != null)
@@ -526,9 +535,38 @@ namespace PhoneHost
             {
                 HeaderOrFooter(items, items.EmptyView, items.EmptyViewTemplate);
             }
+            // The item the app last scrolled the list to (ScrollTo by item) is marked, as a phone would show it at the top.
+            var scrolled = s_scrolledTo.GetValue(items, v =>
+            {
+                var box = new StrongBox<object>();
+                v.ScrollToRequested += (sender, e) => box.Value = e.Item;
+                return box;
+            });
+            // A replaced entry (or group) is drawn anew, as the renderers do, so its views read their bindings again.
+            if (items.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged observable && !s_replaceHooked.TryGetValue(observable, out _))
+            {
+                s_replaceHooked.Add(observable, items);
+                observable.CollectionChanged += (sender, e) =>
+                {
+                    if (e.Action != System.Collections.Specialized.NotifyCollectionChangedAction.Replace || !s_itemViews.TryGetValue(items, out var cache))
+                    {
+                        return;
+                    }
+                    var replaced = e.OldItems.Cast<object>().Concat(e.NewItems.Cast<object>())
+                        .SelectMany(o => o is IEnumerable g && !(o is string) ? g.Cast<object>().Append(o) : new[] { o }).ToList();
+                    foreach (var key in cache.Keys.Where(k => replaced.Contains(k.Item1)).ToList())
+                    {
+                        cache.Remove(key);
+                    }
+                };
+            }
             int index = 0;
             void Item(object item, int group, int inGroup)
             {
+                if (scrolled.Value != null && Equals(scrolled.Value, item))
+                {
+                    Add("(scrolled to here)", items, items);
+                }
                 var start = Lines.Count;
                 Template(items, item, items.ItemTemplate);
                 var it = item;

@@ -213,7 +213,8 @@ namespace PhoneHost
                 switch (line.Element)
                 {
                     case Entry entry:
-                        entry.Text = value;
+                        // The keyboard stops at MaxLength, as the renderers do.
+                        entry.Text = value.Length > entry.MaxLength ? value.Substring(0, entry.MaxLength) : value;
                         entry.SendCompleted();
                         return null;
                     case Editor editor:

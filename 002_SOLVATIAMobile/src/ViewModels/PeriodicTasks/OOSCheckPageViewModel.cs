@@ -301,7 +301,11 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                 IsRunning = true;
                 ShowLoading();
 
-                await ApiService.CreateOOSCheckReportAsync(PeriodicTask.Id, Items.SelectMany(x => x).ToList());
+                // The service answers null when the report was not created; that is a failure too.
+                if (string.IsNullOrEmpty(await ApiService.CreateOOSCheckReportAsync(PeriodicTask.Id, Items.SelectMany(x => x).ToList())))
+                {
+                    throw new InvalidOperationException("The OOS check report was not created");
+                }
 
                 // The status is set locally before the update call. If that call throws, the task
                 // object stays marked Completed while the retry popup is shown.

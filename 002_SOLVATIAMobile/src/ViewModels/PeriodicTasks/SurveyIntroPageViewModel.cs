@@ -18,7 +18,8 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
         public SurveyIntroPageViewModel()
         {
             OpenSurveyCommand = new AsyncCommand(OpenSurveyAsync);
-            OpenTasksPageCommand = new AsyncCommand(() => NavigationService.TryNavigateAsync(nameof(Views.Tasks.TasksPage)));
+            // The intro is pushed over the task list, so switching back to the tasks goes back to it.
+            OpenTasksPageCommand = new AsyncCommand(() => NavigationService.TryNavigateBackAsync());
         }
 
         public async Task OpenSurveyAsync()

@@ -1,4 +1,5 @@
 using SOLVATIA.Common.Dto;
+using SOLVATIA.Mobile.ViewModels.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -7,6 +8,8 @@ namespace SOLVATIA.Mobile.Views.Tasks
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SurveyPage : ContentPage
     {
+        private SurveyViewModel viewModel;
+
         public SurveyPage()
         {
             InitializeComponent();
@@ -17,6 +20,25 @@ namespace SOLVATIA.Mobile.Views.Tasks
                     webViewComponent.Source = webViewComponent.Source;
                 });
             });
+        }
+
+        /// <summary>
+        /// Follows the view model's AddCookieAction, so the survey opens with the session cookie.
+        /// </summary>
+        protected override void OnBindingContextChanged()
+        {
+            if (viewModel != null)
+            {
+                viewModel.AddCookieAction -= AddCookie;
+            }
+
+            base.OnBindingContextChanged();
+
+            viewModel = BindingContext as SurveyViewModel;
+            if (viewModel != null)
+            {
+                viewModel.AddCookieAction += AddCookie;
+            }
         }
 
         protected override void OnDisappearing()
