@@ -269,7 +269,15 @@ namespace PhoneHost
         /// <summary>The screen as text: the page, popup, alert, then toasts raised since the last call, the loading indicator and errors.</summary>
         public string Screen()
         {
+            var posts = Interlocked.Read(ref _ui.Posts);
             var text = new StringBuilder(_ui.Invoke(() => PhoneHost.Screen.Read(this).Text()));
+            // Reading makes the list items a renderer would have made; when they post UI work (a
+            // card picking its layout), let it run and read again.
+            for (var i = 0; i < 2 && Interlocked.Read(ref _ui.Posts) > posts + 1 && WaitIdle(); i++)
+            {
+                posts = Interlocked.Read(ref _ui.Posts);
+                text = new StringBuilder(_ui.Invoke(() => PhoneHost.Screen.Read(this).Text()));
+            }
             while (_toasts.TryDequeue(out var toast))
             {
                 text.Append("[toast] ").Append(toast).Append('\n');
@@ -298,6 +306,9 @@ namespace PhoneHost
 
         /// <summary>Selects item N of the visible list (or option N of the picker).</summary>
         public string Pick(int n) => Run(s => Tapper.Pick(s, n));
+
+        /// <summary>Scrolls the visible lists to their end (lists that load more on the way do so).</summary>
+        public string Scroll() => Run(Tapper.Scroll);
 
         /// <summary>The camera scanner reads CODE.</summary>
         public string Scan(string code) => Run(s => StandIns.Scan(s, code) ? null : "[scan] no scanner on the screen");

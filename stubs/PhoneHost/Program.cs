@@ -41,6 +41,9 @@ namespace PhoneHost
                         case "pick":
                             screen = int.TryParse(rest, out var n) ? phone.Pick(n) : "pick N: N is a number\n";
                             break;
+                        case "scroll":
+                            screen = phone.Scroll();
+                            break;
                         case "scan":
                             screen = phone.Scan(rest);
                             break;
@@ -54,7 +57,7 @@ namespace PhoneHost
                             screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
                             break;
                         default:
-                            screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, outside, wait S, quit\n";
+                            screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scroll, scan CODE, back, outside, wait S, quit\n";
                             break;
                     }
                     Console.Out.Write(screen);

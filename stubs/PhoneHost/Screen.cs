@@ -46,6 +46,7 @@ namespace PhoneHost
 
         public readonly List<Line> Lines = new List<Line>();
         public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
+        public readonly List<(ItemsView View, int Layer)> ItemsViews = new List<(ItemsView, int)>();
         public int TopLayer;
         int _layer;
         int _entries;
@@ -514,6 +515,7 @@ namespace PhoneHost
 
         void Items(ItemsView items)
         {
+            ItemsViews.Add((items, _layer));
             var structured = items as StructuredItemsView;
             if (structured != null)
             {

@@ -1,5 +1,5 @@
 // Stands in for the phone's touch screen (the Xamarin.Forms Android/iOS renderers' input side):
-// taps, typing, picks and the back button, sent to the elements the text screen shows.
+// taps, typing, picks, scrolling and the back button, sent to the elements the text screen shows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,6 +235,17 @@ namespace PhoneHost
                 }
             }
             return $"[type] no entry named by '{rest}'";
+        }
+
+        /// <summary>Scrolls the visible lists to their end: each that asks for more items (RemainingItemsThreshold) gets them.</summary>
+        public static string Scroll(Screen s)
+        {
+            var lists = s.ItemsViews.Where(l => l.Layer == s.TopLayer && l.View.RemainingItemsThreshold >= 0).Select(l => l.View).ToList();
+            foreach (var list in lists)
+            {
+                list.SendRemainingItemsThresholdReached();
+            }
+            return lists.Count == 0 ? "[scroll] no list asks for more" : null;
         }
 
         /// <summary>Selects item N of the screen's numbered items, else option N of the first picker, else slide N.</summary>

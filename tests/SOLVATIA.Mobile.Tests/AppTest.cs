@@ -47,11 +47,13 @@ namespace SOLVATIA.Mobile.Tests
 
         /// <summary>
         /// Starts (or restarts) the app on the stored state. The local database outlives a phone in
-        /// this process, so a test's first start empties it, as a new install would be.
+        /// this process, so a test's first start empties it, as a new install would be; it lies in
+        /// the phone folder of the process's first test, which no other test run shares.
         /// </summary>
         protected string StartApp(bool newInstall = true)
         {
             Phone?.Dispose();
+            Phone.PrepareHome();
             if (newInstall)
             {
                 SQLiteDatabaseService.Current.DeleteAllAsync().GetAwaiter().GetResult();

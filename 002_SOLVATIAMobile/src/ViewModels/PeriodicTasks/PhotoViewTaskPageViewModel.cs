@@ -344,8 +344,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
         }
 
         /// <summary>
-        /// Only works when ImageSource is a StreamImageSource. A preview built with FromFile is a
-        /// file source, so this returns without uploading.
+        /// Uploads the photo shown on this page (its file in SourceItems) and reports it.
         /// </summary>
         protected async Task UploadPhotoAsync()
         {
@@ -358,12 +357,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
             {
                 IsRunning = true;
                 ShowLoading();
-                var photoStream = ImageSource as StreamImageSource;
-                if (photoStream == null)
-                {
-                    return;
-                }
-                using (var stream = await photoStream.Stream(CancellationToken))
+                using (var stream = new FileStream(SourceItems[CurrentPhotoIndex - 1], FileMode.Open, FileAccess.Read))
                 using (var reader = new StreamReader(stream))
                 {
                     // A fresh GUID name per upload keeps retries from overwriting an earlier blob.
@@ -386,7 +380,11 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
                     var photoUrls = new List<string>() { photoUrl };
 
-                    await ApiService.CreatePhotoReportAsync(PeriodicTask.Id, photoUrls);
+                    if (!await ApiService.CreatePhotoReportAsync(PeriodicTask.Id, photoUrls))
+                    {
+                        await ShowErrorPageAsync();
+                        return;
+                    }
                 }
 
                 // The status is set only after the report call returns, so a failed upload leaves
@@ -434,10 +432,10 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                             }
                         }
                     };
-            await NavigationService.TryNavigateAsync("/NavigationPage/TabbedHomePage?selectedTab=TabbedTasksPage", parameters);
+            await NavigationService.TryNavigateAsync("/NavigationPage/TabbedHomePage?selectedTab=TasksPage", parameters);
         }
         /// <summary>
-        /// The retry button calls UploadPhotoAsync again with the same ImageSource.
+        /// The retry button calls UploadPhotoAsync again with the same photo.
         /// </summary>
         protected async Task ShowErrorPageAsync()
         {
@@ -452,7 +450,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                     UploadPhotoAsync),
                 SecondaryButtonTitle = Translation.NotSendTitle,
                 SecondaryButtonCommand = new Xamarin.CommunityToolkit.ObjectModel.AsyncCommand(
-                    () => NavigationService.TryNavigateAsync("/NavigationPage/TabbedHomePage?selectedTab=TabbedTasksPage")),
+                    () => NavigationService.TryNavigateAsync("/NavigationPage/TabbedHomePage?selectedTab=TasksPage")),
             };
             var navParams = new NavigationParameters
             {

@@ -181,6 +181,12 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
                 // The local codes are deleted only after the report call succeeds. If the server
                 // call fails, they stay stored for the retry.
+                if (string.IsNullOrEmpty(taskReportId))
+                {
+                    await ShowFailedPopupAsync();
+                    return;
+                }
+
                 foreach (var item in items)
                 {
                     await SQLiteDatabaseService.Current.DeleteAsync<QrCodeItem>(item);

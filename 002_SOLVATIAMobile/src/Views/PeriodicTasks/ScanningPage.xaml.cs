@@ -53,13 +53,18 @@ namespace SOLVATIA.Mobile.Views.PeriodicTasks
 
         private void OnScanned(Result result)
         {
-            Device.BeginInvokeOnMainThread(ProcessResult);
+            Device.BeginInvokeOnMainThread(() => ProcessResult(result));
         }
 
-        private void ProcessResult()
+        private void ProcessResult(Result result)
         {
+            if (!Scanner.IsAnalyzing)
+            {
+                return;
+            }
+
             Scanner.IsAnalyzing = false;
-            (BindingContext as ScanningPageViewModel)?.OnBarcodeScannedCommand.Execute(Scanner.Result);
+            (BindingContext as ScanningPageViewModel)?.OnBarcodeScannedCommand.Execute(result);
             Scanner.Result = null;
         }
 
