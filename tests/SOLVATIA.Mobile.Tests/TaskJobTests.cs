@@ -18,6 +18,12 @@ namespace SOLVATIA.Mobile.Tests
         [Fact]
         public void TaskListShowsCardsTenAtATimeAndOpensTasks()
         {
+            // The shelf check ends within the hour, later today (the page compares the day).
+            var end = DateTime.Now.AddMinutes(40);
+            end = end.Date == DateTime.Today ? end : DateTime.Today.AddDays(1).AddSeconds(-1);
+            var delta = Store.NewRecord();
+            delta["EndDate"] = Store.FormatDate(end.ToUniversalTime());
+            Backend.Store.Merge(Backend.Store.Find("PeriodicTask", "task-oos"), delta);
             ToHome();
             Phone.Tap("Tasks");
             var screen = Phone.Tap("Thanks");
@@ -36,7 +42,7 @@ namespace SOLVATIA.Mobile.Tests
             screen = Phone.Tap("Photo of the display");
             Assert.Contains("(PhotoRulePage)", screen);
 
-            // The shelf check ends within the hour; its rules were read before.
+            // The shelf check's rules were read before.
             Phone.Back();
             IntroLaunchSettings.IsFirstLaunchOOSCheckPage = false;
             screen = Phone.Tap("Check the shelf");

@@ -52,6 +52,14 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
         {
             base.OnNavigatedTo(parameters);
 
+            // A report sent again from the failure page comes back here: this page closes too,
+            // handing "PhotoSent" down the modal photo stack.
+            if (parameters.ContainsKey("PhotoSent"))
+            {
+                _ = NavigationService.TryNavigateModallyBackAsync(parameters, false);
+                return;
+            }
+
             if (parameters.TryGetValue("PeriodicTask", out PeriodicTask periodicTask))
             {
                 PeriodicTask = periodicTask;

@@ -454,7 +454,8 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
             };
             var navParams = new NavigationParameters
             {
-                { nameof(TwoButtonsPopupParameters), p }
+                { nameof(TwoButtonsPopupParameters), p },
+                { "CurrentPhotoIndex", CurrentPhotoIndex }
             };
 
             await NavigationService.TryNavigateModallyAsync("PhotoSentPage", navParams);
