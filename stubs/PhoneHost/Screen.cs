@@ -589,7 +589,9 @@ namespace PhoneHost
                 HeaderOrFooter(carousel, carousel.EmptyView, carousel.EmptyViewTemplate);
                 return;
             }
-            var position = Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
+            // A renderer scrolls to the CurrentItem the view model sets, so that slide shows.
+            var current = carousel.CurrentItem == null ? -1 : source.IndexOf(carousel.CurrentItem);
+            var position = current >= 0 ? current : Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
             Add($"[slide {position + 1}/{source.Count}]", carousel, carousel);
             var start = Lines.Count;
             Template(carousel, source[position], carousel.ItemTemplate);

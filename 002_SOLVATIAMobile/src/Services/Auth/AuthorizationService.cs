@@ -101,7 +101,7 @@ namespace SOLVATIA.Mobile.Services.Auth
             try
             {
                 var body = new RefreshRequestDto { AccessToken = user.AccessToken, RefreshToken = user.RefreshToken };
-                var result = await InvokeApiAsync<LoginResultDto, RefreshRequestDto>(@"/.auth/refresh", HttpMethod.Post, body, true);
+                var result = await InvokeApiAsync<LoginResultDto, RefreshRequestDto>(@"/.auth/refresh", HttpMethod.Post, body, false);
                 // A null reply throws here and ends in logout through the catch. Both tokens are
                 // replaced and saved before the data is reloaded.
                 user.RefreshToken = result.RefreshToken;

@@ -124,15 +124,16 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
                 contact.LastLoginDate = DateTime.UtcNow;
                 contact.MobAppPlatform = $"{DeviceInfo.Platform};{DeviceInfo.Manufacturer};{DeviceInfo.Model};{DeviceInfo.VersionString}";
                 
-                // The tuple lists exactly the fields set just above, in the same order. Keep it in
-                // step with those assignments when changing what is updated.
-                var updateTuple = new Tuple<bool?, bool?, string, DateTime?, string>(
+                // The delta lists exactly the fields set just above, under the record's names. Keep
+                // it in step with those assignments when changing what is updated.
+                var updateTuple = new
+                {
                         contact.IsParticipationRulesConfirmed,
                         contact.IsPersonalUsageDataConfirmed,
                         contact.MobAppVersion,
                         contact.LastLoginDate,
                         contact.MobAppPlatform
-                        );
+                };
 
                 // The local flag is set only when the update returns a positive count. Navigation
                 // still happens if the update fails.

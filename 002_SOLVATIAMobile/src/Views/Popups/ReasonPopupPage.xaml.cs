@@ -48,8 +48,8 @@ namespace SOLVATIA.Mobile.Views.Popups
         {
             var apiService = Prism.Ioc.IContainerProviderExtensions.Resolve<Interfaces.IJTIApiService>(Prism.PrismApplicationBase.Current.Container);
             var contact = await apiService.GetContactAsync(false);
-            // The flag paired with the reason is passed with the code to UpdateContactAsync.
-            var reasonData = (Reason, true);
+            // The reason code and the declined flag, under the contact's field names.
+            var reasonData = new { DeclineParticipationReasoncode = Reason, DeclinedParticipationProgram = true };
             await apiService.UpdateContactAsync(contact, reasonData);
             // This popup is popped before the confirmation is pushed, so the two never stack.
             await PopupNavigation.Instance.PopAsync();
