@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -22,6 +23,10 @@ namespace SOLVATIA.Mobile.Views.Points
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            if (BindingContext is ReceivedPointsViewModel viewModel)
+            {
+                viewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            }
             lblPoints.Text = string.Empty;
         }
 
@@ -30,8 +35,25 @@ namespace SOLVATIA.Mobile.Views.Points
             base.OnAppearing();
             if (BindingContext is ReceivedPointsViewModel viewModel)
             {
-                lblPoints.Text = viewModel.Points.ToString("N", LocalizationResourceManager.Instance.CurrentCulture);
+                viewModel.PropertyChanged += OnViewModelPropertyChanged;
+                ShowPoints(viewModel);
             }
+        }
+
+        /// <summary>
+        /// Points is loaded after the tab turns active, so the label follows its later changes too.
+        /// </summary>
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ReceivedPointsViewModel.Points))
+            {
+                ShowPoints((ReceivedPointsViewModel)sender);
+            }
+        }
+
+        private void ShowPoints(ReceivedPointsViewModel viewModel)
+        {
+            lblPoints.Text = viewModel.Points.ToString("N", LocalizationResourceManager.Instance.CurrentCulture);
         }
 
         private DataTemplate CreateDateHeaderTemplate()
