@@ -20,7 +20,7 @@ namespace SOLVATIA.Mobile.Localization
         /// </summary>
         public CultureInfo CurrentCulture
         {
-            get { return CultureInfo.CurrentUICulture; }
+            get { return new CultureInfo(GlobalSettings.CultureCode); }
         }
     }
 }
