@@ -2,11 +2,12 @@
 // takes one command per line on standard input, printing the screen after each.
 using System;
 using System.Globalization;
+using System.IO;
 using Xamarin.Forms;
 
 namespace PhoneHost
 {
-    static class Program
+    public static class Program
     {
         static int Main(string[] args)
         {
@@ -18,56 +19,62 @@ namespace PhoneHost
             }
             using (var phone = Phone.Start(() => (Application)Activator.CreateInstance(appType)))
             {
-                Console.Out.Write(phone.Screen());
-                string line;
-                while ((line = Console.In.ReadLine()) != null)
-                {
-                    line = line.Trim();
-                    if (line.Length == 0 || line.StartsWith("#"))
-                    {
-                        continue;
-                    }
-                    var space = line.IndexOf(' ');
-                    var command = space < 0 ? line : line.Substring(0, space);
-                    var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
-                    string screen;
-                    switch (command)
-                    {
-                        case "quit":
-                            return 0;
-                        case "screen":
-                            screen = phone.Screen();
-                            break;
-                        case "tap":
-                            screen = phone.Tap(rest);
-                            break;
-                        case "type":
-                            screen = phone.TypeLine(rest);
-                            break;
-                        case "pick":
-                            screen = int.TryParse(rest, out var n) ? phone.Pick(n) : "pick N: N is a number\n";
-                            break;
-                        case "scan":
-                            screen = phone.Scan(rest);
-                            break;
-                        case "back":
-                            screen = phone.Back();
-                            break;
-                        case "outside":
-                            screen = phone.TapOutside();
-                            break;
-                        case "wait":
-                            screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
-                            break;
-                        default:
-                            screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, outside, wait S, quit\n";
-                            break;
-                    }
-                    Console.Out.Write(screen);
-                    Console.Out.Flush();
-                }
+                Run(phone, Console.In, Console.Out);
             }
             return 0;
+        }
+
+        /// <summary>The command loop: prints the screen, then reads one command per line and prints the screen after each.</summary>
+        public static void Run(Phone phone, TextReader input, TextWriter output)
+        {
+            output.Write(phone.Screen());
+            string line;
+            while ((line = input.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                var space = line.IndexOf(' ');
+                var command = space < 0 ? line : line.Substring(0, space);
+                var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+                string screen;
+                switch (command)
+                {
+                    case "quit":
+                        return;
+                    case "screen":
+                        screen = phone.Screen();
+                        break;
+                    case "tap":
+                        screen = phone.Tap(rest);
+                        break;
+                    case "type":
+                        screen = phone.TypeLine(rest);
+                        break;
+                    case "pick":
+                        screen = int.TryParse(rest, out var n) ? phone.Pick(n) : "pick N: N is a number\n";
+                        break;
+                    case "scan":
+                        screen = phone.Scan(rest);
+                        break;
+                    case "back":
+                        screen = phone.Back();
+                        break;
+                    case "outside":
+                        screen = phone.TapOutside();
+                        break;
+                    case "wait":
+                        screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
+                        break;
+                    default:
+                        screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, outside, wait S, quit\n";
+                        break;
+                }
+                output.Write(screen);
+                output.Flush();
+            }
         }
     }
 }
