@@ -20,9 +20,10 @@ namespace PhoneHost
     /// <summary>The phone's single UI thread: a queue of work run in order, also the thread's SynchronizationContext.</summary>
     public sealed class UiThread : SynchronizationContext, IDisposable
     {
-        readonly BlockingCollection<(SendOrPostCallback, object)> _queue = new BlockingCollection<(SendOrPostCallback, object)>();
+        readonly BlockingCollection<(SendOrPostCallback, object, bool)> _queue = new BlockingCollection<(SendOrPostCallback, object, bool)>();
         readonly Thread _thread;
         int _pending;
+        int _quiet;
 
         /// <summary>Exceptions thrown by UI work (the app would crash on a phone); shown on the next screen.</summary>
         public readonly ConcurrentQueue<Exception> Errors = new ConcurrentQueue<Exception>();
@@ -38,24 +39,43 @@ namespace PhoneHost
 
         public bool IsCurrent => Thread.CurrentThread == _thread;
 
-        /// <summary>Work queued or running.</summary>
-        public int Pending => Volatile.Read(ref _pending);
+        /// <summary>Work queued or running (not counting animation ticks).</summary>
+        public int Pending => Volatile.Read(ref _pending) - Volatile.Read(ref _quiet);
 
         /// <summary>Counts every post; the idle wait sees activity by its change.</summary>
         public long Posts;
 
-        public override void Post(SendOrPostCallback d, object state)
+        public override void Post(SendOrPostCallback d, object state) => Post(d, state, false);
+
+        /// <summary>Queues work; quiet work (animation ticks) does not keep the phone from being idle.</summary>
+        public void Post(SendOrPostCallback d, object state, bool quiet)
         {
             Interlocked.Increment(ref _pending);
-            Interlocked.Increment(ref Posts);
+            if (quiet)
+            {
+                Interlocked.Increment(ref _quiet);
+            }
+            else
+            {
+                Interlocked.Increment(ref Posts);
+            }
             try
             {
-                _queue.Add((d, state));
+                _queue.Add((d, state, quiet));
             }
             catch (InvalidOperationException)
             {
-                Interlocked.Decrement(ref _pending);
+                Done(quiet);
             }
+        }
+
+        int Done(bool quiet)
+        {
+            if (quiet)
+            {
+                Interlocked.Decrement(ref _quiet);
+            }
+            return Interlocked.Decrement(ref _pending);
         }
 
         public override void Send(SendOrPostCallback d, object state)
@@ -110,7 +130,7 @@ namespace PhoneHost
         void Run()
         {
             SetSynchronizationContext(this);
-            foreach (var (d, state) in _queue.GetConsumingEnumerable())
+            foreach (var (d, state, quiet) in _queue.GetConsumingEnumerable())
             {
                 try
                 {
@@ -120,7 +140,7 @@ namespace PhoneHost
                 {
                     Errors.Enqueue(e);
                 }
-                if (Interlocked.Decrement(ref _pending) == 0)
+                if (Done(quiet) == 0)
                 {
                     try
                     {
@@ -208,12 +228,24 @@ namespace PhoneHost
     sealed class PhoneTicker : Ticker
     {
         Timer _timer;
+        int _signalQueued;
         public DateTime RunningSince = DateTime.MaxValue;
 
         protected override void EnableTimer()
         {
             RunningSince = DateTime.UtcNow;
-            _timer = new Timer(_ => PlatformServices.Current?.Ui.Post(__ => SendSignals(), null), null, 16, 16);
+            var ui = PlatformServices.Current?.Ui;
+            _timer = new Timer(_ =>
+            {
+                if (Interlocked.Exchange(ref _signalQueued, 1) == 0)
+                {
+                    ui?.Post(__ =>
+                    {
+                        Volatile.Write(ref _signalQueued, 0);
+                        SendSignals();
+                    }, null, true);
+                }
+            }, null, 16, 16);
         }
 
         public void Halt() => DisableTimer();

@@ -183,6 +183,7 @@ namespace PhoneHost
                     Lines.Add(line);
                 }
             }
+            Walk(NavigationPage.GetTitleView(current));
             if (current is ContentPage content)
             {
                 Walk(content.Content);
@@ -225,7 +226,7 @@ namespace PhoneHost
             {
                 return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
             }
-            return label.Text;
+            return label.TextType == TextType.Html ? string.Join(" ", HtmlText(label.Text)) : label.Text;
         }
 
         public void Walk(Element element)
