@@ -138,15 +138,23 @@ namespace PhoneHost
             var phone = new Phone(ui, PlatformServices.Start(ui));
             s_current = phone;
             ui.Drained += phone.OnDrained;
-            ui.Invoke(() =>
+            try
             {
-                MessagingCenter.Subscribe<Page, AlertArguments>(phone._subscriber, Page.AlertSignalName, (page, args) => phone.Open(new AlertState { Alert = args }));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(phone._subscriber, Page.ActionSheetSignalName, (page, args) => phone.Open(new AlertState { Sheet = args }));
-                phone._unhookToasts = StandIns.HookToasts(text => phone._toasts.Enqueue(text));
-                phone.App = createApp();
-                Application.Current = phone.App;
-                typeof(Application).GetMethod("SendStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(phone.App, null);
-            });
+                ui.Invoke(() =>
+                {
+                    MessagingCenter.Subscribe<Page, AlertArguments>(phone._subscriber, Page.AlertSignalName, (page, args) => phone.Open(new AlertState { Alert = args }));
+                    MessagingCenter.Subscribe<Page, ActionSheetArguments>(phone._subscriber, Page.ActionSheetSignalName, (page, args) => phone.Open(new AlertState { Sheet = args }));
+                    phone._unhookToasts = StandIns.HookToasts(text => phone._toasts.Enqueue(text));
+                    phone.App = createApp();
+                    Application.Current = phone.App;
+                    typeof(Application).GetMethod("SendStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(phone.App, null);
+                });
+            }
+            catch
+            {
+                phone.Dispose();
+                throw;
+            }
             ui.Post(_ => { }, null);
             phone.WaitIdle();
             return phone;
