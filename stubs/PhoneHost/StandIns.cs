@@ -12,30 +12,22 @@ namespace PhoneHost
         /// <summary>True for a Rg.Plugins.Popup page.</summary>
         public static bool IsPopup(Page page)
         {
-#if HAS_POPUP
             return page is Rg.Plugins.Popup.Pages.PopupPage;
-#else
-            return false;
-#endif
         }
 
         /// <summary>The phone's back button on the top popup.</summary>
         public static void PopupBack(Page page)
         {
-#if HAS_POPUP
             if (!page.SendBackButtonPressed())
             {
                 _ = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
             }
-#endif
         }
 
         /// <summary>A tap outside the top popup.</summary>
         public static void PopupBackground(Page page)
         {
-#if HAS_POPUP
             ((Rg.Plugins.Popup.Pages.PopupPage)page).SendBackgroundClick();
-#endif
         }
 
         /// <summary>The TouchEffect command attached to an element.</summary>
@@ -43,13 +35,11 @@ namespace PhoneHost
         {
             command = null;
             parameter = null;
-#if HAS_XCT
             if (element is BindableObject b)
             {
                 command = Xamarin.CommunityToolkit.Effects.TouchEffect.GetCommand(b);
                 parameter = Xamarin.CommunityToolkit.Effects.TouchEffect.GetCommandParameter(b);
             }
-#endif
             return command != null;
         }
 
@@ -57,7 +47,6 @@ namespace PhoneHost
         public static bool Describe(Element element, out string text)
         {
             text = null;
-#if HAS_ZXING
             switch (element)
             {
                 case ZXing.Net.Mobile.Forms.ZXingScannerView scanner:
@@ -67,14 +56,12 @@ namespace PhoneHost
                     text = $"[qr: {barcode.BarcodeValue}]";
                     return true;
             }
-#endif
             return false;
         }
 
         /// <summary>The camera reads a code: fed to the first visible scanner.</summary>
         public static bool Scan(Screen s, string code)
         {
-#if HAS_ZXING
             foreach (var line in s.Lines)
             {
                 if (line.Layer == s.TopLayer && line.Element is ZXing.Net.Mobile.Forms.ZXingScannerView scanner)
@@ -83,29 +70,20 @@ namespace PhoneHost
                     return true;
                 }
             }
-#endif
             return false;
         }
 
         /// <summary>The loading indicator's title, null when hidden.</summary>
         public static string LoadingTitle()
         {
-#if HAS_DIALOGS
             return Acr.UserDialogs.UserDialogs.Instance.LoadingTitle;
-#else
-            return null;
-#endif
         }
 
         /// <summary>Hooks toasts to the phone; returns the unhook.</summary>
         public static Action HookToasts(Action<string> shown)
         {
-#if HAS_XCT
             Xamarin.CommunityToolkit.Extensions.ToastExtensions.ToastShown += shown;
             return () => Xamarin.CommunityToolkit.Extensions.ToastExtensions.ToastShown -= shown;
-#else
-            return () => { };
-#endif
         }
     }
 }
