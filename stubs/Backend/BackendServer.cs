@@ -280,8 +280,8 @@ namespace SOLVATIA.Backend
         /// <summary>
         /// A list page: filtered by the query's keys (a leading "$" is ignored, names match the
         /// records' properties case-insensitively; idItems matches Id), by the startDate/endDate
-        /// window (either order), then skip/top. Owned collections show the caller's records when
-        /// no ContactId is given.
+        /// window (empty when the start is after the end), then skip/top. Owned collections show
+        /// the caller's records when no ContactId is given.
         /// </summary>
         IResult List(HttpContext ctx, string collection, bool owned = false, Func<JsonObject, JsonObject> shape = null)
         {
@@ -312,14 +312,8 @@ namespace SOLVATIA.Backend
             var end = query.TryGetValue("endDate", out var e) ? Store.ParseDate(e) : null;
             if (start != null || end != null)
             {
-                var from = start != null && end != null ? (start < end ? start : end) : start ?? end;
-                var to = start != null && end != null ? (start < end ? end : start) : null;
-                if (start == null && end != null)
-                {
-                    from = null;
-                    to = end;
-                }
-                items = items.Where(x => InWindow(x, from ?? DateTime.MinValue, to ?? DateTime.MaxValue)).ToList();
+                // A window whose start lies after its end holds nothing.
+                items = start > end ? new List<JsonObject>() : items.Where(x => InWindow(x, start ?? DateTime.MinValue, end ?? DateTime.MaxValue)).ToList();
             }
 
             var skip = query.TryGetValue("skip", out var sk) && int.TryParse(sk, out var skv) ? skv : 0;

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -43,6 +44,8 @@ namespace PhoneHost
     {
         static readonly ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>> s_itemViews =
             new ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>>();
+        static readonly ConditionalWeakTable<INotifyCollectionChanged, Element> s_watched =
+            new ConditionalWeakTable<INotifyCollectionChanged, Element>();
 
         public readonly List<Line> Lines = new List<Line>();
         public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
@@ -519,6 +522,7 @@ namespace PhoneHost
             {
                 HeaderOrFooter(items, structured.Header, structured.HeaderTemplate);
             }
+            Watch(items);
             var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var grouped = items as GroupableItemsView;
             var selectable = items as SelectableItemsView;
@@ -572,6 +576,28 @@ namespace PhoneHost
             if (structured != null)
             {
                 HeaderOrFooter(items, structured.Footer, structured.FooterTemplate);
+            }
+        }
+
+        /// <summary>
+        /// A renderer redraws the cell of a replaced item (even when the same object is put back),
+        /// so the cached views of replaced items are dropped and made again from the template.
+        /// </summary>
+        static void Watch(ItemsView list)
+        {
+            if (list.ItemsSource is INotifyCollectionChanged source && !s_watched.TryGetValue(source, out _))
+            {
+                s_watched.Add(source, list);
+                source.CollectionChanged += (sender, e) =>
+                {
+                    if (e.Action == NotifyCollectionChangedAction.Replace && s_itemViews.TryGetValue(list, out var cache))
+                    {
+                        foreach (var key in cache.Keys.Where(k => e.OldItems.Contains(k.Item1)).ToList())
+                        {
+                            cache.Remove(key);
+                        }
+                    }
+                };
             }
         }
 

@@ -140,7 +140,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
                     ? string.Empty
                     : setting.PosterCategoryDescription;
 
-                    var news = await ApiService.GetNewsAsync(Enums.NewsCategoryType.News);
+                    var news = await ApiService.GetNewsAsync(Enums.NewsCategoryType.Poster);
 
                     ItemsSource.ReplaceRange(news);
 

@@ -28,6 +28,13 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
 
         public IAsyncCommand<Notification> ReadNotificationCommand { get; set; }
 
+        public IntroNotificationViewModel()
+        {
+            CloseCommand = new AsyncCommand(() => NavigationService.TryNavigateBackAsync());
+            InvokeEventCommand = new AsyncCommand(InvokeEventAsync);
+            ReadNotificationCommand = new AsyncCommand<Notification>(ReadNotificationAsync);
+        }
+
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);

@@ -41,13 +41,13 @@ namespace SOLVATIA.Mobile.ViewModels.Notifications
 
             // A passed Notification means a return from the opened page, so the list is not
             // reloaded then.
-            if (!parameters.TryGetValue(nameof(Notification), out Notification _))
-                RefreshAsync(false);
+            if (parameters.TryGetValue(nameof(Notification), out Notification _))
+                return;
 
-            // Runs only when ForceRefresh is absent, so forceRefresh is always false here; the
-            // IsRunning guard drops a second call made while the first runs.
-            if (!parameters.TryGetValue(nameof(NavigationParameter.ForceRefresh), out bool forceRefresh))
-                RefreshAsync(forceRefresh);
+            // ForceRefresh (sent by the bell) refetches from the server; otherwise the stored rows
+            // are shown.
+            parameters.TryGetValue(nameof(NavigationParameter.ForceRefresh), out bool forceRefresh);
+            RefreshAsync(forceRefresh);
         }
 
         private async Task RefreshAsync(bool forceRefresh)

@@ -1,0 +1,153 @@
+using SOLVATIA.Backend;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace SOLVATIA.Mobile.Tests
+{
+    /// <summary>
+    /// Issue 13: the interesting pages (news, horoscope, calendar), notifications, the intro
+    /// notification on entering home, and the app opened from a push.
+    /// </summary>
+    public class NewsAndNotificationsJobTests : AppTest
+    {
+        [Fact]
+        public void NewsOpensAndIsReadHoroscopeAndCalendarShowTheirCategories()
+        {
+            ToHome();
+
+            Phone.Tap("Interesting");
+            var screen = Phone.Tap("News");
+            Assert.Contains("(NewsPage)", screen);
+            Assert.Contains("New season of the program", screen);
+
+            screen = Phone.Pick(1);
+            Assert.Contains("(NewsItemPage)", screen);
+            Assert.Contains("The new season starts this month with more tasks.", screen);
+            Assert.True(IsRead("news-1"));
+
+            Phone.Tap("back");
+            Phone.Tap("back");
+            screen = Phone.Tap("Horoscope");
+            Assert.Contains("A good week for new customers.", screen);
+            Assert.True(IsRead("news-2"));
+
+            Phone.Tap("back");
+            screen = Phone.Tap("Useful tips");
+            Assert.Contains("Tips for a tidy shelf", screen);
+
+            Phone.Tap("back");
+            screen = Phone.Tap("Calendar");
+            Assert.Contains("(CalendarPage)", screen);
+            Assert.Contains("Events near your point of sale", screen);
+            Assert.Contains("2:Kyiv", screen);
+        }
+
+        [Fact]
+        public void UnreadNotificationRedsTheBellAndOpeningItMarksItRead()
+        {
+            var screen = ToHome();
+            Assert.Contains("notification_important_red.png", screen);
+
+            screen = Phone.Tap("notification_important_red.png");
+            Assert.Contains("(NotificationsPage)", screen);
+            Assert.Contains("1) (img ovalBlue.png)", screen);
+            Assert.Contains("Program news", screen);
+
+            screen = Phone.Pick(1);
+            Assert.Contains("(OpenNotificationPage)", screen);
+            Assert.Contains("A new photo task is waiting at Kiosk Central.", screen);
+            Assert.Equal("true", Store.Str(Backend.Store.Find("Notification", "notification-1"), "IsRead"));
+
+            screen = Phone.Tap("back");
+            Assert.Contains("1) (img oval.png)", screen);
+            screen = Phone.Tap("back");
+            Assert.Contains("<notification_important.png>", screen);
+        }
+
+        [Fact]
+        public void IntroNotificationIsReadOnArrivalAndOpensItsPage()
+        {
+            ToHome();
+
+            var screen = Unlock();
+            Assert.Contains("(IntroNotificationPage)", screen);
+            Assert.Contains("A new photo task is waiting at Kiosk Central.", screen);
+            Assert.Equal("true", Store.Str(Backend.Store.Find("Notification", "notification-1"), "IsRead"));
+
+            screen = Phone.Tap("Open tasks");
+            Assert.Contains("[*Tasks*]", screen);
+            Assert.Contains("(TasksPage)", screen);
+        }
+
+        [Fact]
+        public void PushOfInnVerificationShowsThePopupOverTheProfileTab()
+        {
+            ToHome();
+
+            Environment.SetEnvironmentVariable("PHONE_PUSH", "ITNsuccessfulverification");
+            string screen;
+            try
+            {
+                screen = Unlock();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PHONE_PUSH", null);
+            }
+
+            Assert.Contains("--- popup BottomPopup", screen);
+            Assert.Contains("Great!", screen);
+            screen = Phone.Tap("Thanks");
+            if (screen.Contains("--- popup OnboardingPopup"))
+            {
+                Phone.Tap("Thanks");
+            }
+
+            screen = Phone.Tap("Got it");
+            Assert.Contains("[*Profile*]", screen);
+            Assert.DoesNotContain("BottomPopup", screen);
+            Assert.Null(NotificationSettings.EventType);
+            Assert.Null(NotificationSettings.ShowInnVerificationPopup);
+        }
+
+        [Fact]
+        public void NoUnreadNotificationLeavesTheBellPlain()
+        {
+            lock (Backend.Store.SyncRoot)
+            {
+                foreach (var notification in Backend.Store["Notification"])
+                {
+                    notification["IsRead"] = true;
+                }
+            }
+
+            var screen = ToHome();
+
+            Assert.Contains("<notification_important.png>", screen);
+            Assert.DoesNotContain("notification_important_red.png", screen);
+        }
+
+        /// <summary>Starts the app again on the stored account: PIN, then the first point of sale.</summary>
+        private string Unlock()
+        {
+            StartApp(newInstall: false);
+            var screen = Phone.Type("EnterPinField", Pin);
+            if (screen.Contains("(PosSelectionPage)"))
+            {
+                Phone.Tap("1 Khreshchatyk St, Kyiv (Kiosk Central)");
+                screen = Phone.Tap("Next");
+            }
+
+            return screen;
+        }
+
+        private bool IsRead(string newsId)
+        {
+            lock (Backend.Store.SyncRoot)
+            {
+                return Backend.Store["NewsRead"].Any(r => Store.Str(r, "NewsId") == newsId && Store.Str(r, "ContactId") == "contact-1");
+            }
+        }
+    }
+}
