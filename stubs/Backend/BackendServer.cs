@@ -460,7 +460,7 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// The caller's POS within Radius metres of the point, nearest first.
+        /// Every POS within Radius metres of the point, nearest first (the app keeps the caller's).
         /// </summary>
         async Task<IResult> NearestAsync(HttpContext ctx)
         {
@@ -470,7 +470,10 @@ namespace SOLVATIA.Backend
             var lat = Store.Num(body, "Latitude") ?? 0;
             var lon = Store.Num(body, "Longitude") ?? 0;
             var radius = Store.Num(body, "Radius") ?? 0;
-            var found = PosOfContact(Caller(ctx))
+            List<JsonObject> all;
+            lock (Store.SyncRoot)
+                all = Store["Pos"].ToList();
+            var found = all
                 .Select(p => (pos: p, distance: Geo.Distance(lat, lon, Store.Num(p, "Latitude") ?? 0, Store.Num(p, "Longitude") ?? 0)))
                 .Where(x => x.distance <= radius)
                 .OrderBy(x => x.distance)

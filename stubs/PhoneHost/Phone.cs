@@ -1,6 +1,6 @@
 // Stands in for the phone (the Android/iOS platform and renderer that run a Xamarin.Forms app):
 // runs the app on one UI thread with stand-in platform services, shows its screens as text and
-// takes taps, typing, picks, scans, the back button and the passing of time.
+// takes taps, typing, picks, scans, the back button, pull-to-refresh and the passing of time.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -269,6 +269,14 @@ namespace PhoneHost
         /// <summary>The screen as text: the page, popup, alert, then toasts raised since the last call, the loading indicator and errors.</summary>
         public string Screen()
         {
+            // New list items are made as the screen is read, and their bindings may post UI work
+            // (a task card picks its layout after a lookup): that work settles before the screen shows.
+            var made = PhoneHost.Screen.ItemViewsMade;
+            _ui.Invoke(() => PhoneHost.Screen.Read(this));
+            if (PhoneHost.Screen.ItemViewsMade != made)
+            {
+                WaitIdle();
+            }
             var text = new StringBuilder(_ui.Invoke(() => PhoneHost.Screen.Read(this).Text()));
             while (_toasts.TryDequeue(out var toast))
             {
@@ -331,6 +339,23 @@ namespace PhoneHost
                 return null;
             }
             return main.SendBackButtonPressed() ? null : "[back] the app would close";
+        });
+
+        /// <summary>Pulls the shown page down: the first visible RefreshView starts refreshing, as its renderer does.</summary>
+        public string Pull() => Run(s =>
+        {
+            foreach (var line in s.Lines.Where(l => l.Layer == s.TopLayer))
+            {
+                for (var e = line.Element; e != null; e = e.Parent)
+                {
+                    if (e is RefreshView refresh && refresh.IsEnabled)
+                    {
+                        ((IElementController)refresh).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
+                        return null;
+                    }
+                }
+            }
+            return "[pull] nothing to refresh";
         });
 
         /// <summary>Taps outside the top popup.</summary>

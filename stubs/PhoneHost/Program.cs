@@ -47,6 +47,9 @@ namespace PhoneHost
                         case "back":
                             screen = phone.Back();
                             break;
+                        case "pull":
+                            screen = phone.Pull();
+                            break;
                         case "outside":
                             screen = phone.TapOutside();
                             break;
@@ -54,7 +57,7 @@ namespace PhoneHost
                             screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
                             break;
                         default:
-                            screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, outside, wait S, quit\n";
+                            screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, pull, outside, wait S, quit\n";
                             break;
                     }
                     Console.Out.Write(screen);

@@ -44,6 +44,9 @@ namespace PhoneHost
         static readonly ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>> s_itemViews =
             new ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>>();
 
+        /// <summary>How many list item views have been made from templates so far.</summary>
+        public static long ItemViewsMade;
+
         public readonly List<Line> Lines = new List<Line>();
         public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
         public int TopLayer;
@@ -436,6 +439,7 @@ namespace PhoneHost
             if (!cache.TryGetValue((item, template), out var view))
             {
                 view = (Element)template.CreateContent();
+                ItemViewsMade++;
                 view.BindingContext = item;
                 view.Parent = list;
                 cache[(item, template)] = view;

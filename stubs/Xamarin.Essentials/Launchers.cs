@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials (Browser, PhoneDialer, Clipboard, Connectivity): what the phone
 // would open or copy is printed as one line ("[browser] URL", "[dialer] NUMBER",
-// "[clipboard] TEXT"); the network is always reachable.
+// "[clipboard] TEXT"); the network is always reachable. PHONE_DIALER=none: the phone has no dialer.
 using System;
 using System.Threading.Tasks;
 
@@ -34,6 +34,10 @@ namespace Xamarin.Essentials
             if (string.IsNullOrWhiteSpace(number))
             {
                 throw new ArgumentNullException(nameof(number));
+            }
+            if (PhoneSettings.Get("PHONE_DIALER") == "none")
+            {
+                throw new FeatureNotSupportedException("The phone has no dialer");
             }
             PhoneSettings.Announce("dialer", number);
         }

@@ -113,10 +113,11 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
 
                 Items.ReplaceRange(items.Select(x =>
                 {
-                    // Changes the passed objects in place, so the names become "Street (Name)".
-                    // When the same objects are shown again, the street is added a second time.
-                    x.Name = x.Street + " (" + x.Name + ")";
-                    return x;
+                    // A copy is named "Street (Name)", so the passed objects keep their names and
+                    // showing the same objects again does not add the street a second time.
+                    var pos = JsonConvert.DeserializeObject<PosDto>(JsonConvert.SerializeObject(x));
+                    pos.Name = x.Street + " (" + x.Name + ")";
+                    return pos;
                 }));
 
             }
