@@ -186,6 +186,7 @@ namespace PhoneHost
                     Lines.Add(line);
                 }
             }
+            Walk(NavigationPage.GetTitleView(current));
             if (current is ContentPage content)
             {
                 Walk(content.Content);
@@ -228,7 +229,7 @@ namespace PhoneHost
             {
                 return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
             }
-            return label.Text;
+            return label.TextType == TextType.Html ? string.Join(" ", HtmlText(label.Text)) : label.Text;
         }
 
         public void Walk(Element element)
@@ -593,7 +594,9 @@ namespace PhoneHost
                 HeaderOrFooter(carousel, carousel.EmptyView, carousel.EmptyViewTemplate);
                 return;
             }
-            var position = Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
+            // A renderer scrolls to the CurrentItem the view model sets, so that slide shows.
+            var current = carousel.CurrentItem == null ? -1 : source.IndexOf(carousel.CurrentItem);
+            var position = current >= 0 ? current : Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
             Add($"[slide {position + 1}/{source.Count}]", carousel, carousel);
             var start = Lines.Count;
             Template(carousel, source[position], carousel.ItemTemplate);
