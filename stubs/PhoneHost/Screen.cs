@@ -300,7 +300,7 @@ namespace PhoneHost
                     return;
                 }
                 case DatePicker date:
-                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId);
+                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId, "date");
                     return;
                 case TimePicker time:
                     Add($"[time: {time.Time}]", time, time, time.AutomationId);

@@ -199,7 +199,7 @@ namespace PhoneHost
         public static string Type(Screen s, string rest)
         {
             var words = rest.Split(' ');
-            var inputs = s.Lines.Where(l => l.Layer == s.TopLayer && (l.Element is InputView || l.Element is Picker)).ToList();
+            var inputs = s.Lines.Where(l => l.Layer == s.TopLayer && (l.Element is InputView || l.Element is Picker || l.Element is DatePicker)).ToList();
             for (int n = words.Length; n >= 1; n--)
             {
                 var field = string.Join(" ", words.Take(n));
@@ -231,6 +231,13 @@ namespace PhoneHost
                             return $"[type] '{value}' is not an option of {field}";
                         }
                         picker.SelectedIndex = index;
+                        return null;
+                    case DatePicker date:
+                        if (!DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var day))
+                        {
+                            return $"[type] '{value}' is not a date (yyyy-MM-dd)";
+                        }
+                        date.Date = day;
                         return null;
                 }
             }
