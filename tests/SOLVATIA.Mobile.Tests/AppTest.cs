@@ -30,6 +30,8 @@ namespace SOLVATIA.Mobile.Tests
             Home = Path.Combine(Path.GetTempPath(), "solvatia-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("SOLVATIA_API_URL", Backend.BaseUrl);
             Environment.SetEnvironmentVariable("PHONE_HOME", Home);
+            // The local database opens in the phone's folder, not in the user's (shared by every test run).
+            Phone.PrepareHome();
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "50.4501,30.5234");
             Environment.SetEnvironmentVariable("PHONE_PHOTO", null);
             Environment.SetEnvironmentVariable("PHONE_PERMISSIONS", null);

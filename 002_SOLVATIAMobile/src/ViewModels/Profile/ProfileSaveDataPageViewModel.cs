@@ -139,10 +139,10 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     Contact.VerificationStatus = VerificationStatusType.NotVerified;
                     Contact.InnFileUrl = innPhotoUrl;
 
-                    // The tuple lists the fields to send in the update; only these members of
+                    // The object names the fields to send in the update; only these members of
                     // Contact are sent.
-                    var c = (Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName,
-                        Contact.InnNumber, Contact.Birthday, Contact.VerificationStatus, Contact.InnFileUrl);
+                    var c = new { Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName,
+                        Contact.InnNumber, Contact.Birthday, Contact.VerificationStatus, Contact.InnFileUrl };
                     await ApiService.UpdateContactAsync(Contact, c);
 
                     await DataSaveSuccessAsync(isInn: true);
@@ -199,8 +199,8 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     Contact.PassportFile1Url = passportFile1Url;
                     Contact.PassportFile2Url = passportFile2Url;
 
-                    var c = (Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName, Contact.InnNumber,
-                        Contact.Birthday, Contact.VerificationStatus, Contact.PassportFile1Url, Contact.PassportFile2Url);
+                    var c = new { Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName, Contact.InnNumber,
+                        Contact.Birthday, Contact.VerificationStatus, Contact.PassportFile1Url, Contact.PassportFile2Url };
                     await ApiService.UpdateContactAsync(Contact, c);
 
                     await DataSaveSuccessAsync(isInn: false);

@@ -76,7 +76,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                 IsRunning = true;
                 ShowLoading();
 
-                // An Empty status stays Empty; any other status becomes NotVerified so the record
+                // A None status stays None; any other status becomes NotVerified so the record
                 // is checked again.
                 if (Contact.VerificationStatus != VerificationStatusType.None)
                 {
@@ -85,8 +85,8 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
 
                 // Neither the document number nor the file URLs are in the update, so postponing
                 // leaves the stored documents unchanged.
-                var contactUpdateValues = (Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName,
-                    Contact.Birthday, Contact.VerificationStatus);
+                var contactUpdateValues = new { Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName,
+                    Contact.Birthday, Contact.VerificationStatus };
 
                 await ApiService.UpdateContactAsync(Contact, contactUpdateValues);
 
