@@ -55,7 +55,6 @@ namespace SOLVATIA.Mobile.Tests
         protected string StartApp(bool newInstall = true)
         {
             Phone?.Dispose();
-            Phone.PrepareHome();
             if (newInstall)
             {
                 SQLiteDatabaseService.Current.DeleteAllAsync().GetAwaiter().GetResult();
