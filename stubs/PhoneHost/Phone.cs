@@ -1,6 +1,6 @@
 // Stands in for the phone (the Android/iOS platform and renderer that run a Xamarin.Forms app):
 // runs the app on one UI thread with stand-in platform services, shows its screens as text and
-// takes taps, typing, picks, scans, the back button and the passing of time.
+// takes taps, typing, picks, scans, the back button, pull-to-refresh and the passing of time.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -138,15 +138,23 @@ namespace PhoneHost
             var phone = new Phone(ui, PlatformServices.Start(ui));
             s_current = phone;
             ui.Drained += phone.OnDrained;
-            ui.Invoke(() =>
+            try
             {
-                MessagingCenter.Subscribe<Page, AlertArguments>(phone._subscriber, Page.AlertSignalName, (page, args) => phone.Open(new AlertState { Alert = args }));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(phone._subscriber, Page.ActionSheetSignalName, (page, args) => phone.Open(new AlertState { Sheet = args }));
-                phone._unhookToasts = StandIns.HookToasts(text => phone._toasts.Enqueue(text));
-                phone.App = createApp();
-                Application.Current = phone.App;
-                typeof(Application).GetMethod("SendStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(phone.App, null);
-            });
+                ui.Invoke(() =>
+                {
+                    MessagingCenter.Subscribe<Page, AlertArguments>(phone._subscriber, Page.AlertSignalName, (page, args) => phone.Open(new AlertState { Alert = args }));
+                    MessagingCenter.Subscribe<Page, ActionSheetArguments>(phone._subscriber, Page.ActionSheetSignalName, (page, args) => phone.Open(new AlertState { Sheet = args }));
+                    phone._unhookToasts = StandIns.HookToasts(text => phone._toasts.Enqueue(text));
+                    phone.App = createApp();
+                    Application.Current = phone.App;
+                    typeof(Application).GetMethod("SendStart", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(phone.App, null);
+                });
+            }
+            catch
+            {
+                phone.Dispose();
+                throw;
+            }
             ui.Post(_ => { }, null);
             phone.WaitIdle();
             return phone;
@@ -269,7 +277,15 @@ namespace PhoneHost
         /// <summary>The screen as text: the page, popup, alert, then toasts raised since the last call, the loading indicator and errors.</summary>
         public string Screen()
         {
+            var posts = Interlocked.Read(ref _ui.Posts);
             var text = new StringBuilder(_ui.Invoke(() => PhoneHost.Screen.Read(this).Text()));
+            // Reading makes the list items a renderer would have made; when they post UI work (a
+            // card picking its layout), let it run and read again.
+            for (var i = 0; i < 2 && Interlocked.Read(ref _ui.Posts) > posts + 1 && WaitIdle(); i++)
+            {
+                posts = Interlocked.Read(ref _ui.Posts);
+                text = new StringBuilder(_ui.Invoke(() => PhoneHost.Screen.Read(this).Text()));
+            }
             while (_toasts.TryDequeue(out var toast))
             {
                 text.Append("[toast] ").Append(toast).Append('\n');
@@ -298,6 +314,9 @@ namespace PhoneHost
 
         /// <summary>Selects item N of the visible list (or option N of the picker).</summary>
         public string Pick(int n) => Run(s => Tapper.Pick(s, n));
+
+        /// <summary>Scrolls the visible lists to their end (lists that load more on the way do so).</summary>
+        public string Scroll() => Run(Tapper.Scroll);
 
         /// <summary>The camera scanner reads CODE.</summary>
         public string Scan(string code) => Run(s => StandIns.Scan(s, code) ? null : "[scan] no scanner on the screen");
@@ -331,6 +350,23 @@ namespace PhoneHost
                 return null;
             }
             return main.SendBackButtonPressed() ? null : "[back] the app would close";
+        });
+
+        /// <summary>Pulls the shown page down: the first visible RefreshView starts refreshing, as its renderer does.</summary>
+        public string Pull() => Run(s =>
+        {
+            foreach (var line in s.Lines.Where(l => l.Layer == s.TopLayer))
+            {
+                for (var e = line.Element; e != null; e = e.Parent)
+                {
+                    if (e is RefreshView refresh && refresh.IsEnabled)
+                    {
+                        ((IElementController)refresh).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
+                        return null;
+                    }
+                }
+            }
+            return "[pull] nothing to refresh";
         });
 
         /// <summary>Taps outside the top popup.</summary>
@@ -368,7 +404,6 @@ namespace PhoneHost
                     _unhookToasts?.Invoke();
                     MessagingCenter.Unsubscribe<Page, AlertArguments>(_subscriber, Page.AlertSignalName);
                     MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(_subscriber, Page.ActionSheetSignalName);
-                    typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(null, null);
                     Application.Current = null;
                 });
             }

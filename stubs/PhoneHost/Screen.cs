@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -43,11 +44,13 @@ namespace PhoneHost
     {
         static readonly ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>> s_itemViews =
             new ConditionalWeakTable<Element, Dictionary<(object, DataTemplate), Element>>();
+        static readonly ConditionalWeakTable<INotifyCollectionChanged, Element> s_watched =
+            new ConditionalWeakTable<INotifyCollectionChanged, Element>();
         static readonly ConditionalWeakTable<ItemsView, StrongBox<object>> s_scrolledTo = new ConditionalWeakTable<ItemsView, StrongBox<object>>();
-        static readonly ConditionalWeakTable<object, ItemsView> s_replaceHooked = new ConditionalWeakTable<object, ItemsView>();
 
         public readonly List<Line> Lines = new List<Line>();
         public readonly Dictionary<Element, ItemRef> ItemRoots = new Dictionary<Element, ItemRef>();
+        public readonly List<(ItemsView View, int Layer)> ItemsViews = new List<(ItemsView, int)>();
         public int TopLayer;
         int _layer;
         int _entries;
@@ -185,6 +188,7 @@ namespace PhoneHost
                     Lines.Add(line);
                 }
             }
+            Walk(NavigationPage.GetTitleView(current));
             if (current is ContentPage content)
             {
                 Walk(content.Content);
@@ -227,7 +231,7 @@ namespace PhoneHost
             {
                 return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
             }
-            return label.Text;
+            return label.TextType == TextType.Html ? string.Join(" ", HtmlText(label.Text)) : label.Text;
         }
 
         public void Walk(Element element)
@@ -301,7 +305,7 @@ namespace PhoneHost
                     return;
                 }
                 case DatePicker date:
-                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId);
+                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId, "date");
                     return;
                 case TimePicker time:
                     Add($"[time: {time.Time}]", time, time, time.AutomationId);
@@ -523,11 +527,13 @@ namespace PhoneHost
 
         void Items(ItemsView items)
         {
+            ItemsViews.Add((items, _layer));
             var structured = items as StructuredItemsView;
             if (structured != null)
             {
                 HeaderOrFooter(items, structured.Header, structured.HeaderTemplate);
             }
+            Watch(items);
             var source = items.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var grouped = items as GroupableItemsView;
             var selectable = items as SelectableItemsView;
@@ -542,24 +548,6 @@ namespace PhoneHost
                 v.ScrollToRequested += (sender, e) => box.Value = e.Item;
                 return box;
             });
-            // A replaced entry (or group) is drawn anew, as the renderers do, so its views read their bindings again.
-            if (items.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged observable && !s_replaceHooked.TryGetValue(observable, out _))
-            {
-                s_replaceHooked.Add(observable, items);
-                observable.CollectionChanged += (sender, e) =>
-                {
-                    if (e.Action != System.Collections.Specialized.NotifyCollectionChangedAction.Replace || !s_itemViews.TryGetValue(items, out var cache))
-                    {
-                        return;
-                    }
-                    var replaced = e.OldItems.Cast<object>().Concat(e.NewItems.Cast<object>())
-                        .SelectMany(o => o is IEnumerable g && !(o is string) ? g.Cast<object>().Append(o) : new[] { o }).ToList();
-                    foreach (var key in cache.Keys.Where(k => replaced.Contains(k.Item1)).ToList())
-                    {
-                        cache.Remove(key);
-                    }
-                };
-            }
             int index = 0;
             void Item(object item, int group, int inGroup)
             {
@@ -613,6 +601,30 @@ namespace PhoneHost
             }
         }
 
+        /// <summary>
+        /// A renderer redraws the cell of a replaced item (even when the same object is put back),
+        /// so the cached views of replaced items are dropped and made again from the template.
+        /// </summary>
+        static void Watch(ItemsView list)
+        {
+            if (list.ItemsSource is INotifyCollectionChanged source && !s_watched.TryGetValue(source, out _))
+            {
+                s_watched.Add(source, list);
+                source.CollectionChanged += (sender, e) =>
+                {
+                    if (e.Action == NotifyCollectionChangedAction.Replace && s_itemViews.TryGetValue(list, out var cache))
+                    {
+                        // A replaced group is redrawn with its items.
+                        var replaced = e.OldItems.Cast<object>().SelectMany(o => o is IEnumerable g && !(o is string) ? g.Cast<object>().Append(o) : new[] { o }).ToList();
+                        foreach (var key in cache.Keys.Where(k => replaced.Contains(k.Item1)).ToList())
+                        {
+                            cache.Remove(key);
+                        }
+                    }
+                };
+            }
+        }
+
         Element ItemRootOf(Element list, object item)
         {
             var cache = s_itemViews.GetOrCreateValue(list);
@@ -627,7 +639,9 @@ namespace PhoneHost
                 HeaderOrFooter(carousel, carousel.EmptyView, carousel.EmptyViewTemplate);
                 return;
             }
-            var position = Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
+            // A renderer scrolls to the CurrentItem the view model sets, so that slide shows.
+            var current = carousel.CurrentItem == null ? -1 : source.IndexOf(carousel.CurrentItem);
+            var position = current >= 0 ? current : Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
             Add($"[slide {position + 1}/{source.Count}]", carousel, carousel);
             var start = Lines.Count;
             Template(carousel, source[position], carousel.ItemTemplate);
