@@ -28,37 +28,11 @@ namespace SOLVATIA.Mobile.Tests
             return ToTab("Tasks");
         }
 
-        /// <summary>
-        /// Taps a task card of the tab until its page opens. A card shows its task once the local
-        /// task types are read, so a card drawn before that stays empty: the tab is left and
-        /// opened again (it reloads its list). A tap while the list still loads is ignored by the
-        /// view model, so it is tapped again a moment later.
-        /// </summary>
-        string TapTask(string name, string tab = "Tasks")
-        {
-            var page = tab == "Tasks" ? "(TasksPage)" : "(MainPage)";
-            var screen = Phone.Tap(name);
-            for (int i = 0; i < 5 && screen.Contains(page); i++)
-            {
-                if (screen.StartsWith($"[tap] '{name}': not on the screen"))
-                {
-                    ToTab(tab == "Tasks" ? "Home" : "Tasks");
-                    ToTab(tab);
-                }
-                else
-                {
-                    Phone.Wait(0.5);
-                }
-                screen = Phone.Tap(name);
-            }
-            return screen;
-        }
-
         /// <summary>From home through the rule page to the OOS check of the seeded task, past the popup of a task ending soon.</summary>
         string ToOOSCheck()
         {
             ToHome();
-            var screen = TapTask("Check the shelf", "Home");
+            var screen = Phone.Tap("Check the shelf");
             Assert.Contains("(OOSCheckRulePage)", screen);
             Assert.Contains("Mark every SKU that is missing from the shelf.", screen);
             screen = Phone.Tap("Перейти до завдання!");
@@ -141,7 +115,7 @@ namespace SOLVATIA.Mobile.Tests
         public void PloomSiteShowsTheQrOfThePointOfSale()
         {
             ToHome();
-            var screen = TapTask("Show the Ploom site", "Home");
+            var screen = Phone.Tap("Show the Ploom site");
             Assert.Contains("(PloomSitePage)", screen);
             Assert.Contains("Task rules", screen);
 
@@ -156,7 +130,7 @@ namespace SOLVATIA.Mobile.Tests
         public void PloomDeviceCodeIsRegistered()
         {
             ToTasks();
-            var screen = TapTask("Register a device");
+            var screen = Phone.Tap("Register a device");
             Assert.Contains("(PloomDevicePage)", screen);
             Assert.Contains("Task rules", screen);
 
@@ -179,7 +153,7 @@ namespace SOLVATIA.Mobile.Tests
         public void ShortPloomDeviceCodeIsNotSent()
         {
             ToTasks();
-            TapTask("Register a device");
+            Phone.Tap("Register a device");
             Phone.Tap("Go to the task!");
             Phone.Type("XXXXXXXXXXXX", "ab12");
 
@@ -194,7 +168,7 @@ namespace SOLVATIA.Mobile.Tests
         public void PloomPhoneOpensTheTasksWebForm()
         {
             ToTasks();
-            var screen = TapTask("Ploom phone form");
+            var screen = Phone.Tap("Ploom phone form");
             Assert.Contains("(PloomPhonePage)", screen);
             Assert.Contains("{web https://forms.example/ploom-phone}", screen);
 
