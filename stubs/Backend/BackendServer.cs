@@ -278,14 +278,15 @@ namespace SOLVATIA.Backend
         #region Lists, records, PATCH
 
         /// <summary>
-        /// A list page: filtered by the query's keys (a leading "$" is ignored, names match the
-        /// records' properties case-insensitively; idItems matches Id), by the startDate/endDate
+        /// A list page: filtered by the query's keys (a leading "$" only on the paging and ordering
+        /// keys, as in $top; names match the records' properties case-insensitively; idItems
+        /// matches Id), by the startDate/endDate
         /// window (either order), then skip/top. Owned collections show the caller's records when
         /// no ContactId is given.
         /// </summary>
         IResult List(HttpContext ctx, string collection, bool owned = false, Func<JsonObject, JsonObject> shape = null)
         {
-            var query = ctx.Request.Query.ToDictionary(p => p.Key.TrimStart('$'), p => p.Value.ToString(), StringComparer.OrdinalIgnoreCase);
+            var query = ctx.Request.Query.ToDictionary(p => ReservedKeys.Contains(p.Key.TrimStart('$')) ? p.Key.TrimStart('$') : p.Key, p => p.Value.ToString(), StringComparer.OrdinalIgnoreCase);
             List<JsonObject> items;
             lock (Store.SyncRoot)
             {

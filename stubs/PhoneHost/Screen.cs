@@ -253,7 +253,8 @@ namespace PhoneHost
                     var t = LabelText(label);
                     if (!string.IsNullOrWhiteSpace(t))
                     {
-                        var line = Add(t, label, label, t, label.AutomationId);
+                        // a struck-through text shows between tildes
+                        var line = Add(label.TextDecorations.HasFlag(TextDecorations.Strikethrough) ? $"~{t}~" : t, label, label, t, label.AutomationId);
                         if (label.FormattedText != null)
                         {
                             line.Names.AddRange(label.FormattedText.Spans.Select(s => s.Text).Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));

@@ -232,7 +232,7 @@ namespace SOLVATIA.Mobile.Services
                 throw new System.UnauthorizedAccessException("No stored user!");
             }
 
-            string query = $"api/point?$ContactId={mobilUser.Id}";
+            string query = $"api/point?ContactId={mobilUser.Id}";
             var points = new List<Point>();
 
             bool loadMore = true;

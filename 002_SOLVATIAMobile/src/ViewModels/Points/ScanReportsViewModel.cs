@@ -111,6 +111,10 @@ namespace SOLVATIA.Mobile.ViewModels.Points
             LigaType league;
             if (parameters.TryGetValue(nameof(League), out league))
                 League = league;
+
+            // The page is pushed rather than shown as a tab, so it loads on arrival as well.
+            if (Items.Count == 0)
+                RefreshAsync();
         }
 
         private async Task RefreshAsync()
@@ -170,9 +174,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         private async Task OpenReportSummaryPageAsync(TaskReport taskReport)
         {
-            // Ignores reports with no task type or with no accepted or declined items, since there
-            // is nothing to summarise.
-            if (IsRunning || string.IsNullOrEmpty(taskReport.PeriodicTask?.TaskTypeId) || taskReport.AcceptedCount + taskReport.DeclinedCount <= 0)
+            // Ignores reports with no task type; a report without counts yet opens the summary,
+            // which waits for them.
+            if (IsRunning || string.IsNullOrEmpty(taskReport.PeriodicTask?.TaskTypeId))
                 return;
 
             if (!ValidateInternetConnection())

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using SOLVATIA.Common.Enums;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -160,12 +161,11 @@ namespace SOLVATIA.Mobile.Views.Points
             Grid.SetRowSpan(amountLabel, 2);
             Grid.SetColumn(amountLabel, 2);
             amountLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)LookupStaticResource("PointAmountConverter")));
-            // Value is compared as the string "0", so the strike-through applies only when
-            // OperationType's value matches "0"; other rows keep TextDecorations.None.
+            // A write-off is struck through; other rows keep TextDecorations.None.
             var operationTypeTrigger = new DataTrigger(typeof(Label))
             {
                 Binding = new Binding("OperationType"),
-                Value = "0"
+                Value = OperationType.WriteOff
             };
             operationTypeTrigger.Setters.Add(new Setter
             {
