@@ -280,9 +280,8 @@ namespace SOLVATIA.Backend
         /// <summary>
         /// A list page: filtered by the query's keys (a leading "$" only on the paging and ordering
         /// keys, as in $top; names match the records' properties case-insensitively; idItems
-        /// matches Id), by the startDate/endDate
-        /// window (either order), then skip/top. Owned collections show the caller's records when
-        /// no ContactId is given.
+        /// matches Id), by the startDate/endDate window (empty when the start is after the end),
+        /// then skip/top. Owned collections show the caller's records when no ContactId is given.
         /// </summary>
         IResult List(HttpContext ctx, string collection, bool owned = false, Func<JsonObject, JsonObject> shape = null)
         {
@@ -313,14 +312,8 @@ namespace SOLVATIA.Backend
             var end = query.TryGetValue("endDate", out var e) ? Store.ParseDate(e) : null;
             if (start != null || end != null)
             {
-                var from = start != null && end != null ? (start < end ? start : end) : start ?? end;
-                var to = start != null && end != null ? (start < end ? end : start) : null;
-                if (start == null && end != null)
-                {
-                    from = null;
-                    to = end;
-                }
-                items = items.Where(x => InWindow(x, from ?? DateTime.MinValue, to ?? DateTime.MaxValue)).ToList();
+                // A window whose start lies after its end holds nothing.
+                items = start > end ? new List<JsonObject>() : items.Where(x => InWindow(x, start ?? DateTime.MinValue, end ?? DateTime.MaxValue)).ToList();
             }
 
             var skip = query.TryGetValue("skip", out var sk) && int.TryParse(sk, out var skv) ? skv : 0;
@@ -461,7 +454,7 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// The caller's POS within Radius metres of the point, nearest first.
+        /// Every POS within Radius metres of the point, nearest first (the app keeps the caller's).
         /// </summary>
         async Task<IResult> NearestAsync(HttpContext ctx)
         {
@@ -471,7 +464,10 @@ namespace SOLVATIA.Backend
             var lat = Store.Num(body, "Latitude") ?? 0;
             var lon = Store.Num(body, "Longitude") ?? 0;
             var radius = Store.Num(body, "Radius") ?? 0;
-            var found = PosOfContact(Caller(ctx))
+            List<JsonObject> all;
+            lock (Store.SyncRoot)
+                all = Store["Pos"].ToList();
+            var found = all
                 .Select(p => (pos: p, distance: Geo.Distance(lat, lon, Store.Num(p, "Latitude") ?? 0, Store.Num(p, "Longitude") ?? 0)))
                 .Where(x => x.distance <= radius)
                 .OrderBy(x => x.distance)

@@ -50,11 +50,17 @@ namespace PhoneHost
                     case "pick":
                         screen = int.TryParse(rest, out var n) ? phone.Pick(n) : "pick N: N is a number\n";
                         break;
+                    case "scroll":
+                        screen = phone.Scroll();
+                        break;
                     case "scan":
                         screen = phone.Scan(rest);
                         break;
                     case "back":
                         screen = phone.Back();
+                        break;
+                    case "pull":
+                        screen = phone.Pull();
                         break;
                     case "outside":
                         screen = phone.TapOutside();
@@ -63,7 +69,7 @@ namespace PhoneHost
                         screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
                         break;
                     default:
-                        screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scan CODE, back, outside, wait S, quit\n";
+                        screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scroll, scan CODE, back, pull, outside, wait S, quit\n";
                         break;
                 }
                 output.Write(screen);

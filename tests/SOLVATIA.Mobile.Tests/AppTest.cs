@@ -30,6 +30,8 @@ namespace SOLVATIA.Mobile.Tests
             Home = Path.Combine(Path.GetTempPath(), "solvatia-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("SOLVATIA_API_URL", Backend.BaseUrl);
             Environment.SetEnvironmentVariable("PHONE_HOME", Home);
+            // The local database opens in the phone's folder, not in the user's (shared by every test run).
+            Phone.PrepareHome();
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "50.4501,30.5234");
             Environment.SetEnvironmentVariable("PHONE_PHOTO", null);
             Environment.SetEnvironmentVariable("PHONE_PERMISSIONS", null);
@@ -47,11 +49,13 @@ namespace SOLVATIA.Mobile.Tests
 
         /// <summary>
         /// Starts (or restarts) the app on the stored state. The local database outlives a phone in
-        /// this process, so a test's first start empties it, as a new install would be.
+        /// this process, so a test's first start empties it, as a new install would be; it lies in
+        /// the phone folder of the process's first test, which no other test run shares.
         /// </summary>
         protected string StartApp(bool newInstall = true)
         {
             Phone?.Dispose();
+            Phone.PrepareHome();
             if (newInstall)
             {
                 SQLiteDatabaseService.Current.DeleteAllAsync().GetAwaiter().GetResult();
