@@ -36,7 +36,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
             set => SetProperty(ref _cardHeight, value);
         }
 
-        public double CardWidht
+        public double CardWidth
         {
             get => _cardWidht;
             set => SetProperty(ref _cardWidht, value);
@@ -53,7 +53,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
             // once and does not follow later layout changes.
             CardHeight = Application.Current.MainPage.Height * coefficientRelativeToScreenHeight;
             // Half the page width divided by display density, e.g. 720 / 2 / 2.0 gives 180.
-            CardWidht = Application.Current.MainPage.Width / 2 / DeviceDisplay.MainDisplayInfo.Density;
+            CardWidth = Application.Current.MainPage.Width / 2 / DeviceDisplay.MainDisplayInfo.Density;
 
             SelectCommand = new AsyncCommand<NewsCategoryType>(x => SelectAsync(x));
         }
