@@ -76,12 +76,12 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// Loads the seed (null: seed.json next to this assembly) and starts listening on url
-        /// (port 0 picks a free port; BaseUrl tells which).
+        /// Loads seed.json (next to this assembly) and starts listening on url (port 0 picks a
+        /// free port; BaseUrl tells which).
         /// </summary>
-        public static async Task<BackendServer> StartAsync(string url = "http://127.0.0.1:0", string seedPath = null)
+        public static async Task<BackendServer> StartAsync(string url = "http://127.0.0.1:0")
         {
-            var store = Store.Load(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             var server = new BackendServer(url, store);
             await server.app.StartAsync();
             server.BaseUrl = server.app.Urls.First().TrimEnd('/');
@@ -371,14 +371,8 @@ namespace SOLVATIA.Backend
 
         IResult StarPointsById(string id)
         {
-            var array = new JsonArray();
-            lock (Store.SyncRoot)
-            {
-                foreach (var x in Store["StarPoint"].Where(x => string.Equals(Store.Str(x, "Id"), id, StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(Store.Str(x, "ContactId"), id, StringComparison.OrdinalIgnoreCase)))
-                    array.Add(x.DeepClone());
-            }
-            return Results.Content(array.ToJsonString(Store.JsonOptions), "application/json");
+            return JsonList(Store["StarPoint"].Where(x => string.Equals(Store.Str(x, "Id"), id, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(Store.Str(x, "ContactId"), id, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>

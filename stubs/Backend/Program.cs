@@ -10,15 +10,12 @@ namespace SOLVATIA.Backend
         public static async Task Main(string[] args)
         {
             var url = "http://127.0.0.1:5080";
-            string seed = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls")
                     url = args[i + 1];
-                else if (args[i] == "--seed")
-                    seed = args[i + 1];
             }
-            var server = await BackendServer.StartAsync(url, seed);
+            var server = await BackendServer.StartAsync(url);
             Console.WriteLine($"Backend listening on {server.BaseUrl} (Ctrl+C to stop)");
             await server.WaitForShutdownAsync();
         }

@@ -36,7 +36,7 @@ namespace Rg.Plugins.Popup.Pages
         /// </summary>
         public void SendBackgroundClick()
         {
-            if (OnBackgroundClicked() && PopupNavigation.Instance.IsOnTop(this))
+            if (OnBackgroundClicked() && ModalPopupNavigation.TopModal() == this)
             {
                 _ = PopupNavigation.Instance.PopAsync();
             }

@@ -61,25 +61,8 @@ namespace Xamarin.Essentials
         Internet
     }
 
-    public class ConnectivityChangedEventArgs : EventArgs
-    {
-        public ConnectivityChangedEventArgs(NetworkAccess access)
-        {
-            NetworkAccess = access;
-        }
-
-        public NetworkAccess NetworkAccess { get; }
-    }
-
     public static class Connectivity
     {
         public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
-
-        /// <summary>The network never changes here, so this is never raised.</summary>
-        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
-        {
-            add { }
-            remove { }
-        }
     }
 }

@@ -42,9 +42,6 @@ namespace ZXing.Net.Mobile.Forms
             set => SetValue(BarcodeOptionsProperty, value);
         }
 
-        /// <summary>The bit matrix of the current value (null when there is none).</summary>
-        public BitMatrix Matrix { get; private set; }
-
         static void OnBarcodeChanged(BindableObject bindable, object oldValue, object newValue) =>
             ((ZXingBarcodeImageView)bindable).Regenerate();
 
@@ -53,13 +50,12 @@ namespace ZXing.Net.Mobile.Forms
             var value = BarcodeValue;
             if (string.IsNullOrEmpty(value))
             {
-                Matrix = null;
                 Source = null;
                 return;
             }
             var options = BarcodeOptions ?? new EncodingOptions();
-            Matrix = new MultiFormatWriter().encode(value, BarcodeFormat, Math.Max(0, options.Width), Math.Max(0, options.Height), options.Hints);
-            var bitmap = ToBitmap(Matrix);
+            var matrix = new MultiFormatWriter().encode(value, BarcodeFormat, Math.Max(0, options.Width), Math.Max(0, options.Height), options.Hints);
+            var bitmap = ToBitmap(matrix);
             Source = ImageSource.FromStream(() => new MemoryStream(bitmap, false));
         }
 

@@ -17,19 +17,7 @@ namespace Rg.Plugins.Popup.Enums
     /// <summary>Side a popup moves from or to.</summary>
     public enum MoveAnimationOptions
     {
-        Center,
-        Left,
-        Right,
-        Top,
         Bottom
-    }
-
-    /// <summary>Which of a popup's transitions an animation plays.</summary>
-    public enum AnimationMode
-    {
-        Both,
-        Appearing,
-        Disappearing
     }
 }
 

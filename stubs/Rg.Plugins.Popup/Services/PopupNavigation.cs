@@ -22,9 +22,6 @@ namespace Rg.Plugins.Popup.Services
         static readonly Lazy<ModalPopupNavigation> instance = new Lazy<ModalPopupNavigation>(() => new ModalPopupNavigation());
 
         public static IPopupNavigation Instance => instance.Value;
-
-        internal static bool IsOnTop(this IPopupNavigation navigation, PopupPage page) =>
-            ModalPopupNavigation.TopModal() == page;
     }
 
     /// <summary>Popups as modal pages of <c>Application.Current.MainPage</c>, without animation.</summary>
