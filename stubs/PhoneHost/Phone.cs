@@ -26,11 +26,11 @@ namespace PhoneHost
             {
                 if (!string.IsNullOrEmpty(Alert.Title))
                 {
-                    s.Add(Alert.Title, null, null, Alert.Title);
+                    s.Add(Alert.Title, null, Alert.Title);
                 }
                 if (!string.IsNullOrEmpty(Alert.Message))
                 {
-                    s.Add(Alert.Message, null, null, Alert.Message);
+                    s.Add(Alert.Message, null, Alert.Message);
                 }
                 Button(s, Alert.Cancel, () => Alert.SetResult(false));
                 Button(s, Alert.Accept, () => Alert.SetResult(true));
@@ -39,7 +39,7 @@ namespace PhoneHost
             {
                 if (!string.IsNullOrEmpty(Sheet.Title))
                 {
-                    s.Add(Sheet.Title, null, null, Sheet.Title);
+                    s.Add(Sheet.Title, null, Sheet.Title);
                 }
                 foreach (var b in Sheet.Buttons ?? Enumerable.Empty<string>())
                 {
@@ -55,7 +55,7 @@ namespace PhoneHost
         {
             if (text != null)
             {
-                s.Add($"<{text}>", null, null, text).Select = press;
+                s.Add($"<{text}>", null, text).Select = press;
             }
         }
 
@@ -86,10 +86,10 @@ namespace PhoneHost
         bool _disposed;
 
         /// <summary>How long the phone waits for the app to settle before it shows the screen anyway.</summary>
-        public static TimeSpan IdleCap = TimeSpan.FromSeconds(20);
+        static readonly TimeSpan IdleCap = TimeSpan.FromSeconds(20);
 
         /// <summary>How long nothing must happen (no UI work, no HTTP, no timer due) to call the app idle.</summary>
-        public static TimeSpan SettleWindow = TimeSpan.FromMilliseconds(300);
+        static readonly TimeSpan SettleWindow = TimeSpan.FromMilliseconds(300);
 
         Phone(UiThread ui, PlatformServices platform)
         {
@@ -99,9 +99,6 @@ namespace PhoneHost
 
         /// <summary>The running app.</summary>
         public Application App { get; private set; }
-
-        /// <summary>Exceptions the app threw on the UI thread (each also shown once on the screen).</summary>
-        public List<Exception> Errors { get; } = new List<Exception>();
 
         internal AlertState Alert
         {
@@ -178,30 +175,16 @@ namespace PhoneHost
 
         static readonly PropertyInfo s_isPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
-        /// <summary>The pages on the screen now: main page, modal pages, and the current page of each container.</summary>
+        /// <summary>The pages on the screen now: the page under the popups with the current page of each container, then the popups.</summary>
         List<Page> VisiblePages()
         {
-            var pages = new List<Page>();
             var main = App?.MainPage;
             if (main == null)
             {
-                return pages;
+                return new List<Page>();
             }
-            void Chain(Page p)
-            {
-                while (p != null)
-                {
-                    pages.Add(p);
-                    p = p is IPageContainer<Page> container ? container.CurrentPage : p is FlyoutPage f ? f.Detail : null;
-                }
-            }
-            var modals = main.Navigation.ModalStack.ToList();
-            var lastFull = modals.FindLastIndex(m => !StandIns.IsPopup(m));
-            Chain(lastFull >= 0 ? modals[lastFull] : main);
-            foreach (var popup in modals.Skip(lastFull + 1))
-            {
-                pages.Add(popup);
-            }
+            var pages = PhoneHost.Screen.Chain(PhoneHost.Screen.BasePage(main, out var popups));
+            pages.AddRange(popups);
             return pages;
         }
 
@@ -267,7 +250,6 @@ namespace PhoneHost
             }
             catch (Exception e)
             {
-                Errors.Add(e);
                 note = $"[error] {e.GetType().Name}: {e.Message}";
             }
             var idle = WaitIdle();
@@ -297,7 +279,6 @@ namespace PhoneHost
             }
             while (_ui.Errors.TryDequeue(out var error))
             {
-                Errors.Add(error);
                 text.Append("[error] ").Append(error.GetType().Name).Append(": ").Append(error.Message).Append('\n');
                 Console.Error.WriteLine(error);
             }

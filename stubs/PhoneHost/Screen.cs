@@ -18,13 +18,11 @@ namespace PhoneHost
     sealed class Line
     {
         public string Text;
-        public object Target;
         public Element Element;
         public List<string> Names = new List<string>();
         public int Layer;
         public int? ItemNumber;
         public Action Select;
-        public bool Continuation;
     }
 
     /// <summary>A list item made from an ItemTemplate.</summary>
@@ -63,38 +61,23 @@ namespace PhoneHost
             var app = Application.Current;
             if (app?.MainPage == null)
             {
-                s.Add("(no page)", null, null);
+                s.Add("(no page)", null);
                 return s;
             }
-            var modals = app.MainPage.Navigation.ModalStack.ToList();
-            Page basePage = app.MainPage;
-            var popups = new List<Page>();
-            foreach (var m in modals)
-            {
-                if (StandIns.IsPopup(m))
-                {
-                    popups.Add(m);
-                }
-                else
-                {
-                    basePage = m;
-                    popups.Clear();
-                }
-            }
-            s.Page(basePage);
+            s.Page(BasePage(app.MainPage, out var popups));
             if (popups.Count > 0)
             {
                 var top = popups[popups.Count - 1];
                 s._layer = 1;
                 s._entries = 0;
-                s.Add($"--- popup {top.GetType().Name} ---", top, null);
+                s.Add($"--- popup {top.GetType().Name} ---", null);
                 s.Walk(top is ContentPage cp ? cp.Content : top);
             }
             var alert = phone.Alert;
             if (alert != null)
             {
                 s._layer = 2;
-                s.Add("--- alert ---", null, null);
+                s.Add("--- alert ---", null);
                 alert.Show(s);
             }
             s.TopLayer = s._layer;
@@ -111,9 +94,9 @@ namespace PhoneHost
             return b.ToString();
         }
 
-        public Line Add(string text, object target, Element element, params string[] names)
+        public Line Add(string text, Element element, params string[] names)
         {
-            var line = new Line { Text = text, Target = target, Element = element, Layer = _layer };
+            var line = new Line { Text = text, Element = element, Layer = _layer };
             foreach (var n in names)
             {
                 if (!string.IsNullOrWhiteSpace(n))
@@ -125,36 +108,42 @@ namespace PhoneHost
             return line;
         }
 
-        void Page(Page page)
+        /// <summary>The page under the popups (the last full-screen modal page, else the main page) and the popups above it, lowest first.</summary>
+        public static Page BasePage(Page main, out List<Page> popups)
         {
-            var chain = new List<Page>();
-            var p = page;
-            while (p != null)
+            var basePage = main;
+            popups = new List<Page>();
+            foreach (var m in main.Navigation.ModalStack)
             {
-                chain.Add(p);
-                if (p is NavigationPage np)
+                if (StandIns.IsPopup(m))
                 {
-                    p = np.CurrentPage;
-                }
-                else if (p is TabbedPage tp)
-                {
-                    p = tp.CurrentPage;
-                }
-                else if (p is CarouselPage cp)
-                {
-                    p = cp.CurrentPage;
-                }
-                else if (p is FlyoutPage fp)
-                {
-                    p = fp.IsPresented ? fp.Flyout : fp.Detail;
+                    popups.Add(m);
                 }
                 else
                 {
-                    p = null;
+                    basePage = m;
+                    popups.Clear();
                 }
             }
+            return basePage;
+        }
+
+        /// <summary>A page and the current page of each container in it, outermost first.</summary>
+        public static List<Page> Chain(Page page)
+        {
+            var chain = new List<Page>();
+            for (var p = page; p != null; p = (p as IPageContainer<Page>)?.CurrentPage)
+            {
+                chain.Add(p);
+            }
+            return chain;
+        }
+
+        void Page(Page page)
+        {
+            var chain = Chain(page);
             var current = chain[chain.Count - 1];
-            Add($"=== {current.Title} ({current.GetType().Name}) ===", current, null);
+            Add($"=== {current.Title} ({current.GetType().Name}) ===", null);
             foreach (var tp in chain.OfType<TabbedPage>())
             {
                 var tabs = new StringBuilder("tabs:");
@@ -163,12 +152,12 @@ namespace PhoneHost
                     var title = TabTitle(child);
                     tabs.Append(child == tp.CurrentPage ? $" [*{title}*]" : $" [{title}]");
                 }
-                Add(tabs.ToString(), tp, tp);
+                Add(tabs.ToString(), tp);
                 foreach (var child in tp.Children)
                 {
                     var tabbed = tp;
                     var c = child;
-                    var line = new Line { Text = null, Target = child, Layer = _layer, Select = () => tabbed.CurrentPage = c };
+                    var line = new Line { Layer = _layer, Select = () => tabbed.CurrentPage = c };
                     line.Names.Add(TabTitle(child));
                     line.Names.Add(ImageName(child.IconImageSource));
                     line.Names.Add(child.AutomationId);
@@ -179,11 +168,11 @@ namespace PhoneHost
             var toolbar = chain.SelectMany(x => x.ToolbarItems).ToList();
             if (toolbar.Count > 0)
             {
-                Add("toolbar: " + string.Join(" ", toolbar.Select(t => $"<{(string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) : t.Text)}>")), null, null);
+                Add("toolbar: " + string.Join(" ", toolbar.Select(t => $"<{(string.IsNullOrEmpty(t.Text) ? ImageName(t.IconImageSource) : t.Text)}>")), null);
                 foreach (var t in toolbar)
                 {
                     var item = t;
-                    var line = new Line { Target = t, Layer = _layer, Select = () => ((IMenuItemController)item).Activate() };
+                    var line = new Line { Layer = _layer, Select = () => ((IMenuItemController)item).Activate() };
                     line.Names.AddRange(new[] { t.Text, t.AutomationId, ImageName(t.IconImageSource) }.Where(n => !string.IsNullOrEmpty(n)));
                     Lines.Add(line);
                 }
@@ -248,7 +237,7 @@ namespace PhoneHost
             string text;
             if (StandIns.Describe(element, out text))
             {
-                Add(text, element, element, element.AutomationId);
+                Add(text, element, element.AutomationId);
                 return;
             }
             switch (element)
@@ -259,7 +248,7 @@ namespace PhoneHost
                     if (!string.IsNullOrWhiteSpace(t))
                     {
                         // a struck-through text shows between tildes
-                        var line = Add(label.TextDecorations.HasFlag(TextDecorations.Strikethrough) ? $"~{t}~" : t, label, label, t, label.AutomationId);
+                        var line = Add(label.TextDecorations.HasFlag(TextDecorations.Strikethrough) ? $"~{t}~" : t, label, t, label.AutomationId);
                         if (label.FormattedText != null)
                         {
                             line.Names.AddRange(label.FormattedText.Spans.Select(s => s.Text).Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
@@ -270,16 +259,16 @@ namespace PhoneHost
                 case Button button:
                 {
                     var t = string.IsNullOrEmpty(button.Text) ? ImageName(button.ImageSource) : button.Text;
-                    Add($"<{t}>{(button.IsEnabled ? "" : " (disabled)")}", button, button, button.Text, button.AutomationId, ImageName(button.ImageSource));
+                    Add($"<{t}>{(button.IsEnabled ? "" : " (disabled)")}", button, button.Text, button.AutomationId, ImageName(button.ImageSource));
                     return;
                 }
                 case ImageButton imageButton:
-                    Add($"<img {ImageName(imageButton.Source)}>{(imageButton.IsEnabled ? "" : " (disabled)")}", imageButton, imageButton, ImageName(imageButton.Source), imageButton.AutomationId);
+                    Add($"<img {ImageName(imageButton.Source)}>{(imageButton.IsEnabled ? "" : " (disabled)")}", imageButton, ImageName(imageButton.Source), imageButton.AutomationId);
                     return;
                 case Image image:
                     if (image.Source != null)
                     {
-                        Add($"(img {ImageName(image.Source)})", image, image, ImageName(image.Source), image.AutomationId);
+                        Add($"(img {ImageName(image.Source)})", image, ImageName(image.Source), image.AutomationId);
                     }
                     return;
                 case Entry _:
@@ -294,7 +283,7 @@ namespace PhoneHost
                     {
                         value = new string('*', value.Length);
                     }
-                    var line = Add($"[entry {name}: {value}]{(input.IsEnabled && !input.IsReadOnly ? "" : " (read-only)")}", input, input, input.AutomationId, input.Placeholder, $"#{_entries}");
+                    Add($"[entry {name}: {value}]{(input.IsEnabled && !input.IsReadOnly ? "" : " (read-only)")}", input, input.AutomationId, input.Placeholder, $"#{_entries}");
                     return;
                 }
                 case Picker picker:
@@ -302,25 +291,25 @@ namespace PhoneHost
                     _entries++;
                     var name = !string.IsNullOrEmpty(picker.AutomationId) ? picker.AutomationId : !string.IsNullOrEmpty(picker.Title) ? picker.Title : $"#{_entries}";
                     var options = picker.Items.Select((x, i) => $"{i + 1}:{x}");
-                    Add($"[picker {name}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}] ({string.Join(", ", options)})", picker, picker, picker.AutomationId, picker.Title, $"#{_entries}");
+                    Add($"[picker {name}: {picker.SelectedItem ?? (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")}] ({string.Join(", ", options)})", picker, picker.AutomationId, picker.Title, $"#{_entries}");
                     return;
                 }
                 case DatePicker date:
-                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date, date.AutomationId, "date");
+                    Add($"[date: {date.Date:yyyy-MM-dd}]", date, date.AutomationId, "date");
                     return;
                 case TimePicker time:
-                    Add($"[time: {time.Time}]", time, time, time.AutomationId);
+                    Add($"[time: {time.Time}]", time, time.AutomationId);
                     return;
                 case Switch sw:
-                    Add($"[switch {(sw.IsToggled ? "on" : "off")}]", sw, sw, sw.AutomationId, "switch");
+                    Add($"[switch {(sw.IsToggled ? "on" : "off")}]", sw, sw.AutomationId, "switch");
                     return;
                 case CheckBox box:
-                    Add(box.IsChecked ? "[x]" : "[ ]", box, box, box.AutomationId, "checkbox");
+                    Add(box.IsChecked ? "[x]" : "[ ]", box, box.AutomationId, "checkbox");
                     return;
                 case RadioButton radio:
                 {
                     var t = radio.Content is View v ? null : radio.Content?.ToString();
-                    Add($"({(radio.IsChecked ? "o" : " ")}) {t}", radio, radio, t, radio.AutomationId, radio.Value?.ToString());
+                    Add($"({(radio.IsChecked ? "o" : " ")}) {t}", radio, t, radio.AutomationId, radio.Value?.ToString());
                     if (radio.Content is View content)
                     {
                         Walk(content);
@@ -333,28 +322,28 @@ namespace PhoneHost
                         case UrlWebViewSource url:
                             // The cookies the app gave the web view for this address go with the page's request.
                             var cookies = Uri.TryCreate(url.Url, UriKind.Absolute, out var address) ? web.Cookies?.GetCookieHeader(address) : null;
-                            Add($"{{web {url.Url}}}{(string.IsNullOrEmpty(cookies) ? "" : $" (cookie {cookies})")}", web, web, url.Url, web.AutomationId);
+                            Add($"{{web {url.Url}}}{(string.IsNullOrEmpty(cookies) ? "" : $" (cookie {cookies})")}", web, url.Url, web.AutomationId);
                             break;
                         case HtmlWebViewSource html:
-                            Add("{web html}", web, web, web.AutomationId);
+                            Add("{web html}", web, web.AutomationId);
                             foreach (var l in HtmlText(html.Html))
                             {
-                                Add(l, web, web, l);
+                                Add(l, web, l);
                             }
                             break;
                         default:
-                            Add("{web}", web, web, web.AutomationId);
+                            Add("{web}", web, web.AutomationId);
                             break;
                     }
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning)
                     {
-                        Add("(busy)", busy, busy);
+                        Add("(busy)", busy);
                     }
                     return;
                 case ProgressBar progress:
-                    Add($"[progress {progress.Progress * 100:0}%]", progress, progress);
+                    Add($"[progress {progress.Progress * 100:0}%]", progress);
                     return;
                 case IndicatorView _:
                 case BoxView _:
@@ -376,7 +365,7 @@ namespace PhoneHost
                     var start = Lines.Count;
                     Walk(child);
                     var c = child;
-                    Number(start, layout, c, () => { if (!Tapper.FireDown(c)) Tapper.TapUp(null, c, null); });
+                    Number(start, c, () => { if (!Tapper.FireDown(c)) Tapper.TapUp(null, c, null); });
                 }
                 return;
             }
@@ -412,19 +401,18 @@ namespace PhoneHost
         }
 
         /// <summary>Numbers the lines added since start as one list item.</summary>
-        void Number(int start, Element list, Element root, Action select, bool selected = false)
+        void Number(int start, Element root, Action select, bool selected = false)
         {
             _items++;
             var number = _items;
             if (Lines.Count == start)
             {
-                Add("", root, root);
+                Add("", root);
             }
             for (int i = start; i < Lines.Count; i++)
             {
                 var l = Lines[i];
                 l.Text = i == start ? $"{number}){(selected ? "*" : "")} {l.Text}" : $"   {l.Text}";
-                l.Continuation = i != start;
                 l.ItemNumber = number;
             }
             Lines[start].Select = select;
@@ -456,23 +444,25 @@ namespace PhoneHost
             return view;
         }
 
-        void Template(Element list, object item, DataTemplate template)
+        /// <summary>Writes an item through its template; returns the view made for it (null when none was).</summary>
+        Element Template(Element list, object item, DataTemplate template)
         {
             if (item is View v)
             {
                 Walk(v);
-                return;
+                return null;
             }
             var view = ItemView(list, item, template);
             if (view == null)
             {
                 if (item != null)
                 {
-                    Add(item.ToString(), list, list, item.ToString());
+                    Add(item.ToString(), list, item.ToString());
                 }
-                return;
+                return null;
             }
             WalkCellOrView(view);
+            return view;
         }
 
         void WalkCellOrView(Element view)
@@ -483,17 +473,17 @@ namespace PhoneHost
                     Walk(cell.View);
                     break;
                 case TextCell text:
-                    Add(text.Text ?? "", text, text, text.Text);
+                    Add(text.Text ?? "", text, text.Text);
                     if (!string.IsNullOrEmpty(text.Detail))
                     {
-                        Add(text.Detail, text, text, text.Detail);
+                        Add(text.Detail, text, text.Detail);
                     }
                     break;
                 case SwitchCell sw:
-                    Add($"{sw.Text} [switch {(sw.On ? "on" : "off")}]", sw, sw, sw.Text);
+                    Add($"{sw.Text} [switch {(sw.On ? "on" : "off")}]", sw, sw.Text);
                     break;
                 case EntryCell entry:
-                    Add($"{entry.Label} [entry {entry.Placeholder}: {entry.Text}]", entry, entry, entry.Label);
+                    Add($"{entry.Label} [entry {entry.Placeholder}: {entry.Text}]", entry, entry.Label);
                     break;
                 default:
                     Walk(view);
@@ -522,7 +512,7 @@ namespace PhoneHost
             }
             else
             {
-                Add(content.ToString(), list, list, content.ToString());
+                Add(content.ToString(), list, content.ToString());
             }
         }
 
@@ -554,19 +544,18 @@ namespace PhoneHost
             {
                 if (scrolled.Value != null && Equals(scrolled.Value, item))
                 {
-                    Add("(scrolled to here)", items, items);
+                    Add("(scrolled to here)", items);
                 }
                 var start = Lines.Count;
-                Template(items, item, items.ItemTemplate);
-                var it = item;
+                var view = Template(items, item, items.ItemTemplate);
                 var selected = selectable != null && (Equals(selectable.SelectedItem, item) || (selectable.SelectedItems?.Contains(item) ?? false));
-                var root = Lines.Count > start ? ItemRootOf(items, item) : null;
+                var root = Lines.Count > start ? view : null;
                 var reference = new ItemRef { List = items, Item = item, Index = index++, Group = group, InGroup = inGroup, Root = root };
                 if (root != null)
                 {
                     ItemRoots[root] = reference;
                 }
-                Number(start, items, root, () => Tapper.SelectItem(reference), selected);
+                Number(start, root, () => Tapper.SelectItem(reference), selected);
             }
             if (grouped != null && grouped.IsGrouped)
             {
@@ -626,12 +615,6 @@ namespace PhoneHost
             }
         }
 
-        Element ItemRootOf(Element list, object item)
-        {
-            var cache = s_itemViews.GetOrCreateValue(list);
-            return cache.Where(kv => kv.Key.Item1 == item).Select(kv => kv.Value).LastOrDefault();
-        }
-
         void Carousel(CarouselView carousel)
         {
             var source = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
@@ -643,10 +626,8 @@ namespace PhoneHost
             // A renderer scrolls to the CurrentItem the view model sets, so that slide shows.
             var current = carousel.CurrentItem == null ? -1 : source.IndexOf(carousel.CurrentItem);
             var position = current >= 0 ? current : Math.Max(0, Math.Min(carousel.Position, source.Count - 1));
-            Add($"[slide {position + 1}/{source.Count}]", carousel, carousel);
-            var start = Lines.Count;
-            Template(carousel, source[position], carousel.ItemTemplate);
-            var root = ItemRootOf(carousel, source[position]);
+            Add($"[slide {position + 1}/{source.Count}]", carousel);
+            var root = Template(carousel, source[position], carousel.ItemTemplate);
             if (root != null)
             {
                 ItemRoots[root] = new ItemRef { List = carousel, Item = source[position], Index = position };
@@ -655,7 +636,7 @@ namespace PhoneHost
             for (int i = 0; i < source.Count; i++)
             {
                 var n = i;
-                var line = new Line { Target = carousel, Element = carousel, Layer = _layer, ItemNumber = -1, Select = () => { c.Position = n; c.CurrentItem = source[n]; } };
+                var line = new Line { Element = carousel, Layer = _layer, ItemNumber = -1, Select = () => { c.Position = n; c.CurrentItem = source[n]; } };
                 line.Names.Add($"slide {i + 1}");
                 Lines.Add(line);
             }
@@ -665,21 +646,21 @@ namespace PhoneHost
         {
             HeaderOrFooter(list, list.Header, list.HeaderTemplate);
             var source = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            void Item(object item, int group, int inGroup, int flat)
+            void Item(object item, int group, int index)
             {
                 var start = Lines.Count;
                 Element view = ItemView(list, item, list.ItemTemplate);
+                var reference = new ItemRef { List = list, Item = item, Index = index, Group = group, InGroup = index, Cell = view as Cell, Root = view };
                 if (view == null)
                 {
-                    Add(item?.ToString() ?? "", list, list, item?.ToString());
+                    Add(item?.ToString() ?? "", list, item?.ToString());
                 }
                 else
                 {
                     WalkCellOrView(view);
-                    ItemRoots[view is ViewCell vc && vc.View != null ? vc.View : view] = new ItemRef { List = list, Item = item, Index = flat, Group = group, InGroup = inGroup, Cell = view as Cell };
+                    ItemRoots[view is ViewCell vc && vc.View != null ? vc.View : view] = reference;
                 }
-                var reference = new ItemRef { List = list, Item = item, Index = flat, Group = group, InGroup = inGroup, Cell = view as Cell, Root = view };
-                Number(start, list, view, () => Tapper.SelectItem(reference), Equals(list.SelectedItem, item));
+                Number(start, view, () => Tapper.SelectItem(reference), Equals(list.SelectedItem, item));
             }
             if (list.IsGroupingEnabled)
             {
@@ -693,7 +674,7 @@ namespace PhoneHost
                     int i = 0;
                     foreach (var item in (group as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
                     {
-                        Item(item, g, i, i);
+                        Item(item, g, i);
                         i++;
                     }
                     g++;
@@ -704,7 +685,7 @@ namespace PhoneHost
                 int i = 0;
                 foreach (var item in source)
                 {
-                    Item(item, -1, i, i);
+                    Item(item, -1, i);
                     i++;
                 }
             }

@@ -1,6 +1,6 @@
 // Stands in for the phone-side parts of the replaced libraries' platform code (Rg.Plugins.Popup,
 // Xamarin.CommunityToolkit, ZXing.Net.Mobile, Acr.UserDialogs renderers): what PhoneHost reads from
-// and sends to the stand-ins under stubs/ (members named in CONTRACT.md).
+// and sends to the stand-ins under stubs/.
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;
