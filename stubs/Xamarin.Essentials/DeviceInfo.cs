@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials (AppInfo, DeviceInfo, DevicePlatform, DeviceDisplay,
 // DisplayInfo): what the app reads about itself and the device. The device is this machine, shown
-// as a phone of Xamarin.Forms' runtime platform.
+// as a phone of Xamarin.Forms' runtime platform and display.
 using System;
 using Xamarin.Forms;
 
@@ -67,7 +67,20 @@ namespace Xamarin.Essentials
 
     public static class DeviceDisplay
     {
-        /// <summary>A display at density 2 (two pixels per unit).</summary>
-        public static DisplayInfo MainDisplayInfo => new DisplayInfo(2);
+        /// <summary>The display of Xamarin.Forms' device (as the phone host sets it), else density 1.</summary>
+        public static DisplayInfo MainDisplayInfo
+        {
+            get
+            {
+                try
+                {
+                    return new DisplayInfo(Device.Info.ScalingFactor);
+                }
+                catch (InvalidOperationException)
+                {
+                    return new DisplayInfo(1);
+                }
+            }
+        }
     }
 }

@@ -2,6 +2,8 @@ using PhoneHost;
 using SOLVATIA.Backend;
 using SOLVATIA.Mobile;
 using SOLVATIA.Mobile.Services;
+using SOLVATIA.Mobile.Services.Auth;
+using SkiaSharp;
 using System;
 using System.IO;
 using Xunit;
@@ -104,6 +106,43 @@ namespace SOLVATIA.Mobile.Tests
             }
 
             return screen;
+        }
+
+        /// <summary>Home, then the Tasks tab, past its first-launch tip.</summary>
+        protected string ToTasks()
+        {
+            ToHome();
+            return TapPastTip("Tasks");
+        }
+
+        /// <summary>Taps TEXT, then past the first-launch tip it may open.</summary>
+        protected string TapPastTip(string text)
+        {
+            var screen = Phone.Tap(text);
+            return screen.Contains("--- popup OnboardingPopup") ? Phone.Tap("Thanks") : screen;
+        }
+
+        /// <summary>The account the app keeps in its secure storage (null when signed out).</summary>
+        protected static Models.MobileUser Account()
+        {
+            return AccountProvider.RetrieveAccountFromSecureStoreAsync().GetAwaiter().GetResult();
+        }
+
+        /// <summary>A small PNG of one colour in the phone's folder, for PHONE_PHOTO; returns its path.</summary>
+        protected string MakePhoto(string name, SKColor color)
+        {
+            Directory.CreateDirectory(Home);
+            var path = Path.Combine(Home, name);
+            using (var bitmap = new SKBitmap(40, 30))
+            {
+                bitmap.Erase(color);
+                using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100))
+                {
+                    File.WriteAllBytes(path, data.ToArray());
+                }
+            }
+
+            return path;
         }
 
         public void Dispose()

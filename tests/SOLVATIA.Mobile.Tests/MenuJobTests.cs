@@ -1,5 +1,4 @@
 using SOLVATIA.Backend;
-using SOLVATIA.Mobile.Services.Auth;
 using Xunit;
 
 namespace SOLVATIA.Mobile.Tests
@@ -90,18 +89,7 @@ namespace SOLVATIA.Mobile.Tests
         private string ToMenu()
         {
             ToHome();
-            var screen = Phone.Tap("Menu");
-            if (screen.Contains("--- popup OnboardingPopup"))
-            {
-                screen = Phone.Tap("Thanks");
-            }
-
-            return screen;
-        }
-
-        private static Models.MobileUser Account()
-        {
-            return AccountProvider.RetrieveAccountFromSecureStoreAsync().GetAwaiter().GetResult();
+            return TapPastTip("Menu");
         }
     }
 }

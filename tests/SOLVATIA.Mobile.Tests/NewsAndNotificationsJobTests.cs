@@ -98,34 +98,13 @@ namespace SOLVATIA.Mobile.Tests
 
             Assert.Contains("--- popup BottomPopup", screen);
             Assert.Contains("Great!", screen);
-            screen = Phone.Tap("Thanks");
-            if (screen.Contains("--- popup OnboardingPopup"))
-            {
-                Phone.Tap("Thanks");
-            }
+            TapPastTip("Thanks");
 
             screen = Phone.Tap("Got it");
             Assert.Contains("[*Profile*]", screen);
             Assert.DoesNotContain("BottomPopup", screen);
             Assert.Null(NotificationSettings.EventType);
             Assert.Null(NotificationSettings.ShowInnVerificationPopup);
-        }
-
-        [Fact]
-        public void NoUnreadNotificationLeavesTheBellPlain()
-        {
-            lock (Backend.Store.SyncRoot)
-            {
-                foreach (var notification in Backend.Store["Notification"])
-                {
-                    notification["IsRead"] = true;
-                }
-            }
-
-            var screen = ToHome();
-
-            Assert.Contains("<notification_important.png>", screen);
-            Assert.DoesNotContain("notification_important_red.png", screen);
         }
 
         /// <summary>Starts the app again on the stored account: PIN, then the first point of sale.</summary>

@@ -14,20 +14,6 @@ namespace SOLVATIA.Mobile.Tests
         const string AllAvailable = "Всі SKU є в наявності";
         const string Confirm = "Підтвердити";
 
-        /// <summary>Opens the tab, past its first-launch tip.</summary>
-        string ToTab(string tab)
-        {
-            var screen = Phone.Tap(tab);
-            return screen.Contains("--- popup OnboardingPopup") ? Phone.Tap("Thanks") : screen;
-        }
-
-        /// <summary>Home, then the Tasks tab.</summary>
-        string ToTasks()
-        {
-            ToHome();
-            return ToTab("Tasks");
-        }
-
         /// <summary>From home through the rule page to the OOS check of the seeded task, past the popup of a task ending soon.</summary>
         string ToOOSCheck()
         {

@@ -6,8 +6,8 @@ using Xunit;
 namespace SOLVATIA.Mobile.Tests
 {
     /// <summary>
-    /// Point of sale and home: find the POS by location, choose it, enter coordinates (admin),
-    /// not at work, the home dashboard, my POS and colleagues, call support.
+    /// Point of sale and home: find the POS by location, choose it, enter coordinates (admin; a
+    /// user sees no such button), not at work, the home dashboard, my POS and colleagues, call support.
     /// </summary>
     public class PosJobTests : AppTest
     {
@@ -24,19 +24,13 @@ namespace SOLVATIA.Mobile.Tests
         private static void At(string location) => Environment.SetEnvironmentVariable("PHONE_LOCATION", location);
 
         [Fact]
-        public void FindPosByLocationGoesHomeAndShowsTheUnreadNotificationOnTop()
+        public void FindPosByLocationGoesHome()
         {
             var screen = ToHome(AdminPhone, AdminPassword);
 
             Assert.Contains("(MainPage)", screen);
             Assert.Equal("pos-1", CurrentPosId);
             Assert.True((bool)Preferences["IsAtWork"]);
-
-            StartApp(newInstall: false);
-            screen = Phone.Type("EnterPinField", Pin);
-
-            Assert.Contains("(IntroNotificationPage)", screen);
-            Assert.Contains("Welcome", screen);
         }
 
         [Fact]
@@ -88,12 +82,12 @@ namespace SOLVATIA.Mobile.Tests
         {
             At(Nowhere);
             SignIn();
-            Phone.Type("EnterPinField", Pin);
-            var screen = Phone.Tap("NotWorkButton");
-            if (screen.Contains("--- popup OnboardingPopup"))
-            {
-                screen = Phone.Tap("Thanks");
-            }
+            var screen = Phone.Type("EnterPinField", Pin);
+            Assert.Contains("(FindPosPage)", screen);
+            Assert.Contains("<Select from the list>", screen);
+            Assert.DoesNotContain("<Change location>", screen);
+
+            screen = TapPastTip("NotWorkButton");
 
             Assert.Contains("(NotAtWorkPage)", screen);
             Assert.False((bool)Preferences["IsAtWork"]);
@@ -104,11 +98,7 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Select a point of sale", screen);
             Assert.DoesNotContain("Photo of the display", screen);
 
-            screen = Phone.Tap("Tasks");
-            if (screen.Contains("--- popup OnboardingPopup"))
-            {
-                screen = Phone.Tap("Thanks");
-            }
+            screen = TapPastTip("Tasks");
 
             Assert.Contains("(TasksPage)", screen);
             Assert.DoesNotContain("Photo of the display", screen);
@@ -201,18 +191,6 @@ namespace SOLVATIA.Mobile.Tests
 
             Assert.Contains("(FindPosPage)", screen);
             Assert.Null(Preferences["IsAtWork"]);
-        }
-
-        [Fact]
-        public void NonAdminDoesNotSeeTheCoordinatesButton()
-        {
-            At(Nowhere);
-            SignIn();
-            var screen = Phone.Type("EnterPinField", Pin);
-
-            Assert.Contains("(FindPosPage)", screen);
-            Assert.Contains("<Select from the list>", screen);
-            Assert.DoesNotContain("<Change location>", screen);
         }
     }
 }

@@ -1,9 +1,7 @@
+using SkiaSharp;
 using SOLVATIA.Backend;
 using System;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -144,9 +142,7 @@ namespace SOLVATIA.Mobile.Tests
         /// <summary>The user's filled profile tab, with a camera that returns a small image.</summary>
         private void ToProfile()
         {
-            var photo = Path.Combine(Home, "photo.png");
-            File.WriteAllBytes(photo, Png(16, 12));
-            Environment.SetEnvironmentVariable("PHONE_PHOTO", photo);
+            Environment.SetEnvironmentVariable("PHONE_PHOTO", MakePhoto("photo.png", SKColors.Red));
             ToHome();
             Phone.Tap("Profile");
             Phone.Tap("Thanks");
@@ -162,67 +158,5 @@ namespace SOLVATIA.Mobile.Tests
             Phone.Tap("Take again");
             Assert.Contains("(ProfileEditInnNumberPage)", Phone.Tap("ic_confirm"));
         }
-
-        /// <summary>A small RGB PNG with a colour gradient.</summary>
-        private static byte[] Png(int width, int height)
-        {
-            var raw = new MemoryStream();
-            for (int y = 0; y < height; y++)
-            {
-                raw.WriteByte(0);
-                for (int x = 0; x < width; x++)
-                {
-                    raw.Write(new[] { (byte)(x * 16), (byte)(y * 16), (byte)128 });
-                }
-            }
-
-            var png = new MemoryStream();
-            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            var header = new MemoryStream();
-            header.Write(BigEndian(width));
-            header.Write(BigEndian(height));
-            header.Write(new byte[] { 8, 2, 0, 0, 0 });
-            Chunk(png, "IHDR", header.ToArray());
-            Chunk(png, "IDAT", ZLibStream(raw.ToArray()));
-            Chunk(png, "IEND", Array.Empty<byte>());
-            return png.ToArray();
-        }
-
-        private static byte[] ZLibStream(byte[] data)
-        {
-            var output = new MemoryStream();
-            using (var z = new ZLibStream(output, CompressionLevel.Fastest, leaveOpen: true))
-            {
-                z.Write(data);
-            }
-
-            return output.ToArray();
-        }
-
-        private static void Chunk(Stream png, string type, byte[] data)
-        {
-            var typeAndData = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            png.Write(BigEndian(data.Length));
-            png.Write(typeAndData);
-            png.Write(BigEndian((int)Crc32(typeAndData)));
-        }
-
-        private static uint Crc32(byte[] data)
-        {
-            uint crc = 0xFFFFFFFF;
-            foreach (var b in data)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-                }
-            }
-
-            return ~crc;
-        }
-
-        private static byte[] BigEndian(int value) =>
-            new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
     }
 }

@@ -172,11 +172,6 @@ namespace SOLVATIA.Mobile.Tests
             Phone.Tap("Got it");
         }
 
-        private static Models.MobileUser Account()
-        {
-            return AccountProvider.RetrieveAccountFromSecureStoreAsync().GetAwaiter().GetResult();
-        }
-
         /// <summary>
         /// Gives the stored account an access token that expired a minute ago (the backend keeps it
         /// as the pair of the account's refresh token), or drops the refresh token so that the

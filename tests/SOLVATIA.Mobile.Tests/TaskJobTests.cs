@@ -3,7 +3,6 @@ using SOLVATIA.Backend;
 using SOLVATIA.Mobile.Models.Tables;
 using SOLVATIA.Mobile.Services;
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -24,9 +23,7 @@ namespace SOLVATIA.Mobile.Tests
             var delta = Store.NewRecord();
             delta["EndDate"] = Store.FormatDate(end.ToUniversalTime());
             Backend.Store.Merge(Backend.Store.Find("PeriodicTask", "task-oos"), delta);
-            ToHome();
-            Phone.Tap("Tasks");
-            var screen = Phone.Tap("Thanks");
+            var screen = ToTasks();
 
             Assert.Contains("(TasksPage)", screen);
             Assert.Contains("(img ic_photo.png)", screen);
@@ -54,9 +51,7 @@ namespace SOLVATIA.Mobile.Tests
         public void PhotoTaskSendsEveryPhotoAndReportsIt()
         {
             Environment.SetEnvironmentVariable("PHONE_PHOTO", MakePhoto("red.png", SKColors.Red));
-            ToHome();
-            Phone.Tap("Tasks");
-            Phone.Tap("Thanks");
+            ToTasks();
             Phone.Tap("Photo of the display");
 
             var screen = Phone.Tap("Thanks");
@@ -93,9 +88,7 @@ namespace SOLVATIA.Mobile.Tests
         public void DeletedPhotoIsNotUploaded()
         {
             Environment.SetEnvironmentVariable("PHONE_PHOTO", MakePhoto("red.png", SKColors.Red));
-            ToHome();
-            Phone.Tap("Tasks");
-            Phone.Tap("Thanks");
+            ToTasks();
             Phone.Tap("Photo of the display");
             Phone.Tap("Thanks");
             Environment.SetEnvironmentVariable("PHONE_PHOTO", MakePhoto("blue.png", SKColors.Blue));
@@ -122,9 +115,7 @@ namespace SOLVATIA.Mobile.Tests
         [Fact]
         public void ScanningTaskSendsTheScannedCodes()
         {
-            ToHome();
-            Phone.Tap("Tasks");
-            Phone.Tap("Thanks");
+            ToTasks();
             var screen = Phone.Tap("Scan the packs");
             Assert.Contains("(ScanningRulePage)", screen);
 
@@ -151,9 +142,7 @@ namespace SOLVATIA.Mobile.Tests
         [Fact]
         public void FailedScanReportKeepsTheCodes()
         {
-            ToHome();
-            Phone.Tap("Tasks");
-            Phone.Tap("Thanks");
+            ToTasks();
             Phone.Tap("Scan the packs");
             Phone.Tap("Thanks");
             Phone.Scan("CODE-A");
@@ -181,22 +170,6 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("(ScanningSentPage)", screen);
             Assert.Single(Reports("task-scanning"));
             Assert.Empty(StoredCodes());
-        }
-
-        private string MakePhoto(string name, SKColor color)
-        {
-            Directory.CreateDirectory(Home);
-            var path = Path.Combine(Home, name);
-            using (var bitmap = new SKBitmap(40, 30))
-            {
-                bitmap.Erase(color);
-                using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100))
-                {
-                    File.WriteAllBytes(path, data.ToArray());
-                }
-            }
-
-            return path;
         }
 
         private static string PhotoOn(string screen)
