@@ -206,7 +206,7 @@ namespace SOLVATIA.Mobile.Services
                 items = items.Select(x =>
                 {
                     var taskType = taskTypeItems.FirstOrDefault(t => t.Id == x.TaskTypeId);
-                    // An expired QR task with no report files is reset to New. Tasks that already
+                    // An expired QR task with no report files is reset to Created. Tasks that already
                     // have files, and non-QR tasks, keep their server status.
                     if (taskType?.Type == Common.Enums.TaskType.Scanning && x.EndDate < DateTime.UtcNow && !x.HasTaskReportFiles)
                     {

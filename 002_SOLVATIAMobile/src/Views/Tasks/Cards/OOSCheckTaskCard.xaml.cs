@@ -42,7 +42,7 @@ public partial class OOSCheckTaskCard : ContentView
             return;
 
         oosCheckTaskCard.TaskType.Text = periodicTask.Name;
-        // A missing EndDate becomes DateTime.MinValue, a date far in the past, so an ACTIVE task
+        // A missing EndDate becomes DateTime.MinValue, a date far in the past, so a Created task
         // without one shows as Expired.
         var expirationDate = periodicTask.EndDate.GetValueOrDefault().ToLocalTime();
 
@@ -93,7 +93,7 @@ public partial class OOSCheckTaskCard : ContentView
         switch (periodicStatus)
         {
             case PeriodicTaskStatusType.Created:
-                // Only ACTIVE depends on the clock. Once the local end date has passed, the card
+                // Only Created depends on the clock. Once the local end date has passed, the card
                 // switches to Expired, and that state hides the status text. Both sides are local
                 // time.
                 state = expirationDate < DateTime.Now ? "Expired" : "Created";

@@ -29,7 +29,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
             if (!(newValue is PeriodicTask periodicTask))
                 return;
             periodicCard.TaskType.Text = periodicTask.Name;
-            // A null EndDate becomes DateTime.MinValue, so an Active task without an end date is
+            // A null EndDate becomes DateTime.MinValue, so a Created task without an end date is
             // styled as Expired. The result has Kind Local, so the later ToLocalTime calls leave
             // it unchanged.
             var expirationDate = periodicTask.EndDate.GetValueOrDefault().ToLocalTime();

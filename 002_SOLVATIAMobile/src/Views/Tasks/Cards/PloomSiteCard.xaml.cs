@@ -58,7 +58,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards {
           visualState = expirationDate < DateTime.Now ? "Expired" : "Created";
           break;
         case PeriodicTaskStatusType.Completed:
-          // Only the Configuration task type counts as a plan completion.
+          // Only the PloomSiteEcom task type counts as a plan completion.
           if(taskType == SOLVATIA.Common.Enums.TaskType.PloomSiteEcom)
             visualState = "PlanCompleted";
           else

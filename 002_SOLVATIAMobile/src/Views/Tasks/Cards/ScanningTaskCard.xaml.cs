@@ -72,7 +72,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
             {
                 case PeriodicTaskStatusType.Created:
 
-                    // A missing EndDate becomes DateTime.MinValue, so an inactive task without one
+                    // A missing EndDate becomes DateTime.MinValue, so a created task without one
                     // shows as Expired.
                     statesStr = expirationDate < DateTime.Now ? "Expired" : "Created";
 
@@ -117,7 +117,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
                 var taskType = await SQLiteDatabaseService.Current.Table<TaskTypeTable>().FirstOrDefaultAsync(x => x.Id == periodicTask.TaskTypeId);
 
-                // The ring appears only for Plan tasks.
+                // The ring appears only for planned scanning tasks.
                 if (taskType == null || taskType.Type != TaskTypeEnum.PlannedScanning)
                 {
                     doubleCircleProcessBar.IsVisible = false;
