@@ -30,8 +30,6 @@ namespace SOLVATIA.Mobile.Interfaces
 
         Task<ICollection<PeriodicTask>> GetPeriodicTaskItemsAsync(bool forceRefresh = false);
 
-        Task<PeriodicTask> GetPeriodicTaskAsync(string id);
-
         Task<int> UpdatePeriodicTaskAsync(PeriodicTask periodicTask, object delta);
 
         Task<ICollection<Point>> GetPointItemsAsync(bool forceRefresh = false);
@@ -64,17 +62,11 @@ namespace SOLVATIA.Mobile.Interfaces
 
         Task<SurveyResultDataDto> GetSurveyResultAsync();
 
-        Task RegisterAsync(string platfrom, params string[] tags);
-
         Task UnregisterAsync();
 
         Task<ICollection<Liga>> GetLigasAsync();
 
-        Task<Liga> GetLigaByIdAsync(string id);
-
         Task<ICollection<StarPoint>> GetStarPointsAsync();
-
-        Task<ICollection<StarPoint>> GetStarPointByIdAsync(string id);
 
         Task<ICollection<NewsDto>> GetNewsAsync(NewsCategoryType categoryType);
 
