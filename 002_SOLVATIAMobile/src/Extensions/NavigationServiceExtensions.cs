@@ -30,8 +30,8 @@ namespace SOLVATIA.Mobile.Extensions
         }
 
         /// <summary>
-        /// Closes the modal page, together with the NavigationPage it was opened in when
-        /// useModalNavigationPage is set.
+        /// Closes the top modal page, together with the NavigationPage it was opened in, if any.
+        /// The whole modal closes whatever the caller passes as useModalNavigationPage.
         /// </summary>
         public static async Task TryNavigateModallyBackAsync(this INavigationService navigationService, INavigationParameters parameters = null, bool useModalNavigationPage = true)
         {
