@@ -14,7 +14,6 @@ namespace SOLVATIA.Mobile.Extensions
     public static class MobileUserExtensions
     {
         private const string RoleClaim = "role";
-        private const string RoleClaimUri = "http://schemas.microsoft.com/ws/2008/06/identity/claims/role";
 
         /// <summary>
         /// True when the token's exp time (seconds since 1970, UTC) has passed, or when there is
@@ -37,8 +36,7 @@ namespace SOLVATIA.Mobile.Extensions
         /// </summary>
         public static bool IsAdminRole(this MobileUser user)
         {
-            var payload = ReadPayload(user);
-            var role = payload?[RoleClaim] ?? payload?[RoleClaimUri];
+            var role = ReadPayload(user)?[RoleClaim];
             if (role == null)
             {
                 return false;
