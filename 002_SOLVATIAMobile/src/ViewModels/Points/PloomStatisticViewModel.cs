@@ -99,8 +99,8 @@ namespace SOLVATIA.Mobile.ViewModels.Points
         }
 
         /// <summary>
-        /// Same path as a credited point on the received points page: the device's task report
-        /// and its task type open PointsSummaryPage.
+        /// The device's task report and its task type open PointsSummaryPage, whatever the type
+        /// (the received points page opens it only for photo and scanning types).
         /// </summary>
         private async Task OpenPointsSummaryPageAsync(RegisteredDevice device)
         {
