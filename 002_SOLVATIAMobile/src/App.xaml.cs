@@ -227,6 +227,18 @@ namespace SOLVATIA.Mobile
             containerRegistry.RegisterForNavigation<ProfileSaveDataPage, ProfileSaveDataPageViewModel>();
         }
 
+        protected override void OnSleep()
+        {
+            GlobalSettings.OnSleepDateTimeString = DateTime.UtcNow.ToString("o");
+        }
+
+        protected override void OnResume()
+        {
+            // Set by pages that leave for the camera, the gallery or the browser; the return
+            // from there ends it.
+            GlobalSettings.IsInForeground = false;
+        }
+
         #endregion PrismApplication
 
         #region Start page
