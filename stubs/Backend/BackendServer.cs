@@ -280,8 +280,8 @@ namespace SOLVATIA.Backend
         /// <summary>
         /// A list page: filtered by the query's keys (a leading "$" only on the paging and ordering
         /// keys, as in $top; names match the records' properties case-insensitively; idItems
-        /// matches Id), by the startDate/endDate window (empty when the start is after the end),
-        /// then skip/top. Owned collections show the caller's records when no ContactId is given.
+        /// matches Id), by the startDate/endDate bounds (see InWindow), then skip/top. Owned
+        /// collections show the caller's records when no ContactId is given.
         /// </summary>
         IResult List(HttpContext ctx, string collection, bool owned = false, Func<JsonObject, JsonObject> shape = null)
         {
@@ -311,10 +311,7 @@ namespace SOLVATIA.Backend
             var start = query.TryGetValue("startDate", out var s) ? Store.ParseDate(s) : null;
             var end = query.TryGetValue("endDate", out var e) ? Store.ParseDate(e) : null;
             if (start != null || end != null)
-            {
-                // A window whose start lies after its end holds nothing.
-                items = start > end ? new List<JsonObject>() : items.Where(x => InWindow(x, start ?? DateTime.MinValue, end ?? DateTime.MaxValue)).ToList();
-            }
+                items = items.Where(x => InWindow(x, start ?? DateTime.MaxValue, end ?? DateTime.MinValue)).ToList();
 
             var skip = query.TryGetValue("skip", out var sk) && int.TryParse(sk, out var skv) ? skv : 0;
             var top = query.TryGetValue("top", out var tp) && int.TryParse(tp, out var tpv) ? tpv : int.MaxValue;
@@ -330,15 +327,17 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// Records with StartDate/EndDate count when their span meets the window; others when
-        /// CreatedAt lies in it.
+        /// The servers' convention: startDate bounds a record's start from above and endDate bounds
+        /// its end from below (the app sends startDate = now, endDate = a month ago: records that
+        /// have started by now and had not ended a month ago). A record with only CreatedAt counts
+        /// when it lies between endDate and startDate.
         /// </summary>
-        static bool InWindow(JsonObject x, DateTime from, DateTime to)
+        static bool InWindow(JsonObject x, DateTime startDate, DateTime endDate)
         {
             if (x["StartDate"] != null || x["EndDate"] != null)
-                return (Store.Date(x, "StartDate") ?? DateTime.MinValue) <= to && (Store.Date(x, "EndDate") ?? DateTime.MaxValue) >= from;
+                return (Store.Date(x, "StartDate") ?? DateTime.MinValue) <= startDate && (Store.Date(x, "EndDate") ?? DateTime.MaxValue) >= endDate;
             var created = Store.Date(x, "CreatedAt");
-            return created == null || (created >= from && created <= to);
+            return created == null || (created >= endDate && created <= startDate);
         }
 
         IResult One(string collection, string id, Func<JsonObject, JsonObject> shape = null)
@@ -387,7 +386,8 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// ContactResultDto: the contact with its league (LigaDto) and the balance of its points.
+        /// ContactResultDto: the contact with its league (LigaDto) and the balance of its points
+        /// (accruals less write-offs; a point not credited counts for nothing).
         /// </summary>
         JsonObject ShapeContact(JsonObject contact)
         {
@@ -396,7 +396,7 @@ namespace SOLVATIA.Backend
             var points = Store["Point"].Where(p => Store.Str(p, "ContactId") == id).ToList();
             if (points.Count > 0)
             {
-                result["AvailableBalanceTotal"] = points.Sum(p => (Store.Num(p, "Amount") ?? 0) * (Store.Str(p, "OperationType") == "WriteOff" ? -1 : 1));
+                result["AvailableBalanceTotal"] = points.Sum(p => (Store.Num(p, "Amount") ?? 0) * Store.Str(p, "OperationType") switch { "Accrual" => 1, "WriteOff" => -1, _ => 0 });
             }
             var liga = Store.Find("Liga", Store.Str(contact, "LigaStatusId"));
             result["Liga"] = liga?.DeepClone();

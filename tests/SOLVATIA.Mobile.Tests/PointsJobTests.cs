@@ -45,10 +45,10 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("250,000", screen);
             Assert.Contains("Welcome bonus", screen);
             Assert.Contains("+300", screen);
-            Assert.Contains("~-100~", screen);
+            Assert.Contains("-100", screen);
 
             screen = Until(() => Phone.Tap("By month"), "+50");
-            Assert.Contains("~-100~", screen);
+            Assert.Contains("-100", screen);
 
             Until(() => Phone.Tap("Operations history"), "+15");
             screen = Until(() => Phone.Tap("Scan the packs (last week)"), "(PointsSummaryPage)");
@@ -77,7 +77,7 @@ namespace SOLVATIA.Mobile.Tests
         }
 
         [Fact]
-        public void ScanReportsLoadOnArrivalAndTheSummaryWaitsForTheCounts()
+        public void ScanReportsLoadOnArrivalAndOpenOnlyAReportWithCounts()
         {
             var report = Backend.Store.Find("TaskReport", "report-3");
             report["AcceptedCount"] = 0;
@@ -87,13 +87,13 @@ namespace SOLVATIA.Mobile.Tests
 
             var screen = Until(() => Phone.Tap("Scans"), "Scans sent");
             Assert.Contains("(ScanReportsPage)", screen);
-            screen = Until(() => Phone.Pick(2), "(ScanReportSummaryPage)");
-            Assert.Contains("(ScanReportSummaryPage)", screen);
-            Assert.DoesNotContain("Scans sent: ", screen);
+            screen = Phone.Pick(2);
+            Assert.Contains("(ScanReportsPage)", screen);
 
             report["AcceptedCount"] = 2;
             report["DeclinedCount"] = 1;
-            screen = Until(() => Phone.Wait(5), "Scans sent: 3");
+            Phone.Pull();
+            screen = Until(() => Phone.Pick(2), "(ScanReportSummaryPage)");
             Assert.Contains("Scans sent: 3", screen);
 
             screen = Until(() => Phone.Tap("Declined"), "(DeclinedPointsDetailsPage)");
@@ -152,7 +152,7 @@ namespace SOLVATIA.Mobile.Tests
         }
 
         [Fact]
-        public void AWriteOffIsStruckThroughAndLowersTheMonthsSum()
+        public void ANotCreditedPointIsStruckThroughAndWriteOffsAddUpByMonth()
         {
             foreach (var (id, amount) in new[] { ("point-w1", 20), ("point-w2", 5) })
             {
@@ -168,13 +168,16 @@ namespace SOLVATIA.Mobile.Tests
             }
 
             ToHome();
-            var screen = Until(() => Phone.Tap("Rewards"), "~-5~");
+            var screen = Until(() => Phone.Tap("Rewards"), "~-40~");
             Assert.Contains("225,000", screen);
-            Assert.Contains("~-20~", screen);
-            Assert.Contains("~-5~", screen);
-
-            screen = Until(() => Phone.Tap("By month"), "~-25~");
+            Assert.Contains("Points not credited", screen);
+            Assert.Contains("~-40~", screen);
+            Assert.Contains("-20", screen);
             Assert.DoesNotContain("~-20~", screen);
+
+            screen = Until(() => Phone.Tap("By month"), "-25");
+            Assert.DoesNotContain("-20", screen);
+            Assert.DoesNotContain("-40", screen);
         }
     }
 }

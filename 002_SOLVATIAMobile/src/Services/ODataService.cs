@@ -112,7 +112,7 @@ namespace SOLVATIA.Mobile.Services
             var timeFrom = dtFrom.ToString("HH:mm:ss");
             var dateFrom = dtFrom.ToString("yyyy-MM-dd");
 
-            string query = $"api/notification?ContactId={mobilUser.Id}&startDate={dateFrom}T{timeFrom}Z&endDate={dateTo}T{timeTo}Z";
+            string query = $"api/notification?ContactId={mobilUser.Id}&startDate={dateTo}T{timeTo}Z&endDate={dateFrom}T{timeFrom}Z";
             var notifications = new List<Notification>();
 
             bool loadMore = true;
@@ -167,7 +167,7 @@ namespace SOLVATIA.Mobile.Services
             var timeFrom = dtFrom.ToString("HH:mm:ss");
             var dateFrom = dtFrom.ToString("yyyy-MM-dd");
 
-            string query = $"api/periodic-task?ContactId={mobilUser.Id}&PosId={currentPosDto.Id}&StartDate={dateFrom}T{timeFrom}Z&EndDate={dateTo}T{timeTo}Z";
+            string query = $"api/periodic-task?ContactId={mobilUser.Id}&PosId={currentPosDto.Id}&StartDate={dateTo}T{timeTo}Z&EndDate={dateFrom}T{timeFrom}Z";
             var periodicTasks = new List<PeriodicTask>();
 
             bool loadMore = true;

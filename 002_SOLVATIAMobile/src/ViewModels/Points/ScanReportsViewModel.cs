@@ -174,9 +174,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         private async Task OpenReportSummaryPageAsync(TaskReport taskReport)
         {
-            // Ignores reports with no task type; a report without counts yet opens the summary,
-            // which waits for them.
-            if (IsRunning || string.IsNullOrEmpty(taskReport.PeriodicTask?.TaskTypeId))
+            // Ignores reports with no task type or with no accepted or declined items, since there
+            // is nothing to summarise.
+            if (IsRunning || string.IsNullOrEmpty(taskReport.PeriodicTask?.TaskTypeId) || taskReport.AcceptedCount + taskReport.DeclinedCount <= 0)
                 return;
 
             if (!ValidateInternetConnection())

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using SOLVATIA.Common.Enums;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -161,11 +160,12 @@ namespace SOLVATIA.Mobile.Views.Points
             Grid.SetRowSpan(amountLabel, 2);
             Grid.SetColumn(amountLabel, 2);
             amountLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)LookupStaticResource("PointAmountConverter")));
-            // A write-off is struck through; other rows keep TextDecorations.None.
+            // Value "0" is converted to the bound OperationType, so a point that was not credited
+            // (OperationType.None) is struck through; other rows keep TextDecorations.None.
             var operationTypeTrigger = new DataTrigger(typeof(Label))
             {
                 Binding = new Binding("OperationType"),
-                Value = OperationType.WriteOff
+                Value = "0"
             };
             operationTypeTrigger.Setters.Add(new Setter
             {
