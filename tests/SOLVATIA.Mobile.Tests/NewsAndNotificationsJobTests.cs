@@ -21,7 +21,13 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("(NewsPage)", screen);
             Assert.Contains("New season of the program", screen);
 
-            screen = Phone.Pick(1);
+            // Pull to refresh loads what the server added.
+            AddCopy("News", "news-1", "Title", "Spring season");
+            screen = Phone.Pull();
+            Assert.Contains("Spring season", screen);
+            Assert.Contains("New season of the program", screen);
+
+            screen = Phone.Tap("New season of the program");
             Assert.Contains("(NewsItemPage)", screen);
             Assert.Contains("The new season starts this month with more tasks.", screen);
             Assert.True(IsRead("news-1"));
@@ -31,6 +37,7 @@ namespace SOLVATIA.Mobile.Tests
             screen = Phone.Tap("Horoscope");
             Assert.Contains("A good week for new customers.", screen);
             Assert.True(IsRead("news-2"));
+            Assert.Contains("A good week for new customers.", Phone.Pull());
 
             Phone.Tap("back");
             screen = Phone.Tap("Useful tips");
@@ -52,6 +59,11 @@ namespace SOLVATIA.Mobile.Tests
             screen = Phone.Tap("notification_important_red.png");
             Assert.Contains("(NotificationsPage)", screen);
             Assert.Contains("1) (img ovalBlue.png)", screen);
+            Assert.Contains("Program news", screen);
+
+            AddCopy("Notification", "notification-2", "Title", "Holiday hours");
+            screen = Phone.Pull();
+            Assert.Contains("Holiday hours", screen);
             Assert.Contains("Program news", screen);
 
             screen = Phone.Pick(1);
@@ -119,6 +131,15 @@ namespace SOLVATIA.Mobile.Tests
             }
 
             return screen;
+        }
+
+        /// <summary>Adds to the server a copy of a record under a new id, with one field changed.</summary>
+        private void AddCopy(string collection, string id, string field, string value)
+        {
+            var copy = (System.Text.Json.Nodes.JsonObject)Backend.Store.Find(collection, id).DeepClone();
+            copy["Id"] = id + "-copy";
+            copy[field] = value;
+            Backend.Store.Add(collection, copy);
         }
 
         private bool IsRead(string newsId)

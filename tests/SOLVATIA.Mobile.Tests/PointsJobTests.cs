@@ -133,6 +133,11 @@ namespace SOLVATIA.Mobile.Tests
             screen = Until(() => Phone.Tap("By quarter"), "Current quarter");
             Assert.Contains("Current quarter", screen);
             Assert.Contains("+30", screen);
+
+            // The points page pushed from here loads on arrival.
+            screen = Until(() => Phone.Tap("Points"), "Welcome bonus");
+            Assert.Contains("(ReceivedPointsPage)", screen);
+            Assert.Contains("250,000", screen);
         }
 
         [Fact]

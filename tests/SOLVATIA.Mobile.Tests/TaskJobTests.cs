@@ -71,7 +71,13 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("2) (img ", screen);
             Assert.Contains("_thumb.jpg", screen);
 
-            screen = Phone.Tap("Send");
+            // Two sends fail (the photos can't be read), then a retry succeeds.
+            var photos = System.IO.Path.Combine(Home, "Photos");
+            System.IO.Directory.Move(photos, photos + ".away");
+            Assert.Contains("Sending failed", Phone.Tap("Send"));
+            Assert.Contains("Sending failed", Phone.Tap("Send again"));
+            System.IO.Directory.Move(photos + ".away", photos);
+            screen = Phone.Tap("Send again");
             Assert.Contains("(PhotoSentPage)", screen);
             Assert.Contains("Good job!", screen);
 

@@ -1,4 +1,5 @@
 using SOLVATIA.Common.Enums;
+using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using Prism.Commands;
@@ -75,6 +76,14 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            // A failure page left under a retry that succeeded closes too, handing "PhotoSent"
+            // down the modal photo stack.
+            if (parameters.ContainsKey("PhotoSent"))
+            {
+                _ = NavigationService.TryNavigateModallyBackAsync(parameters, false);
+                return;
+            }
+
             if (parameters.TryGetValue("TwoButtonsPopupParameters", out TwoButtonsPopupParameters twoButtonsPopupParams))
             {
                 PageTitle = twoButtonsPopupParams.PageTitle;

@@ -137,6 +137,12 @@ namespace SOLVATIA.Mobile.ViewModels.Points
             {
                 League = league;
             }
+
+            // A pushed page never becomes the active tab, so it loads on arrival as well.
+            if (Items.Count == 0)
+            {
+                RefreshAsync(true);
+            }
         }
 
         private async Task RefreshAsync(bool forceRefresh = false)
