@@ -162,6 +162,11 @@ namespace SOLVATIA.Backend
             return Results.Content(IssuePair(user).ToJsonString(Store.JsonOptions), "application/json");
         }
 
+        /// <summary>
+        /// Swaps a known, unexpired refresh token and its access token for a new pair. The refresh
+        /// token stays valid until it expires (BACKEND_REFRESH_SECONDS), so calls that got a 401 at
+        /// the same time can each refresh with it.
+        /// </summary>
         async Task<IResult> RefreshAsync(HttpContext ctx)
         {
             var body = await ReadBodyAsync(ctx);
@@ -178,7 +183,6 @@ namespace SOLVATIA.Backend
                 {
                     return Results.Json(new { error = "invalid_grant", message = "Unknown or expired refresh token" }, statusCode: 401);
                 }
-                Store["RefreshToken"].Remove(stored);
                 user = Store.Find("User", Store.Str(stored, "UserId"));
             }
             if (user == null)
@@ -580,8 +584,9 @@ namespace SOLVATIA.Backend
         }
 
         /// <summary>
-        /// One file per code: a code seen before (in this post or an earlier report) is declined as
-        /// a duplicate, others are accepted; a code holding a brand's id gets that brand.
+        /// One file per code: a code holding no brand's id is declined as unknown, one seen before
+        /// (in this post or an earlier report) as a duplicate, others are accepted and get the
+        /// brand; accepted codes add to the FactQty of the task's plan.
         /// </summary>
         async Task<IResult> QrCodeActivityAsync(HttpContext ctx)
         {
@@ -602,12 +607,15 @@ namespace SOLVATIA.Backend
                     var file = Store.NewRecord();
                     file["Code"] = code;
                     file["BrandId"] = brands.FirstOrDefault(b => code.Contains(b, StringComparison.OrdinalIgnoreCase));
-                    var duplicate = !seen.Add(code);
-                    file["Status"] = duplicate ? "Declined" : "Accepted";
-                    file["ScanRejectionReason"] = duplicate ? "DuplicateQRCode" : "None";
+                    var reason = file["BrandId"] == null ? "UnknownQRCode" : !seen.Add(code) ? "DuplicateQRCode" : "None";
+                    file["Status"] = reason == "None" ? "Accepted" : "Declined";
+                    file["ScanRejectionReason"] = reason;
                     files.Add(file);
                 }
                 var accepted = files.Count(f => Store.Str(f, "Status") == "Accepted");
+                var plan = Store.Find("PeriodicTaskPlan", Store.Str(task, "PlanId"));
+                if (plan != null)
+                    plan["FactQty"] = (Store.Num(plan, "FactQty") ?? 0) + accepted;
                 var report = CreateReport(Caller(ctx), task, files, accepted, files.Count - accepted,
                     (Store.Num(task, "PointsAmount") ?? 0) * accepted, (Store.Num(task, "PosPointsAmount") ?? 0) * accepted, "OnVerification");
                 return TaskReportResult(report);

@@ -390,7 +390,7 @@ namespace PhoneHost
             }
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this phone");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         public void OpenUriAction(Uri uri) => Console.Out.WriteLine($"[browser] {uri}");
 
@@ -440,5 +440,27 @@ namespace PhoneHost
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(widthConstraint > 0 && !double.IsInfinity(widthConstraint) ? widthConstraint : 100, 20));
+    }
+
+    /// <summary>
+    /// The app's isolated storage (Xamarin.Forms keeps its web image cache there): a folder in the
+    /// phone's folder. No renderer loads the images, so the screen shows them by address.
+    /// </summary>
+    sealed class AppStorage : IIsolatedStorageFile
+    {
+        static string PathOf(string path) => Path.Combine(Environment.GetEnvironmentVariable("PHONE_HOME") ?? ".phone", "isolated", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(PathOf(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(PathOf(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(PathOf(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(PathOf(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(PathOf(path), mode, access, share));
     }
 }

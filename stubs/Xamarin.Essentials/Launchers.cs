@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Essentials (Browser, PhoneDialer, Clipboard, Connectivity): what the phone
 // would open or copy is printed as one line ("[browser] URL", "[dialer] NUMBER",
-// "[clipboard] TEXT"); the network is always reachable. PHONE_DIALER=none: the phone has no dialer.
+// "[clipboard] TEXT"). PHONE_DIALER=none: the phone has no dialer. PHONE_NETWORK=none: the phone
+// has no connection; otherwise the internet is reachable.
 using System;
 using System.Threading.Tasks;
 
@@ -63,6 +64,7 @@ namespace Xamarin.Essentials
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess =>
+            string.Equals(PhoneSettings.Get("PHONE_NETWORK"), "none", StringComparison.OrdinalIgnoreCase) ? NetworkAccess.None : NetworkAccess.Internet;
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for Xamarin.Essentials (Permissions): runtime permissions. Every permission is granted,
-// unless PHONE_PERMISSIONS=deny, when every check and request answers Denied.
+// but those that PHONE_PERMISSIONS names (comma-separated, e.g. Camera), and all of them when it
+// is deny: their checks and requests answer Denied.
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -29,8 +31,9 @@ namespace Xamarin.Essentials
 
             public virtual Task<PermissionStatus> RequestAsync() => Task.FromResult(Answer());
 
-            static PermissionStatus Answer() =>
-                string.Equals(PhoneSettings.Get("PHONE_PERMISSIONS"), "deny", StringComparison.OrdinalIgnoreCase)
+            PermissionStatus Answer() =>
+                (PhoneSettings.Get("PHONE_PERMISSIONS") ?? string.Empty).Split(',')
+                    .Any(name => string.Equals(name.Trim(), "deny", StringComparison.OrdinalIgnoreCase) || string.Equals(name.Trim(), GetType().Name, StringComparison.OrdinalIgnoreCase))
                     ? PermissionStatus.Denied
                     : PermissionStatus.Granted;
         }

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Essentials: where the stand-in reads the phone's answers. Each is read from
 // the environment at each call, so a run can change them: PHONE_HOME (the phone's folder, default
-// ".phone" in the current directory), PHONE_LOCATION, PHONE_PHOTO and PHONE_PERMISSIONS.
+// ".phone" in the current directory), PHONE_LOCATION, PHONE_PHOTO, PHONE_PERMISSIONS and
+// PHONE_NETWORK.
 using System;
 using System.IO;
 

@@ -37,6 +37,7 @@ namespace SOLVATIA.Mobile.Tests
             Environment.SetEnvironmentVariable("PHONE_LOCATION", "50.4501,30.5234");
             Environment.SetEnvironmentVariable("PHONE_PHOTO", null);
             Environment.SetEnvironmentVariable("PHONE_PERMISSIONS", null);
+            Environment.SetEnvironmentVariable("PHONE_NETWORK", null);
             Console.SetOut(Printed);
         }
 

@@ -20,6 +20,7 @@ namespace SOLVATIA.Mobile.Tests
             var screen = Phone.Tap("News");
             Assert.Contains("(NewsPage)", screen);
             Assert.Contains("New season of the program", screen);
+            Assert.Contains("(img https://images.example/news/new-season.jpg)", screen);
 
             // Pull to refresh loads what the server added.
             AddCopy("News", "news-1", "Title", "Spring season");
@@ -48,6 +49,7 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("(CalendarPage)", screen);
             Assert.Contains("Events near your point of sale", screen);
             Assert.Contains("2:Kyiv", screen);
+            Assert.Contains("1) (img https://images.example/posters/street-festival.jpg)", Phone.Pull());
         }
 
         [Fact]

@@ -191,6 +191,9 @@ namespace SOLVATIA.Mobile.Tests
 
             Assert.Contains("(FindPosPage)", screen);
             Assert.Null(Preferences["IsAtWork"]);
+
+            Environment.SetEnvironmentVariable("PHONE_NETWORK", "none");
+            Assert.Contains("[toast] No internet connection", Phone.Tap("RetryButton"));
         }
     }
 }

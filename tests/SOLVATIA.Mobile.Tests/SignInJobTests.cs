@@ -137,18 +137,20 @@ namespace SOLVATIA.Mobile.Tests
         }
 
         [Fact]
-        public void ExpiredTokenIsRefreshedOnceAndTheCallRetried()
+        public void ExpiredTokenIsRefreshedForEachCallOfHomeAndTheCallsRetried()
         {
-            SignIn();
+            ToHome();
             var expired = ExpireAccessToken(refuseRefresh: false);
+            Backend.Store.Find("Contact", "contact-1")["StarsAmountCurrentQuarter"] = 42;
 
-            var screen = Phone.Type("EnterPinField", Pin);
+            // Home's two calls each get a 401 and each refresh with the same refresh token.
+            var screen = Phone.Pull();
 
-            Assert.Contains("(PosSelectionPage)", screen);
+            Assert.Contains("(MainPage)", screen);
+            Assert.Contains("42\nSilver league\n", screen);
             var account = Account();
             Assert.NotEqual(expired, account.AccessToken);
             Assert.NotNull(Backend.Tokens.Validate(account.AccessToken));
-            Assert.Single(Backend.Store["RefreshToken"], r => (string)r["AccessToken"] == account.AccessToken);
         }
 
         [Fact]

@@ -127,22 +127,37 @@ namespace SOLVATIA.Mobile.Tests
 
             screen = Phone.Tap("Thanks");
             Assert.Contains("[scanner]", screen);
-            screen = Phone.Scan("CODE-A");
+            screen = Phone.Scan("SKU-1-900001");
             Assert.Contains("(ScanningAcceptedPage)", screen);
-            Assert.Equal(new[] { "CODE-A" }, StoredCodes());
+            Assert.Equal(new[] { "SKU-1-900001" }, StoredCodes());
 
             Phone.Tap("Continue scanning");
-            Phone.Scan("CODE-B");
+            Phone.Scan("MADE-UP-1");
             screen = Phone.Tap("Send report");
             Assert.Contains("(ScanningSentPage)", screen);
 
-            var report = Reports("task-scanning").Single();
-            Assert.Equal(new[] { "CODE-A", "CODE-B" }, Files(report).Select(f => Store.Str(f, "Code")).OrderBy(c => c));
+            // The code that holds no brand is declined as unknown; the accepted one adds to the plan.
+            var files = Files(Reports("task-scanning").Single()).OrderBy(f => Store.Str(f, "Code")).ToList();
+            Assert.Equal(new[] { "MADE-UP-1", "SKU-1-900001" }, files.Select(f => Store.Str(f, "Code")));
+            Assert.Equal(new[] { "UnknownQRCode", "None" }, files.Select(f => Store.Str(f, "ScanRejectionReason")));
+            Assert.Equal(4, Store.Num(Backend.Store.Find("PeriodicTaskPlan", "plan-scanning"), "FactQty"));
             Assert.Empty(StoredCodes());
 
             screen = Phone.Tap("See the result");
             Assert.Contains("(PointsSummaryPage)", screen);
             Assert.Contains("Scans sent: 2", screen);
+        }
+
+        [Fact]
+        public void RefusedCameraShowsTheAllowCameraPage()
+        {
+            Environment.SetEnvironmentVariable("PHONE_PERMISSIONS", "Camera");
+            ToTasks();
+            Phone.Tap("Photo of the display");
+
+            var screen = Phone.Tap("Thanks");
+            Assert.Contains("(FullPagePopup)", screen);
+            Assert.Contains("access to the camera", screen);
         }
 
         [Fact]
