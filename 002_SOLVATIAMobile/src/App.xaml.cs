@@ -232,11 +232,25 @@ namespace SOLVATIA.Mobile
             GlobalSettings.OnSleepDateTimeString = DateTime.UtcNow.ToString("o");
         }
 
-        protected override void OnResume()
+        /// <summary>
+        /// A signed-in user with a PIN who comes back to the app unlocks it again, as at a start.
+        /// Pages that leave for the camera, the gallery or the browser set IsInForeground first,
+        /// so the return from there keeps the page; the return ends the flag.
+        /// </summary>
+        protected override async void OnResume()
         {
-            // Set by pages that leave for the camera, the gallery or the browser; the return
-            // from there ends it.
+            var isReturnFromTrip = GlobalSettings.IsInForeground;
             GlobalSettings.IsInForeground = false;
+            if (isReturnFromTrip)
+            {
+                return;
+            }
+
+            var startUri = await GetStartUriAsync();
+            if (startUri == PinCodePageUri)
+            {
+                await NavigationService.NavigateAsync(startUri);
+            }
         }
 
         #endregion PrismApplication
@@ -268,8 +282,10 @@ namespace SOLVATIA.Mobile
 
             return string.IsNullOrEmpty(authenticateService.Account.PinCode)
                 ? "/NavigationPage/NewPinCodePage"
-                : "/NavigationPage/PinCodePage";
+                : PinCodePageUri;
         }
+
+        private const string PinCodePageUri = "/NavigationPage/PinCodePage";
 
         #endregion Start page
     }

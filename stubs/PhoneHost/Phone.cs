@@ -350,6 +350,14 @@ namespace PhoneHost
             return "[pull] nothing to refresh";
         });
 
+        /// <summary>The user leaves the app for the phone's home screen and comes back: the app sleeps, then resumes.</summary>
+        public string Away() => Run(s =>
+        {
+            App.SendSleep();
+            App.SendResume();
+            return null;
+        });
+
         /// <summary>Taps outside the top popup.</summary>
         public string TapOutside() => Run(s =>
         {

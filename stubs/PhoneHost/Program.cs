@@ -65,11 +65,14 @@ namespace PhoneHost
                     case "outside":
                         screen = phone.TapOutside();
                         break;
+                    case "away":
+                        screen = phone.Away();
+                        break;
                     case "wait":
                         screen = double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? phone.Wait(s) : "wait S: S is seconds\n";
                         break;
                     default:
-                        screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scroll, scan CODE, back, pull, outside, wait S, quit\n";
+                        screen = "commands: screen, tap TEXT, type FIELD TEXT, pick N, scroll, scan CODE, back, pull, outside, away, wait S, quit\n";
                         break;
                 }
                 output.Write(screen);

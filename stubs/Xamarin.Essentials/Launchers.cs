@@ -1,9 +1,10 @@
 // Stand-in for Xamarin.Essentials (Browser, PhoneDialer, Clipboard, Connectivity): what the phone
 // would open or copy is printed as one line ("[browser] URL", "[dialer] NUMBER",
-// "[clipboard] TEXT"). PHONE_DIALER=none: the phone has no dialer. PHONE_NETWORK=none: the phone
+// "[clipboard] TEXT"); the app sleeps while the browser is shown. PHONE_DIALER=none: the phone has no dialer. PHONE_NETWORK=none: the phone
 // has no connection; otherwise the internet is reachable.
 using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace Xamarin.Essentials
 {
@@ -23,7 +24,11 @@ namespace Xamarin.Essentials
             {
                 throw new ArgumentNullException(nameof(uri));
             }
+            // The app sleeps while the browser is shown; the user comes back after the app's
+            // code has gone on, as OpenAsync returns once the browser opens.
+            PhoneSettings.LeaveApp();
             PhoneSettings.Announce("browser", uri.AbsoluteUri);
+            Device.BeginInvokeOnMainThread(PhoneSettings.ReturnToApp);
             return Task.CompletedTask;
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials (MediaPicker, FileResult): the camera and the gallery. Both
 // return a copy of the image file PHONE_PHOTO names (in $PHONE_HOME/cache, like a new photo); with
-// PHONE_PHOTO unset the user cancelled and they return null.
+// PHONE_PHOTO unset the user cancelled and they return null. The app sleeps while they are shown.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -24,7 +24,21 @@ namespace Xamarin.Essentials
 
         public static Task<FileResult> PickPhotoAsync() => Task.FromResult(TakePhoto("PICK"));
 
+        /// <summary>The app sleeps while the camera or the gallery is shown and resumes after it.</summary>
         static FileResult TakePhoto(string prefix)
+        {
+            PhoneSettings.LeaveApp();
+            try
+            {
+                return CopyPhoto(prefix);
+            }
+            finally
+            {
+                PhoneSettings.ReturnToApp();
+            }
+        }
+
+        static FileResult CopyPhoto(string prefix)
         {
             var source = PhoneSettings.Get("PHONE_PHOTO");
             if (source == null)

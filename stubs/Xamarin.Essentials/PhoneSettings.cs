@@ -4,6 +4,7 @@
 // PHONE_NETWORK.
 using System;
 using System.IO;
+using Xamarin.Forms;
 
 namespace Xamarin.Essentials
 {
@@ -30,6 +31,12 @@ namespace Xamarin.Essentials
             var value = Environment.GetEnvironmentVariable(name);
             return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
         }
+
+        /// <summary>The phone leaves the app for another app (camera, gallery, browser): the app sleeps.</summary>
+        public static void LeaveApp() => Application.Current?.SendSleep();
+
+        /// <summary>The user comes back to the app: it resumes.</summary>
+        public static void ReturnToApp() => Application.Current?.SendResume();
 
         /// <summary>Prints what the phone would open, as one line, for the phone host and tests.</summary>
         public static void Announce(string kind, string text)

@@ -6,7 +6,7 @@ namespace SOLVATIA.Mobile.Tests
 {
     /// <summary>
     /// The sign-in jobs from a new install: onboarding, login, the user agreement, a new PIN and
-    /// the unlock, forgot PIN and the silent token refresh.
+    /// the unlock, forgot PIN, the silent token refresh and the lock when the user comes back.
     /// </summary>
     public class SignInJobTests : AppTest
     {
@@ -164,6 +164,22 @@ namespace SOLVATIA.Mobile.Tests
             Assert.DoesNotContain("[not idle", screen);
             Assert.Contains("(LoginPage)", screen);
             Assert.Null(Account());
+        }
+
+        [Fact]
+        public void ComingBackToTheAppAsksForThePinButTheReturnFromTheCameraDoesNot()
+        {
+            Environment.SetEnvironmentVariable("PHONE_PHOTO", MakePhoto("red.png", SkiaSharp.SKColors.Red));
+            ToTasks();
+            Phone.Tap("Photo of the display");
+
+            var screen = Phone.Tap("Thanks");
+            Assert.Contains("(PhotoViewTaskPage)", screen);
+
+            screen = Phone.Away();
+            Assert.Contains("(PinCodePage)", screen);
+            screen = Phone.Type("EnterPinField", Pin);
+            Assert.Contains("(PosSelectionPage)", screen);
         }
 
         private void ToLogin()
