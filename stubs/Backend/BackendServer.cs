@@ -1,5 +1,5 @@
 // Stands in for the app's servers: field-service-api (the /api/pos, /api/activity, /api/geo,
-// /api/webview, /api/notificationhub and /.storage paths) and app-backend (the /.auth sign-in
+// /api/webview and /.storage paths) and app-backend (the /.auth sign-in
 // paths and the api/ list, detail and update paths). Serves the paths, query keys and JSON shapes
 // the app's ApiService, ODataService and AuthorizationService send and read, on data loaded from
 // seed.json and kept in memory.
@@ -42,7 +42,7 @@ namespace SOLVATIA.Backend
 
         static readonly HashSet<string> ReservedKeys = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "skip", "top", "startDate", "endDate", "category", "orderby",
+            "skip", "top", "startDate", "endDate",
         };
 
         readonly WebApplication app;
@@ -56,7 +56,7 @@ namespace SOLVATIA.Backend
         /// The in-memory records, by collection name (User, Contact, Pos, ContactPos, TaskType,
         /// Brand, Setting, PeriodicTask, PeriodicTaskPlan, Notification, Point, TaskReport,
         /// TaskReportFile, Liga, StarPoint, News, NewsRead, RestrictedArea, RegisteredDevice,
-        /// RefreshToken, Upload, WebSession, NotificationHubRegistration) and uploaded files.
+        /// RefreshToken, WebSession) and uploaded files.
         /// </summary>
         public Store Store { get; }
 
@@ -234,10 +234,8 @@ namespace SOLVATIA.Backend
             Get("/api/task-type", ctx => List(ctx, "TaskType"));
             Get("/api/brand", ctx => List(ctx, "Brand"));
             Get("/api/notification", ctx => List(ctx, "Notification", owned: true));
-            Get("/api/notification/{id}", ctx => One("Notification", Route(ctx, "id")));
             Map("PATCH", "/api/notification/{id}", ctx => PatchAsync(ctx, "Notification", Route(ctx, "id")));
             Get("/api/periodic-task", ctx => List(ctx, "PeriodicTask", owned: true));
-            Get("/api/periodic-task/{id}", ctx => One("PeriodicTask", Route(ctx, "id")));
             Map("PATCH", "/api/periodic-task/{id}", ctx => PatchAsync(ctx, "PeriodicTask", Route(ctx, "id")));
             Get("/api/periodic-task-plan", ctx => List(ctx, "PeriodicTaskPlan"));
             Get("/api/point", ctx => List(ctx, "Point", owned: true));
@@ -245,9 +243,7 @@ namespace SOLVATIA.Backend
             Get("/api/task-report/{id}", ctx => One("TaskReport", Route(ctx, "id"), ShapeTaskReport));
             Get("/api/task-report-file", ctx => List(ctx, "TaskReportFile"));
             Get("/api/liga", ctx => List(ctx, "Liga"));
-            Get("/api/liga/{id}", ctx => One("Liga", Route(ctx, "id")));
             Get("/api/star-point", ctx => List(ctx, "StarPoint", owned: true));
-            Get("/api/star-point/{id}", ctx => StarPointsById(Route(ctx, "id")));
             Get("/api/registered-device", ctx => List(ctx, "RegisteredDevice", owned: true));
             Get("/api/contact/posV2", ContactPos);
             Get("/api/contact/news", News);
@@ -268,8 +264,6 @@ namespace SOLVATIA.Backend
             Get("/.storage/files/{id}/{name}", ctx => Download(ctx, Route(ctx, "id")));
             Map("POST", "/api/webview/pointsurl", ctx => WebViewAsync(ctx, "points"));
             Map("POST", "/api/webview/surveyurl", ctx => WebViewAsync(ctx, "survey"));
-            Map("POST", "/api/notificationhub/register", RegisterNotificationHubAsync);
-            Map("DELETE", "/api/notificationhub/register/{id}", ctx => Task.FromResult(UnregisterNotificationHub(Route(ctx, "id"))));
 
             // pages the web views and links open
             Get("/web/{page}", ctx => WebPage(ctx, Route(ctx, "page")));
@@ -282,8 +276,8 @@ namespace SOLVATIA.Backend
         #region Lists, records, PATCH
 
         /// <summary>
-        /// A list page: filtered by the query's keys (a leading "$" only on the paging and ordering
-        /// keys, as in $top; names match the records' properties case-insensitively; idItems
+        /// A list page: filtered by the query's keys (a leading "$" only on the paging keys, as in
+        /// $top; names match the records' properties case-insensitively; idItems
         /// matches Id), by the startDate/endDate bounds (see InWindow), then skip/top. Owned
         /// collections show the caller's records when no ContactId is given.
         /// </summary>
@@ -304,12 +298,6 @@ namespace SOLVATIA.Backend
                 var property = string.Equals(pair.Key, "idItems", StringComparison.OrdinalIgnoreCase) ? "Id" : pair.Key;
                 var wanted = pair.Value.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
                 items = items.Where(x => wanted.Contains(Store.Str(x, property), StringComparer.OrdinalIgnoreCase)).ToList();
-            }
-
-            if (query.TryGetValue("category", out var category) && !string.IsNullOrEmpty(category))
-            {
-                var name = long.TryParse(category, out var number) && NewsCategories.TryGetValue(number, out var n) ? n : category;
-                items = items.Where(x => string.Equals(Store.Str(x, "Category"), name, StringComparison.OrdinalIgnoreCase)).ToList();
             }
 
             var start = query.TryGetValue("startDate", out var s) ? Store.ParseDate(s) : null;
@@ -370,12 +358,6 @@ namespace SOLVATIA.Backend
             {
                 return Results.Content(record.ToJsonString(Store.JsonOptions), "application/json");
             }
-        }
-
-        IResult StarPointsById(string id)
-        {
-            return JsonList(Store["StarPoint"].Where(x => string.Equals(Store.Str(x, "Id"), id, StringComparison.OrdinalIgnoreCase)
-                || string.Equals(Store.Str(x, "ContactId"), id, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>
@@ -737,20 +719,11 @@ namespace SOLVATIA.Backend
                 ContentType = ContentTypeOf(name, file.ContentType),
                 Bytes = ms.ToArray(),
                 IsPrivate = string.Equals(form["IsPrivate"].ToString(), "true", StringComparison.OrdinalIgnoreCase),
-                ContactId = Caller(ctx),
             };
             var url = $"{BaseOf(ctx)}/.storage/files/{stored.Id}/{Uri.EscapeDataString(stored.Name)}";
-            var record = Store.NewRecord();
-            record["Id"] = stored.Id;
-            record["Name"] = stored.Name;
-            record["FileUrl"] = url;
-            record["IsPrivate"] = stored.IsPrivate;
-            record["ContactId"] = stored.ContactId;
-            record["Size"] = stored.Bytes.Length;
             lock (Store.SyncRoot)
             {
                 Store.Files[stored.Id] = stored;
-                Store.Add("Upload", record);
             }
             return Results.Content(new JsonObject { ["FileUrl"] = url }.ToJsonString(Store.JsonOptions), "application/json");
         }
@@ -802,7 +775,6 @@ namespace SOLVATIA.Backend
             var session = Store.NewRecord();
             session["Id"] = Guid.NewGuid().ToString("N");
             session["ContactId"] = contactId;
-            session["Kind"] = kind;
             Store.Add("WebSession", session);
             var data = new JsonObject
             {
@@ -844,40 +816,6 @@ namespace SOLVATIA.Backend
                 html.Append("<p>Point of sale: ").Append(WebUtility.HtmlEncode(ctx.Request.Query["sourceId"].ToString())).Append("</p>");
             html.Append("</body></html>");
             return Results.Content(html.ToString(), "text/html");
-        }
-
-        async Task<IResult> RegisterNotificationHubAsync(HttpContext ctx)
-        {
-            var body = await ReadBodyAsync(ctx);
-            if (body == null)
-                return Results.BadRequest();
-            var registration = Store.NewRecord();
-            var id = Guid.NewGuid().ToString("N");
-            registration["Id"] = id;
-            registration["RegistrationId"] = id;
-            registration["ETag"] = "1";
-            registration["Platform"] = Store.Str(body, "Platform");
-            registration["Handle"] = Store.Str(body, "DeviceToken");
-            registration["Tags"] = body["Tags"]?.DeepClone() ?? new JsonArray();
-            registration["ContactId"] = Caller(ctx);
-            registration["ExpirationTime"] = Store.FormatDate(DateTime.UtcNow.AddDays(90));
-            Store.Add("NotificationHubRegistration", registration);
-            lock (Store.SyncRoot)
-            {
-                return Results.Content(registration.ToJsonString(Store.JsonOptions), "application/json");
-            }
-        }
-
-        IResult UnregisterNotificationHub(string id)
-        {
-            lock (Store.SyncRoot)
-            {
-                var registration = Store.Find("NotificationHubRegistration", id);
-                if (registration == null)
-                    return Results.NotFound();
-                Store["NotificationHubRegistration"].Remove(registration);
-            }
-            return Results.NoContent();
         }
 
         #endregion

@@ -21,7 +21,6 @@ namespace SOLVATIA.Backend
         public string ContentType { get; set; }
         public byte[] Bytes { get; set; }
         public bool IsPrivate { get; set; }
-        public string ContactId { get; set; }
     }
 
     /// <summary>

@@ -10,8 +10,7 @@ namespace Xamarin.Essentials
 {
     public enum BrowserLaunchMode
     {
-        SystemPreferred,
-        External
+        SystemPreferred
     }
 
     public static class Browser
@@ -60,10 +59,7 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown,
         None,
-        Local,
-        ConstrainedInternet,
         Internet
     }
 

@@ -68,19 +68,14 @@ namespace SOLVATIA.Mobile.Tests
         }
 
         [Fact]
-        public void LogOutUnregistersClearsTheAccountAndRestartsAtLogin()
+        public void LogOutClearsTheAccountAndRestartsAtLogin()
         {
             ToMenu();
-            var registration = Store.NewRecord();
-            registration["Id"] = "registration-1";
-            Backend.Store.Add("NotificationHubRegistration", registration);
-            NotificationSettings.NHRegistrationId = "registration-1";
             Assert.Contains("--- popup BottomPopup", Phone.Tap("Log out"));
 
             var screen = Phone.Tap("Confirm");
 
             Assert.Contains("(LoginPage)", screen);
-            Assert.Null(Backend.Store.Find("NotificationHubRegistration", "registration-1"));
             Assert.Null(Account());
             Assert.False(IntroLaunchSettings.IsParticipationRulesConfirmed);
             Assert.Contains("(LoginPage)", StartApp(newInstall: false));

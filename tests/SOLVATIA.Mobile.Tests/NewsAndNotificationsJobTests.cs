@@ -6,8 +6,8 @@ using Xunit;
 namespace SOLVATIA.Mobile.Tests
 {
     /// <summary>
-    /// Issue 13: the interesting pages (news, horoscope, calendar), notifications, the intro
-    /// notification on entering home, and the app opened from a push.
+    /// The interesting pages (news, horoscope, calendar), notifications, their pull to refresh, the
+    /// intro notification on entering home, and the app opened from a push.
     /// </summary>
     public class NewsAndNotificationsJobTests : AppTest
     {

@@ -174,7 +174,7 @@ namespace SOLVATIA.Mobile.Tests
             string session;
             lock (Backend.Store.SyncRoot)
             {
-                session = Store.Str(Backend.Store["WebSession"].Single(s => Store.Str(s, "Kind") == "survey"), "Id");
+                session = Store.Str(Backend.Store["WebSession"].Single(), "Id");
             }
             Assert.Contains($"{{web {Backend.BaseUrl}/web/survey?contactId=contact-1}} (cookie solvatia_session={session})", screen);
         }

@@ -10,7 +10,7 @@ using Xunit;
 namespace SOLVATIA.Mobile.Tests
 {
     /// <summary>
-    /// Issue 12: points history, task summary and details, scan reports, exchange points, stars and
+    /// Points history, task summary and details, scan reports, exchange points, stars and
     /// league, Ploom statistics.
     /// </summary>
     public class PointsJobTests : AppTest

@@ -75,10 +75,10 @@ namespace SOLVATIA.Mobile.Tests
             var contact = Contact("contact-1");
             Assert.Equal("3012345678", Store.Str(contact, "InnNumber"));
             Assert.Equal("NotVerified", Store.Str(contact, "VerificationStatus"));
-            var upload = Backend.Store["Upload"].Single();
-            Assert.Equal(Store.Str(upload, "FileUrl"), Store.Str(contact, "InnFileUrl"));
-            Assert.EndsWith("_INN.jpg", Store.Str(upload, "Name"));
-            Assert.True((bool)upload["IsPrivate"]);
+            var upload = Backend.Store.Files.Values.Single();
+            Assert.Equal($"{Backend.BaseUrl}/.storage/files/{upload.Id}/{Uri.EscapeDataString(upload.Name)}", Store.Str(contact, "InnFileUrl"));
+            Assert.EndsWith("_INN.jpg", upload.Name);
+            Assert.True(upload.IsPrivate);
         }
 
         [Fact]
@@ -112,10 +112,10 @@ namespace SOLVATIA.Mobile.Tests
 
             Assert.Contains("(ProfilePage)", Phone.Tap("Thanks"));
             var contact = Contact("contact-1");
-            var urls = Backend.Store["Upload"].Select(x => Store.Str(x, "FileUrl")).ToList();
-            Assert.Equal(2, urls.Count);
-            Assert.Equal(urls[0], Store.Str(contact, "PassportFile1Url"));
-            Assert.Equal(urls[1], Store.Str(contact, "PassportFile2Url"));
+            var ids = Backend.Store.Files.Keys.ToList();
+            Assert.Equal(2, ids.Count);
+            Assert.Contains($"/.storage/files/{ids[0]}/", Store.Str(contact, "PassportFile1Url"));
+            Assert.Contains($"/.storage/files/{ids[1]}/", Store.Str(contact, "PassportFile2Url"));
             Assert.Equal("NotVerified", Store.Str(contact, "VerificationStatus"));
         }
 

@@ -10,7 +10,7 @@ using Xunit;
 namespace SOLVATIA.Mobile.Tests
 {
     /// <summary>
-    /// Issue 10: the task list, the photo task and the QR scanning task.
+    /// The task list, the photo task (with its retries and a refused camera) and the QR scanning task.
     /// </summary>
     public class TaskJobTests : AppTest
     {

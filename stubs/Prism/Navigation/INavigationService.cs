@@ -14,10 +14,6 @@ namespace Prism.Navigation
 
         Task<INavigationResult> GoBackAsync(INavigationParameters parameters);
 
-        Task<INavigationResult> NavigateAsync(Uri uri);
-
-        Task<INavigationResult> NavigateAsync(Uri uri, INavigationParameters parameters);
-
         Task<INavigationResult> NavigateAsync(string name);
 
         Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);

@@ -103,11 +103,6 @@ namespace Xamarin.CommunityToolkit.ObjectModel
             this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
         }
 
-        public AsyncCommand(Func<T, Task> execute, Func<bool> canExecute, bool allowsMultipleExecutions = true)
-            : this(execute, canExecute == null ? (Func<object, bool>)null : _ => canExecute(), allowsMultipleExecutions)
-        {
-        }
-
         protected override Task ExecuteCore(object parameter) => execute(ConvertParameter(parameter));
 
         static T ConvertParameter(object parameter)

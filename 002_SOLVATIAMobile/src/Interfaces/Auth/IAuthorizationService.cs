@@ -13,7 +13,5 @@ namespace SOLVATIA.Mobile.Interfaces.Auth
         Task<MobileUser> RefreshAsync(MobileUser user);
 
         Task LogoutAsync();
-
-        Task InitializeDataAsync();
     }
 }
