@@ -1,8 +1,8 @@
 // Stands in for the app's servers: field-service-api (the /api/pos, /api/activity, /api/geo,
-// /api/webview and /.storage paths) and app-backend (the /.auth sign-in
-// paths and the api/ list, detail and update paths). Serves the paths, query keys and JSON shapes
-// the app's ApiService, ODataService and AuthorizationService send and read, on data loaded from
-// seed.json and kept in memory.
+// /api/webview and /.storage paths) and app-backend (the /.auth sign-in paths and the api/ list,
+// detail and update paths). Serves the paths, query keys and JSON shapes the app's ApiService,
+// ODataService and AuthorizationService send and read, on data loaded from seed.json and kept in
+// memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -277,9 +277,9 @@ namespace SOLVATIA.Backend
 
         /// <summary>
         /// A list page: filtered by the query's keys (a leading "$" only on the paging keys, as in
-        /// $top; names match the records' properties case-insensitively; idItems
-        /// matches Id), by the startDate/endDate bounds (see InWindow), then skip/top. Owned
-        /// collections show the caller's records when no ContactId is given.
+        /// $top; names match the records' properties case-insensitively; idItems matches Id), by
+        /// the startDate/endDate bounds (see InWindow), then skip/top. Owned collections show the
+        /// caller's records when no ContactId is given.
         /// </summary>
         IResult List(HttpContext ctx, string collection, bool owned = false, Func<JsonObject, JsonObject> shape = null)
         {

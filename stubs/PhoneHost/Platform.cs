@@ -444,11 +444,12 @@ namespace PhoneHost
 
     /// <summary>
     /// The app's isolated storage (Xamarin.Forms keeps its web image cache there): a folder in the
-    /// phone's folder. No renderer loads the images, so the screen shows them by address.
+    /// phone's folder (PHONE_HOME, which Phone.PrepareHome has set). No renderer loads the images,
+    /// so the screen shows them by address.
     /// </summary>
     sealed class AppStorage : IIsolatedStorageFile
     {
-        static string PathOf(string path) => Path.Combine(Environment.GetEnvironmentVariable("PHONE_HOME") ?? ".phone", "isolated", path);
+        static string PathOf(string path) => Path.Combine(Environment.GetEnvironmentVariable("PHONE_HOME"), "isolated", path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(PathOf(path)));
 

@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Essentials (Browser, PhoneDialer, Clipboard, Connectivity): what the phone
 // would open or copy is printed as one line ("[browser] URL", "[dialer] NUMBER",
-// "[clipboard] TEXT"); the app sleeps while the browser is shown. PHONE_DIALER=none: the phone has no dialer. PHONE_NETWORK=none: the phone
-// has no connection; otherwise the internet is reachable.
+// "[clipboard] TEXT"); the app sleeps while the browser is shown. PHONE_DIALER=none: the phone
+// has no dialer. PHONE_NETWORK=none: the phone has no connection; otherwise the internet is
+// reachable.
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

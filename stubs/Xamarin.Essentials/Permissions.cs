@@ -29,8 +29,8 @@ namespace Xamarin.Essentials
             public virtual Task<PermissionStatus> RequestAsync() => Task.FromResult(Answer());
 
             PermissionStatus Answer() =>
-                (PhoneSettings.Get("PHONE_PERMISSIONS") ?? string.Empty).Split(',')
-                    .Any(name => string.Equals(name.Trim(), "deny", StringComparison.OrdinalIgnoreCase) || string.Equals(name.Trim(), GetType().Name, StringComparison.OrdinalIgnoreCase))
+                (PhoneSettings.Get("PHONE_PERMISSIONS") ?? string.Empty).Split(',').Select(name => name.Trim())
+                    .Any(name => string.Equals(name, "deny", StringComparison.OrdinalIgnoreCase) || string.Equals(name, GetType().Name, StringComparison.OrdinalIgnoreCase))
                     ? PermissionStatus.Denied
                     : PermissionStatus.Granted;
         }
