@@ -5,7 +5,11 @@ using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Services.Auth;
 using SkiaSharp;
 using System;
+using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -127,6 +131,31 @@ namespace SOLVATIA.Mobile.Tests
         protected static Models.MobileUser Account()
         {
             return AccountProvider.RetrieveAccountFromSecureStoreAsync().GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Watches the Items list of the shown page's view model; the returned function tells how
+        /// many of its changes were raised off the UI thread, where a phone's bound list must not
+        /// change.
+        /// </summary>
+        protected Func<int> WatchItemsOffUiThread()
+        {
+            var page = Phone.App.MainPage.Navigation.ModalStack.LastOrDefault(p => !(p is Rg.Plugins.Popup.Pages.PopupPage)) ?? Phone.App.MainPage;
+            while (page is IPageContainer<Page> container)
+            {
+                page = container.CurrentPage;
+            }
+
+            var items = (INotifyCollectionChanged)page.BindingContext.GetType().GetProperty("Items").GetValue(page.BindingContext);
+            var offUi = 0;
+            items.CollectionChanged += (sender, e) =>
+            {
+                if (Device.IsInvokeRequired)
+                {
+                    Interlocked.Increment(ref offUi);
+                }
+            };
+            return () => offUi;
         }
 
         /// <summary>A small PNG of one colour in the phone's folder, for PHONE_PHOTO; returns its path.</summary>

@@ -22,11 +22,17 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("New season of the program", screen);
             Assert.Contains("(img https://images.example/news/new-season.jpg)", screen);
 
-            // Pull to refresh loads what the server added.
-            AddCopy("News", "news-1", "Title", "Spring season");
+            // Pull to refresh loads what the server added; scrolling shows the rest.
+            for (var i = 0; i < 10; i++)
+            {
+                AddCopy("News", "news-1", "Title", $"Spring season {i}");
+            }
             screen = Phone.Pull();
-            Assert.Contains("Spring season", screen);
-            Assert.Contains("New season of the program", screen);
+            Assert.Contains("Spring season 0", screen);
+            Assert.DoesNotContain("11) ", screen);
+            var offUiThread = WatchItemsOffUiThread();
+            Assert.Contains("11) ", Phone.Scroll());
+            Assert.Equal(0, offUiThread());
 
             screen = Phone.Tap("New season of the program");
             Assert.Contains("(NewsItemPage)", screen);
@@ -45,23 +51,35 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Tips for a tidy shelf", screen);
 
             Phone.Tap("back");
+            for (var i = 0; i < 10; i++)
+            {
+                AddCopy("News", "news-4", "Location", $"Lviv {i}");
+            }
             screen = Phone.Tap("Calendar");
             Assert.Contains("(CalendarPage)", screen);
             Assert.Contains("Events near your point of sale", screen);
             Assert.Contains("2:Kyiv", screen);
             Assert.Contains("1) (img https://images.example/posters/street-festival.jpg)", Phone.Pull());
+            offUiThread = WatchItemsOffUiThread();
+            Assert.Contains("11) ", Phone.Scroll());
+            Assert.DoesNotContain("2) ", Phone.Type("#1", "Kyiv"));
+            Assert.Equal(0, offUiThread());
         }
 
         [Fact]
         public void UnreadNotificationRedsTheBellAndOpeningItMarksItRead()
         {
+            // Sent late in a local day, with a +03:00 offset: it shows under that local day.
+            var day = DateTime.Today.AddDays(-3);
+            var sent = new DateTimeOffset(day.AddHours(23).AddMinutes(30));
+            Backend.Store.Find("Notification", "notification-2")["CreatedAt"] = sent.ToOffset(TimeSpan.FromHours(3)).ToString("o");
             var screen = ToHome();
             Assert.Contains("notification_important_red.png", screen);
 
             screen = Phone.Tap("notification_important_red.png");
             Assert.Contains("(NotificationsPage)", screen);
             Assert.Contains("1) (img ovalBlue.png)", screen);
-            Assert.Contains("Program news", screen);
+            Assert.Contains($"Program news\n   {day:dd.MM.yyyy}\n", screen);
 
             AddCopy("Notification", "notification-2", "Title", "Holiday hours");
             screen = Phone.Pull();
@@ -139,7 +157,7 @@ namespace SOLVATIA.Mobile.Tests
         private void AddCopy(string collection, string id, string field, string value)
         {
             var copy = (System.Text.Json.Nodes.JsonObject)Backend.Store.Find(collection, id).DeepClone();
-            copy["Id"] = id + "-copy";
+            copy["Id"] = $"{id}-{value}";
             copy[field] = value;
             Backend.Store.Add(collection, copy);
         }

@@ -50,8 +50,10 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Borealis Red 20", screen);
             Assert.DoesNotContain("Cirrus Classic 20", screen);
 
+            var offUiThread = WatchItemsOffUiThread();
             screen = Phone.Tap("Borealis Red 20");
             Assert.Contains("(img absent)", screen);
+            Assert.Equal(0, offUiThread());
             screen = Phone.Tap(AllAvailable);
             Assert.Contains("Упс! Точно всі SKU в наявності?", screen);
             screen = Phone.Tap("Перевірити список");

@@ -38,6 +38,9 @@ namespace SOLVATIA.Mobile.Tests
         [Fact]
         public void PointsTabShowsHistoryByDayAndMonthAndOpensTheSummaryOfACredit()
         {
+            // The server sends this credit's time with a +02:00 offset: it shows in local time.
+            var credited = new DateTimeOffset(DateTime.Today.AddDays(-5).AddHours(10).AddMinutes(47));
+            Backend.Store.Find("Point", "point-3")["CreatedAt"] = credited.ToOffset(TimeSpan.FromHours(2)).ToString("o");
             ToHome();
 
             var screen = Until(() => Phone.Tap("Rewards"), "Welcome bonus");
@@ -46,6 +49,7 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Welcome bonus", screen);
             Assert.Contains("+300", screen);
             Assert.Contains("-100", screen);
+            Assert.Contains("+15\n   10:47", screen);
 
             screen = Until(() => Phone.Tap("By month"), "+50");
             Assert.Contains("-100", screen);
@@ -100,6 +104,15 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Scan information (DeclinedPointsDetailsPage)", screen);
             Assert.Contains("1. Cirrus Menthol 20", screen);
             Assert.Contains("Brand not in the task", screen);
+
+            // A report of the (unplanned) scanning task opens its details too.
+            Phone.Back();
+            Phone.Back();
+            screen = Until(() => Phone.Pick(1), "(ScanReportSummaryPage)");
+            Assert.Contains("Scans sent: 5", screen);
+            Assert.Contains("(AcceptedPointsDetailsPage)", Until(() => Phone.Tap("Accepted"), "(AcceptedPointsDetailsPage)"));
+            Phone.Back();
+            Assert.Contains("(DeclinedPointsDetailsPage)", Until(() => Phone.Tap("Declined"), "(DeclinedPointsDetailsPage)"));
         }
 
         [Fact]

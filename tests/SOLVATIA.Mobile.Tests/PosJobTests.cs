@@ -148,6 +148,14 @@ namespace SOLVATIA.Mobile.Tests
             Assert.Contains("Koval", screen);
             Assert.Contains("P-100001", screen);
             Assert.Contains("P-100002", screen);
+
+            // The chosen point of sale is no longer the user's: the others are still listed.
+            Backend.Store["ContactPos"].Remove(Backend.Store.Find("ContactPos", "cp-1"));
+            Phone.Back();
+            Phone.Tap("My points");
+            screen = Phone.Tap("Points of sale");
+            Assert.Contains("1) 5 Khreshchatyk St, Kyiv (Mini Market Corner)", screen);
+            Assert.DoesNotContain("Kiosk Central", screen);
         }
 
         [Fact]

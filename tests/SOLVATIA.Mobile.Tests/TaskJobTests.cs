@@ -32,8 +32,10 @@ namespace SOLVATIA.Mobile.Tests
             Assert.DoesNotContain("11) ", screen);
             Assert.True(screen.IndexOf("Photo of the display") < screen.IndexOf("Check the shelf"));
 
+            var offUiThread = WatchItemsOffUiThread();
             screen = Phone.Scroll();
             Assert.Contains("11) ", screen);
+            Assert.Equal(0, offUiThread());
             Assert.Contains("Scan the packs (last week)", screen);
 
             screen = Phone.Tap("Photo of the display");
@@ -45,6 +47,22 @@ namespace SOLVATIA.Mobile.Tests
             screen = Phone.Tap("Check the shelf");
             Assert.Contains("(OOSCheckPage)", screen);
             Assert.Contains("(img ic_task_soon_expired_emoji.png)", screen);
+        }
+
+        [Fact]
+        public void TasksAndPlansStayStoredWhenTheServerCannotBeReached()
+        {
+            ToHome();
+            Backend.StopAsync().GetAwaiter().GetResult();
+
+            // The tab's first visit refreshes from the server, which fails; the next shows the
+            // stored tasks, with the plan counts of the planned scanning.
+            Assert.Contains("No tasks", TapPastTip("Tasks"));
+            Phone.Tap("Home");
+            var screen = Phone.Tap("Tasks");
+
+            Assert.Contains("Photo of the display", screen);
+            Assert.Contains("0/50", screen);
         }
 
         [Fact]

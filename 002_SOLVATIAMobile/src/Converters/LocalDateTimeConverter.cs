@@ -16,8 +16,8 @@ if (!(value is DateTimeOffset dtOffset))
 return null;
 }
 
-// DateTime drops the offset and leaves Kind Unspecified, which ToLocalTime treats as UTC.
-DateTime dateTime = dtOffset.DateTime;
+// UtcDateTime keeps the instant (Kind Utc), so ToLocalTime shifts it by the device's zone only.
+DateTime dateTime = dtOffset.UtcDateTime;
 
 if (!(parameter is string format) || string.IsNullOrEmpty(format))
 {

@@ -17,7 +17,7 @@ if (!(value is DateTimeOffset dtOffset))
 return null;
 }
 
-DateTime dateTime = dtOffset.DateTime.ToLocalTime();
+DateTime dateTime = dtOffset.LocalDateTime;
 // Today and yesterday come from the device clock at the moment of conversion. The label does not
 // change at midnight until the binding refreshes.
 DateTime todayDate = DateTime.Now.Date;

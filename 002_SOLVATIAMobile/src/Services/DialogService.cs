@@ -92,7 +92,11 @@ namespace SOLVATIA.Mobile.Services
             // Messages can arrive from any thread, and the toast must be shown on the UI thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await PrismApplicationBase.Current.MainPage?.DisplayToastAsync(toastOptions);
+                // Before the first page is set there is no page to show it on, so it is dropped.
+                if (PrismApplicationBase.Current.MainPage != null)
+                {
+                    await PrismApplicationBase.Current.MainPage.DisplayToastAsync(toastOptions);
+                }
             });
         }
 

@@ -205,7 +205,10 @@ namespace SOLVATIA.Mobile.Services
             {
                 var periodicTaskPlansPage = await InvokeApiAsync<ICollection<PeriodicTaskPlan>>("api/periodic-task-plan?idItems=" + id, HttpMethod.Get);
 
-                periodicTaskPlans.AddRange(periodicTaskPlansPage);
+                if (periodicTaskPlansPage != null)
+                {
+                    periodicTaskPlans.AddRange(periodicTaskPlansPage);
+                }
             }
 
             return periodicTaskPlans;

@@ -248,8 +248,8 @@ namespace SOLVATIA.Mobile.Services
 
         private async Task<ICollection<PeriodicTaskPlan>> GetPeriodicTaskPlanItemsAsync(ICollection<string> idItems)
         {
-            // Always forces a refresh, so each call clears the whole plan table and replaces it
-            // with only the requested plans. If the id list is empty, the table is still cleared.
+            // Always forces a refresh, so each successful fetch replaces the whole plan table with
+            // only the requested plans. If the id list is empty, the table is still cleared.
             return await GetAllFromStoreOrRemoteAsync(() => GetRemotePeriodicTaskPlanItemsAsync(idItems), true);
         }
 
@@ -603,14 +603,9 @@ namespace SOLVATIA.Mobile.Services
         {
             try
             {
-                // The table is cleared before the fetch. If the fetch then fails and returns null,
-                // the cache stays empty and null is returned, so a forced refresh while offline
-                // loses the previously cached rows.
-                if (forceRefresh)
-                {
-                    await SQLiteDatabaseService.Current.DeleteAllAsync<T>();
-                }
-                var localData = await SQLiteDatabaseService.Current.Table<T>().ToListAsync();
+                // A forced refresh skips the local rows and replaces them only once the fetch has
+                // succeeded. If it fails and returns null, the cached rows stay for the next call.
+                var localData = forceRefresh ? null : await SQLiteDatabaseService.Current.Table<T>().ToListAsync();
                 if (localData != null && localData.Count > 0)
                 {
                     return localData;
@@ -620,6 +615,10 @@ namespace SOLVATIA.Mobile.Services
                 var remoteData = await fetch();
                 if (remoteData != null)
                 {
+                    if (forceRefresh)
+                    {
+                        await SQLiteDatabaseService.Current.DeleteAllAsync<T>();
+                    }
                     await SQLiteDatabaseService.Current.InsertOrReplaceRangeAsync(remoteData);
                 }
                 return remoteData;

@@ -41,8 +41,8 @@ namespace SOLVATIA.Mobile.ViewModels
         public override void OnAppearing()
         {
             base.OnAppearing();
-            // Not awaited; a failed unread-count request leaves IsRunning set, which blocks the
-            // call and notification commands afterwards.
+            // Not awaited; a failed unread-count request counts as 0, so IsRunning is reset after
+            // it as well.
             InitializeNotificationImageAsync();
         }
 

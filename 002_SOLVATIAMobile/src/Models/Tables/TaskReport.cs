@@ -1,4 +1,5 @@
 using SOLVATIA.Mobile.Models.Common;
+using SQLite;
 
 namespace SOLVATIA.Mobile.Models.Tables
 {
@@ -21,8 +22,9 @@ namespace SOLVATIA.Mobile.Models.Tables
 
         /// <summary>
         /// Navigation to the task object; SQLite-net maps only simple column types, so this needs
-        /// its own loading.
+        /// its own loading and is left out of the table.
         /// </summary>
+        [Ignore]
         public PeriodicTask PeriodicTask { get; set; }
 
         #endregion

@@ -153,7 +153,7 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                 IsRunning = true;
 
                 // Contact figures load in the background and are not awaited; IsRunning can drop
-                // back before they arrive, and their failures never reach the catch below.
+                // back before they arrive, and their failures are logged by the continuation.
                 _ = Task.Run(async () =>
                 {
                     Contact contact = await ApiService.GetContactAsync(forceRefresh);
@@ -171,7 +171,7 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                         ShowStars = Stars > 0;
                     else
                         ShowStars = Stars >= 0;
-                });
+                }).ContinueWith(t => Logger.Report(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
 
                 // IsAtWork is copied from GlobalSettings only on activation, so a change made
                 // while the tab stays open takes effect on the next activation.

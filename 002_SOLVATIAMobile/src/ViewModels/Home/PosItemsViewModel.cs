@@ -99,18 +99,21 @@ namespace SOLVATIA.Mobile.ViewModels.Home
                 {
                     var currentPos = JsonConvert.DeserializeObject<PosDto>(GlobalSettings.CurrentPos);
                     Items.Clear();
-                    // First throws when the stored outlet is missing from the fetched list. The
-                    // catch logs it, and Items stays cleared.
-                    Items.Add(posItems.First(x=> x.Id == currentPos.Id));
+                    // The stored outlet leads the list while the fetched list still holds it; the
+                    // others follow either way.
+                    var current = posItems.FirstOrDefault(x=> x.Id == currentPos.Id);
+                    if (current != null)
+                    {
+                        Items.Add(current);
+                    }
                     // Grouping by Number keeps the first outlet of each number in source order.
-                    // With entries A(1), B(1), C(2), this yields A and C.
+                    // With entries A(1), B(1), C(2), this yields A and C. Other outlets with the
+                    // current outlet's number are left out, so that number appears once.
                     var posItemsList = posItems
-                       .Where(x => x.Id!= currentPos.Id)
+                       .Where(x => x.Id!= currentPos.Id && (current == null || x.Number != current.Number))
                        .GroupBy(item => item.Number)
                        .Select(group => new { Key = group.Key, Items = group.ToList() })
                        .ToList();
-                    // Duplicates of the current outlet's number that have other Ids stay in this
-                    // list, so that number can appear twice.
                     Items.AddRange(posItemsList.Select(x=>x.Items.First()));
                 }
                 else

@@ -97,9 +97,8 @@ namespace SOLVATIA.Mobile.ViewModels.News
 
             IsRunning = true;
 
-            // Items is replaced from a worker thread, which raises collection changes off the UI
-            // thread.
-            await Task.Run(() =>
+            // Items is bound to the list, so it is replaced on the UI thread.
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 Items.ReplaceRange(GetItemsByFilter());
             });
@@ -177,7 +176,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
 
             IsRunning = true;
 
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 Items.AddRange(GetItemsByFilter().Skip(Items.Count).Take(10).ToList());
 

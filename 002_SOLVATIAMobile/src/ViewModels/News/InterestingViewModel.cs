@@ -52,8 +52,8 @@ namespace SOLVATIA.Mobile.ViewModels.News
             // A quarter of the main page height, e.g. 800 gives cards 200 high; the size is taken
             // once and does not follow later layout changes.
             CardHeight = Application.Current.MainPage.Height * coefficientRelativeToScreenHeight;
-            // Half the page width divided by display density, e.g. 720 / 2 / 2.0 gives 180.
-            CardWidth = Application.Current.MainPage.Width / 2 / DeviceDisplay.MainDisplayInfo.Density;
+            // Half the page width, which is already in device-independent units, e.g. 360 gives 180.
+            CardWidth = Application.Current.MainPage.Width / 2;
 
             SelectCommand = new AsyncCommand<NewsCategoryType>(x => SelectAsync(x));
         }

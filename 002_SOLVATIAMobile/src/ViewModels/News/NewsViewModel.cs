@@ -139,7 +139,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
 
             IsRunning = true;
 
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 Items.AddRange(ItemsSource.Skip(Items.Count).Take(10));
 

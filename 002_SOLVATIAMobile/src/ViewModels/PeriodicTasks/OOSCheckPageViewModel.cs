@@ -186,7 +186,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
             IsRunning = true;
             ShowLoading();
 
-            await Task.Run(() =>
+            await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
             {
                 // The group is found by the first word of the name, the same key RefreshAsync
                 // groups by. First throws if no group matches.
@@ -351,7 +351,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
             {
                 ImageSource = "ic_error_emoji.png",
                 ContentTitle = Translation.OopsTitle,
-                ContentMessage = Translation.QrScanningFailedMessage,
+                ContentMessage = Translation.SmthWentWrongMessage,
                 ButtonTitle = Translation.TryAgainTitile,
                 ButtonCommand = retryButtonCommand,
                 CloseCommand = retryButtonCommand

@@ -24,9 +24,11 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
         public async Task OpenSurveyAsync()
         {
-            // Only checks IsRunning and never sets it, so rapid taps can each start navigation.
+            // Set while the survey opens, so rapid taps start one navigation.
             if (IsRunning)
                 return;
+
+            IsRunning = true;
 
             var navigationParameters = new NavigationParameters
             {
@@ -34,6 +36,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
             };
 
             await NavigationService.TryNavigateModallyAsync(nameof(Views.Tasks.SurveyPage), navigationParameters);
+            IsRunning = false;
         }
     }
 }

@@ -126,6 +126,12 @@ namespace SOLVATIA.Mobile.ViewModels.PinCode
                 await OpenNextPageAsync();
                 
             }
+            catch(FeatureNotEnabledException ex)
+            {
+                Logger.Report(ex);
+
+                await ShowLocationServiceNotAvailableAccessPopupAsync();
+            }
             catch (Exception ex)
             {
                 Logger.Report(ex);

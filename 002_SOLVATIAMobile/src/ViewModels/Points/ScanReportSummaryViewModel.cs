@@ -134,9 +134,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 return;
             }
 
-            // Scan task reports have no accepted or declined details page, so both detail commands
-            // do nothing for them.
-            if (TaskType.Type == Common.Enums.TaskType.Scanning)
+            // The details pages list the codes of a scan report, so both detail commands open them
+            // only for the scanning task types.
+            if (TaskType.Type != Common.Enums.TaskType.Scanning && TaskType.Type != Common.Enums.TaskType.PlannedScanning)
             {
                 return;
             }
@@ -183,7 +183,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 return;
             }
 
-            if (TaskType.Type == Common.Enums.TaskType.Scanning)
+            if (TaskType.Type != Common.Enums.TaskType.Scanning && TaskType.Type != Common.Enums.TaskType.PlannedScanning)
             {
                 return;
             }

@@ -129,6 +129,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 // Cleared before the request, so a failed or null response leaves the list empty
                 // and IsCollectionEmpty becomes true.
                 Items.Clear();
+                ItemsCount = 0;
 
                 var items = await ApiService.GetTaskReportItemsAsync();
                 if (items == null) return;
@@ -156,7 +157,6 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                         }
                         group.Add(item);
 
-                        // Never reset between refreshes, so it keeps growing across reloads.
                         ItemsCount++;
                     }
                 }

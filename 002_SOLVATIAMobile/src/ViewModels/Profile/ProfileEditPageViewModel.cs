@@ -5,6 +5,7 @@ using SOLVATIA.Mobile.Extensions;
 using SOLVATIA.Mobile.Localization;
 using SOLVATIA.Mobile.Models;
 using SOLVATIA.Mobile.Models.Tables;
+using SOLVATIA.Mobile.Services;
 using SOLVATIA.Mobile.Validations;
 using SOLVATIA.Mobile.Validations.Rules;
 using SOLVATIA.Mobile.Views.Popups;
@@ -162,9 +163,10 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
             }
             catch (Exception ex)
             {
-                // A failed fetch or navigation is only logged; the user stays on this screen with
-                // no popup.
+                // A failed fetch or navigation is logged and told in a toast; the user stays on
+                // this screen.
                 Logger.Report(ex);
+                MessagingService.Instance.SendMessage("TOAST_MESSAGE", Tuple.Create(Translation.SmthWentWrongMessage, true));
             }
             finally
             {

@@ -209,14 +209,16 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                 return;
             }
 
+            IsRunning = true;
             var parameters = new NavigationParameters
             {
                 { nameof(Contact), Contact }
             };
 
-            // Unlike EditProfileDataAsync, IsRunning is not set here, so repeated taps are not
-            // blocked while this navigation is in progress.
+            // As in EditProfileDataAsync, IsRunning blocks repeated taps while this navigation is
+            // in progress.
             await NavigationService.TryNavigateModallyAsync("ProfileSelectDocumentMainPage", parameters, useModalNavigationPage: false);
+            IsRunning = false;
         }
     }
 }

@@ -140,13 +140,17 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     Contact.InnFileUrl = innPhotoUrl;
 
                     // The object names the fields to send in the update; only these members of
-                    // Contact are sent.
+                    // Contact are sent. The service answers 0 when the update failed.
                     var c = new { Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName,
                         Contact.InnNumber, Contact.Birthday, Contact.VerificationStatus, Contact.InnFileUrl };
-                    await ApiService.UpdateContactAsync(Contact, c);
+                    if (await ApiService.UpdateContactAsync(Contact, c) == 0)
+                    {
+                        await ShowFailedPopupAsync();
+                        return;
+                    }
 
                     await DataSaveSuccessAsync(isInn: true);
-                    // The path is cleared only after the success navigation. If the update or
+                    // The path is cleared only after the success navigation. If the update fails or
                     // navigation throws, the path remains and the next save uploads again.
                     GlobalSettings.InnPhotoPath = null;
 
@@ -201,7 +205,11 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
 
                     var c = new { Contact.Gender, Contact.FirstName, Contact.LastName, Contact.MiddleName, Contact.InnNumber,
                         Contact.Birthday, Contact.VerificationStatus, Contact.PassportFile1Url, Contact.PassportFile2Url };
-                    await ApiService.UpdateContactAsync(Contact, c);
+                    if (await ApiService.UpdateContactAsync(Contact, c) == 0)
+                    {
+                        await ShowFailedPopupAsync();
+                        return;
+                    }
 
                     await DataSaveSuccessAsync(isInn: false);
                     GlobalSettings.PassportFrontPhotoPath = null;
@@ -217,9 +225,10 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
             catch (Exception ex)
             {
                 // Any exception, including a missing photo file, cancels outstanding requests and
-                // is only logged, so the user sees no error popup in this case.
+                // shows the failure popup.
                 CancelNetworkRequests();
                 Logger.Report(ex);
+                await ShowFailedPopupAsync();
             }
             finally
             {

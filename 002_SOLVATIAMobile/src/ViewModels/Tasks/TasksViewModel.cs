@@ -291,7 +291,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 
 			IsRunning = true;
 
-			await Task.Run(() =>
+			await Device.InvokeOnMainThreadAsync(() =>
 			{
 				// Adds the next 10 items after the ones already shown. For example, with 25
 				// sources and 20 shown, only 5 are added.

@@ -31,7 +31,7 @@ namespace SOLVATIA.Mobile.Views.Popups
 
         protected override bool OnBackgroundClicked()
         {
-            if(onCloseCommand.CanExecute(null))
+            if(onCloseCommand?.CanExecute(null) == true)
             {
                 onCloseCommand.Execute(null);
             }

@@ -13,6 +13,14 @@ namespace SOLVATIA.Mobile.Views.Tasks
         public SurveyPage()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Subscribed while the page is shown, so a return to the same page listens again.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
             MessagingCenter.Subscribe<object>(this, "UpdateWebView", (_) =>
             {
                 Device.BeginInvokeOnMainThread(() =>

@@ -15,7 +15,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
         public static readonly BindableProperty PeriodicTaskProperty
          = BindableProperty.Create(nameof(PeriodicTask),
                                    typeof(PeriodicTask),
-                                   typeof(PloomSiteCard),
+                                   typeof(PloomPhoneCard),
                                    null,
                                    BindingMode.TwoWay,
                                    propertyChanged: TaskChanged);

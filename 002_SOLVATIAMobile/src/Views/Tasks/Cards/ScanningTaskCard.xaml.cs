@@ -120,7 +120,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
                 // The ring appears only for planned scanning tasks.
                 if (taskType == null || taskType.Type != TaskTypeEnum.PlannedScanning)
                 {
-                    doubleCircleProcessBar.IsVisible = false;
+                    Device.BeginInvokeOnMainThread(() => doubleCircleProcessBar.IsVisible = false);
                     return;
                 }
 
