@@ -100,6 +100,9 @@ namespace PhoneHost
         /// <summary>The running app.</summary>
         public Application App { get; private set; }
 
+        /// <summary>The page on the screen under any popup: the current page of its innermost container.</summary>
+        public Page CurrentPage => _ui.Invoke(() => PhoneHost.Screen.Chain(PhoneHost.Screen.BasePage(App.MainPage, out _)).Last());
+
         internal AlertState Alert
         {
             get

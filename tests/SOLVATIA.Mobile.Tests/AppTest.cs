@@ -7,7 +7,6 @@ using SkiaSharp;
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using Xamarin.Forms;
 using Xunit;
@@ -140,12 +139,7 @@ namespace SOLVATIA.Mobile.Tests
         /// </summary>
         protected Func<int> WatchItemsOffUiThread()
         {
-            var page = Phone.App.MainPage.Navigation.ModalStack.LastOrDefault(p => !(p is Rg.Plugins.Popup.Pages.PopupPage)) ?? Phone.App.MainPage;
-            while (page is IPageContainer<Page> container)
-            {
-                page = container.CurrentPage;
-            }
-
+            var page = Phone.CurrentPage;
             var items = (INotifyCollectionChanged)page.BindingContext.GetType().GetProperty("Items").GetValue(page.BindingContext);
             var offUi = 0;
             items.CollectionChanged += (sender, e) =>

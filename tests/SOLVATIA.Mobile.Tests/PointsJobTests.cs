@@ -123,8 +123,7 @@ namespace SOLVATIA.Mobile.Tests
             var screen = Until(() => Phone.Tap("Exchange points"), "{web ");
             Assert.Contains($"{{web {Backend.BaseUrl}/web/points?contactId=contact-1}}", screen);
             var session = Backend.Store["WebSession"].Single();
-            var top = Phone.App.MainPage.Navigation.ModalStack.Last();
-            var page = (OutputPointsPage)((top as NavigationPage)?.CurrentPage ?? top);
+            var page = (OutputPointsPage)Phone.CurrentPage;
             var webView = page.FindByName<WebView>("wabViewComponent");
             var cookie = webView.Cookies.GetCookies(new Uri(Backend.BaseUrl + "/web/points")).Cast<Cookie>().Single();
             Assert.Equal(Store.Str(session, "Id"), cookie.Value);
