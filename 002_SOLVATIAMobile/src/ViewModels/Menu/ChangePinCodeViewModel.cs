@@ -140,7 +140,9 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
             }
             catch (Exception ex)
             {
+                // The PIN stays unchanged; the user is told so in a toast.
                 Logger.Report(ex);
+                Services.MessagingService.Instance.SendMessage("TOAST_MESSAGE", Tuple.Create(Localization.Translation.SmthWentWrongMessage, true));
             }
             finally
             {
