@@ -32,7 +32,7 @@ namespace SOLVATIA.Mobile.Controls
             "PinLength",
             typeof(int),
             typeof(ColoredEntry),
-            4);
+            Constants.PinCodeLength);
 
         /// <summary>
         /// Defaults to null, so no PIN is held until a binding or caller sets one.

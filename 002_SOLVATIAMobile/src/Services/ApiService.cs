@@ -25,18 +25,18 @@ namespace SOLVATIA.Mobile.Services
         public Task<ICollection<PosDto>> FindNearestPosItemsAsync(double latitude, double longitude, double radius)
         {
             var nearestPos = new NearestPosDto { Latitude = latitude, Longitude = longitude, Radius = radius };
-            return InvokeApiAsync<ICollection<PosDto>, NearestPosDto>("/api/pos/nearest", HttpMethod.Post, nearestPos);
+            return InvokeApiAsync<ICollection<PosDto>, NearestPosDto>(Constants.GetNearestPosApiEndpoint, HttpMethod.Post, nearestPos);
         }
 
         public Task<ICollection<ContactResultDto>> GetPosContactItemsAsync(string posId)
         {
-            return InvokeApiAsync<ICollection<ContactResultDto>>($"/api/pos/contacts/{posId}", HttpMethod.Get);
+            return InvokeApiAsync<ICollection<ContactResultDto>>($"{Constants.GetPosContactsApiEndpoint}/{posId}", HttpMethod.Get);
         }
 
         public Task<QrCodeActivityResultDto> CreateQrCodeReportAsync(string periodicTaskId, ICollection<string> qrCodeItems)
         {
             var qrCodeActivity = new QrCodeActivityDto { PeriodicTaskId = periodicTaskId, QrCodeItems = qrCodeItems };
-            return InvokeApiAsync<QrCodeActivityResultDto, QrCodeActivityDto>("/api/activity/qrcode", HttpMethod.Post, qrCodeActivity);
+            return InvokeApiAsync<QrCodeActivityResultDto, QrCodeActivityDto>(Constants.CreateQrCodeReportApiEndpoint, HttpMethod.Post, qrCodeActivity);
         }
 
         public Task<OOSCheckActivityResultDto> CreateOOSCheckReportAsync(string periodicTaskId, ICollection<BrandItem> collection)
@@ -51,13 +51,13 @@ namespace SOLVATIA.Mobile.Services
                 }).ToList()
             };
 
-            return InvokeApiAsync<OOSCheckActivityResultDto, OOSCheckActivityDto>("/api/activity/ooscheck", HttpMethod.Post, oosCheckActivity);
+            return InvokeApiAsync<OOSCheckActivityResultDto, OOSCheckActivityDto>(Constants.CreateOOSCheckReportApiEndpoint, HttpMethod.Post, oosCheckActivity);
         }
 
         public async Task<string> CreatePhotoReportAsync(string periodicTaskId, ICollection<string> photoUrlItems)
         {
             var photoActivity = new PhotoActivityDto { PeriodicTaskId = periodicTaskId, PhotoUrlItems = photoUrlItems };
-            var qrCodeActivityResult = await InvokeApiAsync<PhotoActivityResultDto, PhotoActivityDto>("/api/activity/photo", HttpMethod.Post, photoActivity);
+            var qrCodeActivityResult = await InvokeApiAsync<PhotoActivityResultDto, PhotoActivityDto>(Constants.CreatePhotoReportApiEndpoint, HttpMethod.Post, photoActivity);
             // A null result or a null or empty TaskReportId both give string.Empty, so callers
             // never receive null.
             return string.IsNullOrEmpty(qrCodeActivityResult?.TaskReportId) ? string.Empty : qrCodeActivityResult.TaskReportId;
@@ -76,7 +76,7 @@ namespace SOLVATIA.Mobile.Services
                 content.Add(new StringContent(blobFile.IsPrivate.ToString()), "IsPrivate");
                 // The multipart body goes through the untyped overload, so no JSON serialization
                 // happens; only the response string is parsed as JSON here.
-                var response = JsonConvert.DeserializeObject<UploadBlobResultDto>(await InvokeApiAsync("/.storage/upload", HttpMethod.Post, content));
+                var response = JsonConvert.DeserializeObject<UploadBlobResultDto>(await InvokeApiAsync(Constants.UploadBlobApiEndpoint, HttpMethod.Post, content));
 
                 return response;
             }
@@ -86,12 +86,12 @@ namespace SOLVATIA.Mobile.Services
 
         public Task<OutputPointsResultDto> GetOutputPointsResultAsync(OutputPointsDto outputPointsDto)
         {
-            return InvokeApiAsync<OutputPointsResultDto, OutputPointsDto>("/api/webview/pointsurl", HttpMethod.Post, outputPointsDto);
+            return InvokeApiAsync<OutputPointsResultDto, OutputPointsDto>(Constants.GetOutputPointURLApiEndpoint, HttpMethod.Post, outputPointsDto);
         }
 
         public Task<SurveyResultDto> GetSurveyResultAsync(SurveyDto surveyDto)
         {
-            return InvokeApiAsync<SurveyResultDto, SurveyDto>("/api/webview/surveyurl", HttpMethod.Post, surveyDto);
+            return InvokeApiAsync<SurveyResultDto, SurveyDto>(Constants.GetSurveyURLApiEndpoint, HttpMethod.Post, surveyDto);
         }
 
         public Task<NotificationRegistrationDescriptionDto> RegisterNotificationHubAsync(string platfrom, params string[] tags)
@@ -124,7 +124,7 @@ namespace SOLVATIA.Mobile.Services
 
         public Task<CheckRestrictedRegionResultDto> CheckRestrictedRegionAsync(CheckRestrictedRegionDto checkRestrictedRegion)
         {
-            return InvokeApiAsync<CheckRestrictedRegionResultDto, CheckRestrictedRegionDto>("/api/geo/check-restricted-region", HttpMethod.Post, checkRestrictedRegion);
+            return InvokeApiAsync<CheckRestrictedRegionResultDto, CheckRestrictedRegionDto>(Constants.CheckRestrictedRegionApiEndpoint, HttpMethod.Post, checkRestrictedRegion);
         }
     }
 }

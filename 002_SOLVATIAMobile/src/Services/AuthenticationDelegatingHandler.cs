@@ -43,7 +43,7 @@ namespace SOLVATIA.Mobile.Services
                 {
                     // The clone carries the old bearer token, which HttpClient copied from its
                     // default headers, so it is replaced here.
-                    clone.Headers.Authorization = new AuthenticationHeaderValue("Bearer", mobileUser.AccessToken);
+                    clone.Headers.Authorization = new AuthenticationHeaderValue(Constants.BearerSchemeType, mobileUser.AccessToken);
                     response = await base.SendAsync(clone, cancellationToken);
                 }
             }

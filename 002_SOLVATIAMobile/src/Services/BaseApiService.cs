@@ -34,7 +34,7 @@ namespace SOLVATIA.Mobile.Services
                 var user = await AccountProvider.RetrieveAccountFromSecureStoreAsync();
                 // With no stored token, the request is sent without an Authorization header.
                 if (!string.IsNullOrEmpty(user?.AccessToken))
-                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", user.AccessToken);
+                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Constants.BearerSchemeType, user.AccessToken);
 
                 var request = new HttpRequestMessage() { RequestUri = new Uri(ApplicationUri, uriPathAndQuery), Method = method, };
                 if (content != null)
@@ -86,7 +86,7 @@ namespace SOLVATIA.Mobile.Services
             HttpContent httpContent = null;
             if (content != null)
             {
-                httpContent = new StringContent(content, System.Text.Encoding.UTF8, "application/json");
+                httpContent = new StringContent(content, System.Text.Encoding.UTF8, Constants.ApplicationJsonContentType);
             }
 
             return httpContent;

@@ -34,14 +34,14 @@ namespace SOLVATIA.Mobile.Services
                 "DialogHideLoadingMessage",
                 (s) => DialogHideLoadingCallback(s));
             MessagingService.Instance.Subscribe(
-                "INTERNET_VALIDATION_FAILED",
+                MessageConstants.INTERNET_VALIDATION_FAILED,
                 (s) => DialogToastCallback(s, new DialogToastInfo { Text = Translation.NoInternetAccessMessage, }));
             MessagingService.Instance.Subscribe(
-                "TASK_REPORT_EMPTY",
+                MessageConstants.TASK_REPORT_EMPTY,
                 (s) => DialogToastCallback(s, new DialogToastInfo { Text = Translation.TaskReportEmpty, }));
             // Item1 is the toast text, and Item2 selects the long duration.
             MessagingService.Instance.Subscribe<Tuple<string, bool>>(
-                "TOAST_MESSAGE",
+                MessageConstants.TOAST_MESSAGE,
                 (s, tuple) =>
                 {
                     DialogToastCallback(s, new DialogToastInfo { Text = tuple.Item1, IsLongTime = tuple.Item2 });

@@ -60,7 +60,7 @@ namespace SOLVATIA.Mobile.Services
                 // skip is the count already gathered, so after two full pages the third request
                 // asks for skip=100. A page shorter than 50 does not end the loop; one more
                 // request is made, and only its empty reply stops it.
-                string uri = $"{query}?&skip={brands.Count}&top={50}";
+                string uri = $"{query}?&skip={brands.Count}&top={Constants.PageCount}";
                 var partialResults = await InvokeApiAsync<ICollection<Brand>>(uri, HttpMethod.Get);
 
                 if (partialResults != null && partialResults.Count > 0)
@@ -120,7 +120,7 @@ namespace SOLVATIA.Mobile.Services
             while (loadMore)
             {
                 loadMore = false;
-                string uri = $"{query}&skip={notifications.Count}&top={50}";
+                string uri = $"{query}&skip={notifications.Count}&top={Constants.PageCount}";
                 var partialResults = await InvokeApiAsync<ICollection<Notification>>(uri, HttpMethod.Get);
 
                 if (partialResults != null && partialResults.Count > 0)
@@ -175,7 +175,7 @@ namespace SOLVATIA.Mobile.Services
             while (loadMore)
             {
                 loadMore = false;
-                string uri = $"{query}&skip={periodicTasks.Count}&top={50}";
+                string uri = $"{query}&skip={periodicTasks.Count}&top={Constants.PageCount}";
                 var partialResults = await InvokeApiAsync<ICollection<PeriodicTask>>(uri, HttpMethod.Get);
 
                 if (partialResults != null && partialResults.Count > 0)
@@ -243,7 +243,7 @@ namespace SOLVATIA.Mobile.Services
             while (loadMore)
             {
                 loadMore = false;
-                string uri = $"{query}&skip={points.Count}&top={50}";
+                string uri = $"{query}&skip={points.Count}&top={Constants.PageCount}";
                 var partialResults = await InvokeApiAsync<ICollection<Point>>(uri, HttpMethod.Get);
 
                 if (partialResults != null && partialResults.Count > 0)
@@ -280,7 +280,7 @@ namespace SOLVATIA.Mobile.Services
             while (loadMore)
             {
                 loadMore = false;
-                string uri = $"{query}&skip={taskReports.Count}&top={50}";
+                string uri = $"{query}&skip={taskReports.Count}&top={Constants.PageCount}";
                 var partialResults = await InvokeApiAsync<ICollection<TaskReport>>(uri, HttpMethod.Get);
 
                 if (partialResults != null && partialResults.Count > 0)
@@ -323,7 +323,7 @@ namespace SOLVATIA.Mobile.Services
                 throw new System.UnauthorizedAccessException("No stored user!");
             }
 
-            return await InvokeApiAsync<ICollection<PosDto>>($"/api/contact/posV2?contactId={mobilUser.Id}", HttpMethod.Get);
+            return await InvokeApiAsync<ICollection<PosDto>>($"{Constants.GetContactPosApiEndpoint}?contactId={mobilUser.Id}", HttpMethod.Get);
 
         }
 
@@ -440,7 +440,7 @@ namespace SOLVATIA.Mobile.Services
             while (loadMore)
             {
                 loadMore = false;
-                string uri = $"{query}?skip={registeredDevice.Count}&top={50}";
+                string uri = $"{query}?skip={registeredDevice.Count}&top={Constants.PageCount}";
 
                 var partialResults = await InvokeApiAsync<ICollection<RegisteredDevice>>(uri, HttpMethod.Get);
 

@@ -35,7 +35,7 @@ namespace SOLVATIA.Mobile.Services
         /// removes it.
         /// </summary>
         public static string DatabasePath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "local_solvatia_db.db3");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Constants.LocalDBName);
 
         private SQLiteDatabaseService(string dbPath)
         {

@@ -117,7 +117,7 @@ namespace SOLVATIA.Mobile.ViewModels
                     void copy()
                     {
                         Clipboard.SetTextAsync("0800000000");
-                        MessagingService.Instance.SendMessage("TOAST_MESSAGE", Tuple.Create(Translation.ContactPhoneCopied, true));
+                        MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, Tuple.Create(Translation.ContactPhoneCopied, true));
                     }
 
                     TryInvokeAction(call, copy);

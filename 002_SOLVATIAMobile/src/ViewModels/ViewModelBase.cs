@@ -207,7 +207,7 @@ namespace SOLVATIA.Mobile.ViewModels
         {
             if (!App.NetworkConnected)
             {
-                MessagingService.Instance.SendMessage("INTERNET_VALIDATION_FAILED");
+                MessagingService.Instance.SendMessage(MessageConstants.INTERNET_VALIDATION_FAILED);
                 return false;
             }
 

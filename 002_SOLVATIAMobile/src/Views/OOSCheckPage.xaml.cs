@@ -23,7 +23,7 @@ namespace SOLVATIA.Mobile.Views
         {
             base.OnAppearing();
 
-            MessagingService.Instance.Subscribe("OOSCHECK_ISALLAVAILABLE_CHANGED",
+            MessagingService.Instance.Subscribe(MessageConstants.OOSCHECK_ISALLAVAILABLE_CHANGED,
             (messagingService =>
             {
                 // ScrollTo changes the view, so it is posted to the main thread.
@@ -41,7 +41,7 @@ namespace SOLVATIA.Mobile.Views
 
             // Pairs with the subscription in OnAppearing, so a hidden page stops reacting to the
             // message.
-            MessagingService.Instance.Unsubscribe("OOSCHECK_ISALLAVAILABLE_CHANGED");
+            MessagingService.Instance.Unsubscribe(MessageConstants.OOSCHECK_ISALLAVAILABLE_CHANGED);
         }
 
         protected void ScrollToStart()

@@ -7,20 +7,20 @@ using Xamarin.Essentials;
 namespace SOLVATIA.Mobile.Services.Auth
 {
     /// <summary>
-    /// Every account read and write uses the key "SOLVATIA.Mobile". Changing it in one place only
-    /// would hide the stored account.
+    /// Every account read and write uses the key Constants.AppName; changing its value would hide
+    /// the stored account.
     /// </summary>
     public static class AccountProvider
     {
         public static async Task<MobileUser> RetrieveAccountFromSecureStoreAsync()
         {
-            var context = await SecureStorageAccountStore.GetAccountAsync("SOLVATIA.Mobile");
+            var context = await SecureStorageAccountStore.GetAccountAsync(Constants.AppName);
             return context;
         }
 
         public static async Task StoreAccountInSecureStoreAsync(MobileUser mobileUser)
         {
-            await SecureStorageAccountStore.SaveAccountAsync(mobileUser, "SOLVATIA.Mobile");
+            await SecureStorageAccountStore.SaveAccountAsync(mobileUser, Constants.AppName);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace SOLVATIA.Mobile.Services.Auth
         /// </summary>
         public static async Task RemoveAccountFromSecureStoreAsync()
         {
-            await SecureStorageAccountStore.RemoveAccountAsync("SOLVATIA.Mobile");
+            await SecureStorageAccountStore.RemoveAccountAsync(Constants.AppName);
             GlobalSettings.Reset();
             IntroLaunchSettings.Reset();
             NotificationSettings.Reset();

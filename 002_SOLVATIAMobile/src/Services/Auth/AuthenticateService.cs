@@ -11,7 +11,7 @@ namespace SOLVATIA.Mobile.Services.Auth
         /// Reads secure storage synchronously on each access. HasAccount and
         /// IsAppDeletedBeforeLogout each read it again.
         /// </summary>
-        public MobileUser Account => SecureStorageAccountStore.GetAccount("SOLVATIA.Mobile");
+        public MobileUser Account => SecureStorageAccountStore.GetAccount(Constants.AppName);
         public bool HasAccount => Account != null;
         /// <summary>
         /// True when an account is stored but has no username.

@@ -57,7 +57,7 @@ namespace SOLVATIA.Mobile.Services.Auth
             try
             {
                 var body = new LoginDto { Username = username, Password = password };
-                var result = await InvokeApiAsync<LoginResultDto, LoginDto>(@"/.auth/login/jwtbearer", HttpMethod.Post, body, false);
+                var result = await InvokeApiAsync<LoginResultDto, LoginDto>(Constants.AuhLoginEndpoint, HttpMethod.Post, body, false);
                 if (result != null)
                 {
                     mobileUser = new MobileUser
@@ -101,7 +101,7 @@ namespace SOLVATIA.Mobile.Services.Auth
             try
             {
                 var body = new RefreshRequestDto { AccessToken = user.AccessToken, RefreshToken = user.RefreshToken };
-                var result = await InvokeApiAsync<LoginResultDto, RefreshRequestDto>(@"/.auth/refresh", HttpMethod.Post, body, false);
+                var result = await InvokeApiAsync<LoginResultDto, RefreshRequestDto>(Constants.AuhRefreshEndpoint, HttpMethod.Post, body, false);
                 // A null reply throws here and ends in logout through the catch. Both tokens are
                 // replaced and saved before the data is reloaded.
                 user.RefreshToken = result.RefreshToken;
@@ -135,7 +135,7 @@ namespace SOLVATIA.Mobile.Services.Auth
                 await SQLiteDatabaseService.Current.DeleteAllAsync();
                 await AccountProvider.RemoveAccountFromSecureStoreAsync();
                 // Sent only after the cache and the account have been cleared.
-                MessagingService.Instance.SendMessage("LOGOUT_SUCCESS");
+                MessagingService.Instance.SendMessage(MessageConstants.LOGOUT_SUCCESS);
             }
             catch (Exception ex)
             {

@@ -11,13 +11,13 @@ namespace SOLVATIA.Mobile.Services.Auth
     /// </summary>
     public static class SecureStorageAccountStore
     {
-        public static async Task SaveAccountAsync(MobileUser user, string serviceId = "SOLVATIA.Mobile")
+        public static async Task SaveAccountAsync(MobileUser user, string serviceId = Constants.AppName)
         {
             var json = JsonConvert.SerializeObject(user);
             await SecureStorage.SetAsync(serviceId, json);
         }
 
-        public static MobileUser GetAccount(string serviceId = "SOLVATIA.Mobile")
+        public static MobileUser GetAccount(string serviceId = Constants.AppName)
         {
             MobileUser user = null;
             // Blocks the caller until the asynchronous read completes.
@@ -31,7 +31,7 @@ namespace SOLVATIA.Mobile.Services.Auth
             return user;
         }
 
-        public static async Task<MobileUser> GetAccountAsync(string serviceId = "SOLVATIA.Mobile")
+        public static async Task<MobileUser> GetAccountAsync(string serviceId = Constants.AppName)
         {
             MobileUser user = null;
             var json = await SecureStorage.GetAsync(serviceId);
@@ -43,7 +43,7 @@ namespace SOLVATIA.Mobile.Services.Auth
             return user;
         }
 
-        public static async Task<bool> RemoveAccountAsync(string serviceId = "SOLVATIA.Mobile")
+        public static async Task<bool> RemoveAccountAsync(string serviceId = Constants.AppName)
         {
             var result = false;
 

@@ -232,7 +232,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
             {
                 Clipboard.SetTextAsync(Constants.OurPhoneNumber);
 
-                MessagingService.Instance.SendMessage("TOAST_MESSAGE", new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
+                MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
             });
 
             return Task.CompletedTask;

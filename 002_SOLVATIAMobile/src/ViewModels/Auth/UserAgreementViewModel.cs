@@ -183,7 +183,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
 
                         try
                         {
-                            PrismApplicationBase.Current.Container.Resolve<Interfaces.ICallPhoneNumberService>().CallPhoneNumber("0800123456");
+                            PrismApplicationBase.Current.Container.Resolve<Interfaces.ICallPhoneNumberService>().CallPhoneNumber(Constants.OurPhoneNumber);
                         }
                         catch (Exception)
                         {
@@ -193,9 +193,9 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
                     }, () =>
                      {
                          // The copy is not awaited before the toast is sent.
-                         Clipboard.SetTextAsync("0800123456");
+                         Clipboard.SetTextAsync(Constants.OurPhoneNumber);
 
-                         MessagingService.Instance.SendMessage("TOAST_MESSAGE", new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
+                         MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
                      });
 
                 })

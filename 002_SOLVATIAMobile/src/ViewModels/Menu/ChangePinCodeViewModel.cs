@@ -71,7 +71,7 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
         }
 
         // Methods...
-        public bool CanExecuteSavePinCommand() => PinCode.Length == 4;
+        public bool CanExecuteSavePinCommand() => PinCode.Length == Constants.PinCodeLength;
 
         private async Task ExecuteCheckOldPinAsync()
         {
@@ -142,7 +142,7 @@ namespace SOLVATIA.Mobile.ViewModels.Menu
             {
                 // The PIN stays unchanged; the user is told so in a toast.
                 Logger.Report(ex);
-                Services.MessagingService.Instance.SendMessage("TOAST_MESSAGE", Tuple.Create(Localization.Translation.SmthWentWrongMessage, true));
+                Services.MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, Tuple.Create(Localization.Translation.SmthWentWrongMessage, true));
             }
             finally
             {

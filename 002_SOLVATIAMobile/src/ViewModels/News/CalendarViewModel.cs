@@ -153,7 +153,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
                 }
 
                 // First page of ten; LoadMoreAsync skips by Items.Count to fetch the next ten.
-                Items.ReplaceRange(GetItemsByFilter().Take(10));
+                Items.ReplaceRange(GetItemsByFilter().Take(PageSize));
 
                 // Loading of more items is triggered within 2 of the list end; -1 disables it.
                 ItemThreshold = 2;
@@ -178,7 +178,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
 
             await Device.InvokeOnMainThreadAsync(() =>
             {
-                Items.AddRange(GetItemsByFilter().Skip(Items.Count).Take(10).ToList());
+                Items.AddRange(GetItemsByFilter().Skip(Items.Count).Take(PageSize).ToList());
 
                 // Compares with the unfiltered source count, so under a month filter this stays
                 // false and the threshold stays 2.

@@ -109,7 +109,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
                 }
 
                 // Always resets to the first page of ten, dropping pages loaded by scrolling.
-                Items.ReplaceRange(ItemsSource.Take(10));
+                Items.ReplaceRange(ItemsSource.Take(PageSize));
 
                 // Re-arms incremental loading, which LoadMoreAsync turns off once everything is
                 // shown.
@@ -141,7 +141,7 @@ namespace SOLVATIA.Mobile.ViewModels.News
 
             await Device.InvokeOnMainThreadAsync(() =>
             {
-                Items.AddRange(ItemsSource.Skip(Items.Count).Take(10));
+                Items.AddRange(ItemsSource.Skip(Items.Count).Take(PageSize));
 
                 // Once every cached item is shown, -1 stops further load-more requests.
                 if (Items.Count == ItemsSource.Count)

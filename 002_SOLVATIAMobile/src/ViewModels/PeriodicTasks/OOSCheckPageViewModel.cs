@@ -141,7 +141,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                         TryInvokeAction(() =>
                         {
                             PopupNavigation.Instance.PopAsync(true);
-                            MessagingService.Instance.SendMessage("OOSCHECK_ISALLAVAILABLE_CHANGED");
+                            MessagingService.Instance.SendMessage(MessageConstants.OOSCHECK_ISALLAVAILABLE_CHANGED);
                         });
                     }),
                     CloseCommand = new DelegateCommand(() =>
@@ -149,7 +149,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                         TryInvokeAction(() =>
                         {
                             PopupNavigation.Instance.PopAsync(true);
-                            MessagingService.Instance.SendMessage("OOSCHECK_ISALLAVAILABLE_CHANGED");
+                            MessagingService.Instance.SendMessage(MessageConstants.OOSCHECK_ISALLAVAILABLE_CHANGED);
                         });
                     })
                 };

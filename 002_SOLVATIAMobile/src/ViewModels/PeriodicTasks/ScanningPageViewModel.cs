@@ -161,7 +161,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
 
                 // Tells the scanner view to start scanning again. The view itself subscribes to
                 // this message.
-                MessagingService.Instance.SendMessage("SCANNING_RETRY");
+                MessagingService.Instance.SendMessage(MessageConstants.SCANNING_RETRY);
             });
             var popup = new BottomPopup(new PopupParameters
             {

@@ -29,7 +29,7 @@ namespace SOLVATIA.Mobile.ViewModels.PinCode
         private async Task SavePinAsync()
         {
             // Accepts exactly four characters; the content is not checked to be digits here.
-            if (IsRunning || string.IsNullOrEmpty(PinCode) || PinCode.Length != 4) return;
+            if (IsRunning || string.IsNullOrEmpty(PinCode) || PinCode.Length != Constants.PinCodeLength) return;
             try
             {       
                 IsRunning = true;

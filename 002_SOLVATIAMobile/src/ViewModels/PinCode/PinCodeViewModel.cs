@@ -82,7 +82,7 @@ namespace SOLVATIA.Mobile.ViewModels.PinCode
                 {
                     // Without biometrics, the flow falls back to PIN entry by signalling for the
                     // keyboard.
-                    MessagingService.Instance.SendMessage("SHOW_KEYBOARD");
+                    MessagingService.Instance.SendMessage(MessageConstants.SHOW_KEYBOARD);
                     return;
                 }
 
@@ -250,7 +250,7 @@ namespace SOLVATIA.Mobile.ViewModels.PinCode
             // zeroed in the constructor.
             WrongPinCounter++;
 
-            if (WrongPinCounter >= 3)
+            if (WrongPinCounter >= Constants.MaxWrongPinNumber)
             {
                 // Logout passes through the IsRunning guard. If another flow is running, this call
                 // returns at once, and the counter stays at 3 or more, so the next entry tries

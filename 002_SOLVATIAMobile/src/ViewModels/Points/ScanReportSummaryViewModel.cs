@@ -111,7 +111,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                     TaskReport = await ApiService.GetTaskReportAsync(TaskReport.Id);
                     TotalReports = TaskReport.AcceptedCount + TaskReport.DeclinedCount;
                     Calculated = TotalReports > 0;
-                    await Task.Delay(5000);
+                    await Task.Delay(Constants.PointsUpdateTimeoutInMs);
                 } while (!Calculated);
 
             }

@@ -78,7 +78,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
 
         public FindPosViewModel()
         {
-            Radius = 200;
+            Radius = Constants.FindNearestPosDefaultRadius;
             FindGeolocation = true;
             Items = new List<PosDto>();
 
@@ -298,7 +298,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
                     }, () =>
                     {
                         Clipboard.SetTextAsync("0800000000");
-                        MessagingService.Instance.SendMessage("TOAST_MESSAGE", new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
+                        MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
                     });
                 })
             });

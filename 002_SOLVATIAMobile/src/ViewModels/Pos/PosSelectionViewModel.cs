@@ -254,7 +254,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
                     }, () =>
                     {
                         Clipboard.SetTextAsync("0800000000");
-                        MessagingService.Instance.SendMessage("TOAST_MESSAGE", new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
+                        MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, new Tuple<string, bool>(Translation.ContactPhoneCopied, true));
                     });
                 })
             });

@@ -120,7 +120,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     // Non-digits are removed before counting, so "12-345 678 90" counts as 10
                     // digits and passes.
                     var normalizedInn = Regex.Replace(x ?? string.Empty, @"[^0-9]", "");
-                    return normalizedInn?.Length == 10;
+                    return normalizedInn?.Length == Constants.TinLength;
                 },
                 ValidationMessage = Translation.NotFullTinMessage
             });

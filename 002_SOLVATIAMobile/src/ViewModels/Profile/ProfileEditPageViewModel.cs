@@ -166,7 +166,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                 // A failed fetch or navigation is logged and told in a toast; the user stays on
                 // this screen.
                 Logger.Report(ex);
-                MessagingService.Instance.SendMessage("TOAST_MESSAGE", Tuple.Create(Translation.SmthWentWrongMessage, true));
+                MessagingService.Instance.SendMessage(MessageConstants.TOAST_MESSAGE, Tuple.Create(Translation.SmthWentWrongMessage, true));
             }
             finally
             {

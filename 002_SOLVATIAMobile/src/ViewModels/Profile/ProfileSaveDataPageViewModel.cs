@@ -117,8 +117,8 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     {
                         // A path without an extension is uploaded as ".jpg", e.g. "/tmp/cap"
                         // becomes "<username>_INN.jpg".
-                        string fileExtention = Path.HasExtension(GlobalSettings.InnPhotoPath) ? Path.GetExtension(GlobalSettings.InnPhotoPath) : ".jpg";
-                        string fileName = account.Username + "_INN" + fileExtention;
+                        string fileExtention = Path.HasExtension(GlobalSettings.InnPhotoPath) ? Path.GetExtension(GlobalSettings.InnPhotoPath) : Constants.DefaultPhotoExtension;
+                        string fileName = account.Username + Constants.InnPrefix + fileExtention;
                         innPhotoUrl = await ApiService.UploadFileToBlob(new BlobFileDto
                         {
                             File = reader.BaseStream,
@@ -165,8 +165,8 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     using (var fs = new FileStream(GlobalSettings.PassportFrontPhotoPath, FileMode.Open, FileAccess.Read))
                     using (var reader = new StreamReader(fs))
                     {
-                        string fileExtention = Path.HasExtension(GlobalSettings.PassportFrontPhotoPath) ? Path.GetExtension(GlobalSettings.PassportFrontPhotoPath) : ".jpg";
-                        string fileName = account.Username + "_IdCard_Front" + fileExtention;
+                        string fileExtention = Path.HasExtension(GlobalSettings.PassportFrontPhotoPath) ? Path.GetExtension(GlobalSettings.PassportFrontPhotoPath) : Constants.DefaultPhotoExtension;
+                        string fileName = account.Username + Constants.IdCardFrontPrefix + fileExtention;
                         passportFile1Url = await ApiService.UploadFileToBlob(new BlobFileDto
                         {
                             File = reader.BaseStream,
@@ -183,8 +183,8 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                     using (var fs = new FileStream(GlobalSettings.PassportBackPhotoPath, FileMode.Open, FileAccess.Read))
                     using (var reader = new StreamReader(fs))
                     {
-                        string fileExtention = Path.HasExtension(GlobalSettings.PassportBackPhotoPath) ? Path.GetExtension(GlobalSettings.PassportBackPhotoPath) : ".jpg";
-                        string fileName = account.Username + "_IdCard_Back" + fileExtention;
+                        string fileExtention = Path.HasExtension(GlobalSettings.PassportBackPhotoPath) ? Path.GetExtension(GlobalSettings.PassportBackPhotoPath) : Constants.DefaultPhotoExtension;
+                        string fileName = account.Username + Constants.IdCardBackPrefix + fileExtention;
                         passportFile2Url = await ApiService.UploadFileToBlob(new BlobFileDto
                         {
                             File = reader.BaseStream,

@@ -203,7 +203,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 					SourceItems.ReplaceRange(sortedPeriodicItems);
 					// Shows only the first page again, so an earlier LoadMore is dropped and
 					// paging starts over.
-					Items.ReplaceRange(SourceItems.Take(10));
+					Items.ReplaceRange(SourceItems.Take(PageSize));
 				}
 
 				// Turns the remaining-items threshold back on after a refresh. LoadMoreAsync may
@@ -295,7 +295,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 			{
 				// Adds the next 10 items after the ones already shown. For example, with 25
 				// sources and 20 shown, only 5 are added.
-				Items.AddRange(SourceItems.Skip(Items.Count).Take(10).ToList());
+				Items.AddRange(SourceItems.Skip(Items.Count).Take(PageSize).ToList());
 
 				if (Items.Count == SourceItems.Count)
 				{

@@ -25,14 +25,14 @@ namespace SOLVATIA.Mobile.Views.PeriodicTasks
 
             StartScanning();
 
-            MessagingService.Instance.Subscribe("SCANNING_RETRY", (t) => StartScanning());
+            MessagingService.Instance.Subscribe(MessageConstants.SCANNING_RETRY, (t) => StartScanning());
         }
 
         protected override void OnDisappearing()
         {
             StopScanning();
 
-            MessagingService.Instance.Unsubscribe("SCANNING_RETRY");
+            MessagingService.Instance.Unsubscribe(MessageConstants.SCANNING_RETRY);
 
             base.OnDisappearing();
         }

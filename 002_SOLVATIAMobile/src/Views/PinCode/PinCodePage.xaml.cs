@@ -16,7 +16,7 @@ namespace SOLVATIA.Mobile.Views.PinCode
         {
             InitializeComponent();
 
-            MessagingService.Instance.Subscribe("SHOW_KEYBOARD", (messagingService) =>
+            MessagingService.Instance.Subscribe(MessageConstants.SHOW_KEYBOARD, (messagingService) =>
             {
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
@@ -35,7 +35,7 @@ namespace SOLVATIA.Mobile.Views.PinCode
 
             if (!IsSubscribed)
             {
-                MessagingService.Instance.Subscribe("SHOW_KEYBOARD", (messagingService) =>
+                MessagingService.Instance.Subscribe(MessageConstants.SHOW_KEYBOARD, (messagingService) =>
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
@@ -48,7 +48,7 @@ namespace SOLVATIA.Mobile.Views.PinCode
         protected override void OnDisappearing()
         {
             //Unsubscribe when user leaves the page
-            MessagingService.Instance.Unsubscribe("SHOW_KEYBOARD");
+            MessagingService.Instance.Unsubscribe(MessageConstants.SHOW_KEYBOARD);
             IsSubscribed = false;
             base.OnDisappearing();
 

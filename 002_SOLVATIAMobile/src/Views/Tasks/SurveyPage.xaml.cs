@@ -21,7 +21,7 @@ namespace SOLVATIA.Mobile.Views.Tasks
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            MessagingCenter.Subscribe<object>(this, "UpdateWebView", (_) =>
+            MessagingCenter.Subscribe<object>(this, MessageConstants.UpdateWebView, (_) =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -52,7 +52,7 @@ namespace SOLVATIA.Mobile.Views.Tasks
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            MessagingCenter.Unsubscribe<object>(this, "UpdateWebView");
+            MessagingCenter.Unsubscribe<object>(this, MessageConstants.UpdateWebView);
         }
 
         private void AddCookie(SurveyResultDataDto data)
