@@ -239,9 +239,9 @@ namespace SOLVATIA.Mobile
         /// </summary>
         protected override async void OnResume()
         {
-            var isReturnFromTrip = GlobalSettings.IsInForeground;
+            var isReturnFromExternalApp = GlobalSettings.IsInForeground;
             GlobalSettings.IsInForeground = false;
-            if (isReturnFromTrip)
+            if (isReturnFromExternalApp)
             {
                 return;
             }

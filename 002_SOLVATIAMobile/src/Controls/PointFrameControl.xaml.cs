@@ -18,9 +18,9 @@ namespace SOLVATIA.Mobile.Controls
 			BindableProperty.Create(nameof(Points), typeof(int), typeof(PointFrameControl), null, BindingMode.TwoWay);
 		/// <summary>
 		/// Registered as IsVisibleChangePoints, the name XAML bindings and change notifications
-		/// use, whatever the field is called.
+		/// use.
 		/// </summary>
-		public static readonly BindableProperty VisibleChangePointsCommandProperty =
+		public static readonly BindableProperty IsVisibleChangePointsProperty =
 			BindableProperty.Create(nameof(IsVisibleChangePoints), typeof(bool), typeof(PointFrameControl), null, BindingMode.TwoWay);
 		/// <summary>
 		/// Run by the touch effect on the change-points button, which is hidden while
@@ -41,8 +41,8 @@ namespace SOLVATIA.Mobile.Controls
 		}
 		public bool IsVisibleChangePoints
 		{
-			get { return (bool)GetValue(VisibleChangePointsCommandProperty); }
-			set { SetValue(VisibleChangePointsCommandProperty, value); }
+			get { return (bool)GetValue(IsVisibleChangePointsProperty); }
+			set { SetValue(IsVisibleChangePointsProperty, value); }
 		}
 		public ICommand ChangePointsCommand
 		{

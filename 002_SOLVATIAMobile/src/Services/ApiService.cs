@@ -57,10 +57,10 @@ namespace SOLVATIA.Mobile.Services
         public async Task<string> CreatePhotoReportAsync(string periodicTaskId, ICollection<string> photoUrlItems)
         {
             var photoActivity = new PhotoActivityDto { PeriodicTaskId = periodicTaskId, PhotoUrlItems = photoUrlItems };
-            var qrCodeActivityResult = await InvokeApiAsync<PhotoActivityResultDto, PhotoActivityDto>(Constants.CreatePhotoReportApiEndpoint, HttpMethod.Post, photoActivity);
+            var photoActivityResult = await InvokeApiAsync<PhotoActivityResultDto, PhotoActivityDto>(Constants.CreatePhotoReportApiEndpoint, HttpMethod.Post, photoActivity);
             // A null result or a null or empty TaskReportId both give string.Empty, so callers
             // never receive null.
-            return string.IsNullOrEmpty(qrCodeActivityResult?.TaskReportId) ? string.Empty : qrCodeActivityResult.TaskReportId;
+            return string.IsNullOrEmpty(photoActivityResult?.TaskReportId) ? string.Empty : photoActivityResult.TaskReportId;
         }
         public async Task<UploadBlobResultDto> UploadFileToBlob(BlobFileDto blobFile)
         {

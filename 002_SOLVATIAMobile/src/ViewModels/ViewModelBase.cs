@@ -486,9 +486,9 @@ namespace SOLVATIA.Mobile.ViewModels
             }
 
             // case comleted
-            if (parameters.TryGetValue("PhotoSent", out NavigationParameters scanningCompletedParameters))
+            if (parameters.TryGetValue("PhotoSent", out NavigationParameters photoSentParameters))
             {
-                NavigationService.TryNavigateModallyAsync("PhotoSentPage", scanningCompletedParameters, useModalNavigationPage: false);
+                NavigationService.TryNavigateModallyAsync("PhotoSentPage", photoSentParameters, useModalNavigationPage: false);
                 return true;
             }
 

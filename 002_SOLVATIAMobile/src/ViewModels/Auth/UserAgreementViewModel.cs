@@ -126,7 +126,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
                 
                 // The delta lists exactly the fields set just above, under the record's names. Keep
                 // it in step with those assignments when changing what is updated.
-                var updateTuple = new
+                var modifiedFields = new
                 {
                         contact.IsParticipationRulesConfirmed,
                         contact.IsPersonalUsageDataConfirmed,
@@ -137,7 +137,7 @@ namespace SOLVATIA.Mobile.ViewModels.Auth
 
                 // The local flag is set only when the update returns a positive count. Navigation
                 // still happens if the update fails.
-                if (await ApiService.UpdateContactAsync(contact, updateTuple) > 0)
+                if (await ApiService.UpdateContactAsync(contact, modifiedFields) > 0)
                 {
                     IntroLaunchSettings.IsParticipationRulesConfirmed = true;
                 }

@@ -177,7 +177,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 // A null result is treated as no points, which leaves IsCollectionEmpty true.
                 points = points ?? new List<Point>();
 
-                List<PointGroup> groupTasks = new List<PointGroup>();
+                List<PointGroup> pointGroups = new List<PointGroup>();
 
                 int pointCount = 0;
 
@@ -190,13 +190,13 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
                         // Groups are matched by local calendar date, so points from 23:30 and
                         // 00:30 local time fall into different days.
-                        PointGroup pointGroup = groupTasks.SingleOrDefault(x => x.CreatedAt.ToLocalTime().Date == pointCreatedDate);
+                        PointGroup pointGroup = pointGroups.SingleOrDefault(x => x.CreatedAt.ToLocalTime().Date == pointCreatedDate);
 
                         if (pointGroup == null)
                         {
                             pointGroup = new PointGroup(pointCreatedDate);
 
-                            groupTasks.Add(pointGroup);
+                            pointGroups.Add(pointGroup);
                         }
 
                         pointGroup.Add(point);
@@ -215,12 +215,12 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
                         // A group is found by the local year and month of its first point; at most
                         // one group may match, otherwise SingleOrDefault throws.
-                        PointGroup pointGroup = groupTasks.SingleOrDefault(x => x.CreatedAt.ToLocalTime().Year == pointCreatedYear && x.CreatedAt.ToLocalTime().Month == pointCreatedMonth);
+                        PointGroup pointGroup = pointGroups.SingleOrDefault(x => x.CreatedAt.ToLocalTime().Year == pointCreatedYear && x.CreatedAt.ToLocalTime().Month == pointCreatedMonth);
                         if (pointGroup == null)
                         {
                             pointGroup = new PointGroup(localizedCreatedAt.DateTime);
 
-                            groupTasks.Add(pointGroup);
+                            pointGroups.Add(pointGroup);
                         }
 
                         // Monthly view keeps one debit entry and one credit entry per month. The
@@ -270,7 +270,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                     }
                 }
 
-                Items.AddRange(groupTasks);
+                Items.AddRange(pointGroups);
                 // Counts every processed point, including merged and skipped ones, not the number
                 // of rows shown.
                 ItemsCount = pointCount;
@@ -345,9 +345,9 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                     await NavigationService.TryNavigateModallyAsync("PointsSummaryPage", navigationParameters);
                 }
             }
-            catch (Exception ea)
+            catch (Exception e)
             {
-                Logger.Report(ea);
+                Logger.Report(e);
             }
             finally
             {

@@ -67,13 +67,13 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
         {
             // When a value has no decimal separator, a comma is added first, so "50" becomes
             // "50,01" rather than "5001".
-            string lat = Latitude.Contains('.') || Latitude.Contains(',') ? "" : ",";
-            string lon = Longitude.Contains('.') || Longitude.Contains(',') ? "" : ",";
+            string latitudeSeparator = Latitude.Contains('.') || Latitude.Contains(',') ? "" : ",";
+            string longitudeSeparator = Longitude.Contains('.') || Longitude.Contains(',') ? "" : ",";
 
             var navigationParams = new NavigationParameters
             {
-                { "Latitude", Latitude + lat + "01"},
-                { "Longitude", Longitude + lon + "01"}
+                { "Latitude", Latitude + latitudeSeparator + "01"},
+                { "Longitude", Longitude + longitudeSeparator + "01"}
             };
 
             await NavigationService.GoBackAsync(navigationParams);

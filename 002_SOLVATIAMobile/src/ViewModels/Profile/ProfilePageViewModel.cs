@@ -77,12 +77,12 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
             // looked at.
             if (parameters.TryGetValue(nameof(PopupParameters), out PopupParameters popupParameters))
             {
-                var onboardingParameters = new NavigationParameters
+                var fullPagePopupParameters = new NavigationParameters
                 {
                     { nameof(PopupParameters), popupParameters }
                 };
 
-                NavigationService.TryNavigateModallyAsync("FullPagePopup", onboardingParameters, useModalNavigationPage: false);
+                NavigationService.TryNavigateModallyAsync("FullPagePopup", fullPagePopupParameters, useModalNavigationPage: false);
             }
             else if (parameters.TryGetValue("SaveProfileData", out NavigationParameters navigationParameters))
             {

@@ -190,7 +190,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 				return;
 			}
 
-			BottomPopup popup1 = new BottomPopup(new PopupParameters
+			BottomPopup successPopup = new BottomPopup(new PopupParameters
 			{
 				ImageSource = "emoji_super.png",
 				ContentTitle = Translation.GoodJobTitle,
@@ -205,7 +205,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 				})
 			});
 
-			await PopupNavigation.Instance.PushAsync(popup1);
+			await PopupNavigation.Instance.PushAsync(successPopup);
 
 			IsRunning = false;
 		}

@@ -38,7 +38,7 @@ namespace SOLVATIA.Mobile.ViewModels.Tasks
 
             // The survey loads only when ForceRefresh is passed; its value is ignored, only its
             // presence counts.
-            if (parameters.TryGetValue(ParameterKey.ForceRefresh, out bool p))
+            if (parameters.TryGetValue(ParameterKey.ForceRefresh, out bool _))
             {
                 // Not awaited; failures are logged inside the method instead of reaching
                 // navigation.

@@ -11,7 +11,7 @@ namespace SOLVATIA.Mobile.Views.Points
             InitializeComponent();
             collectionView.GroupHeaderTemplate = CreateDateHeaderTemplate();
             collectionView.ItemTemplate = CreateStarItemTemplate();
-            monthlyCollectionView.ItemTemplate = CreateStarsItemTemplate();
+            monthlyCollectionView.ItemTemplate = CreateQuarterlyItemTemplate();
         }
 
         /// <summary>
@@ -143,14 +143,14 @@ namespace SOLVATIA.Mobile.Views.Points
             return Application.Current.Resources[key];
         }
 
-        internal static DataTemplate CreateStarsItemTemplate()
+        internal static DataTemplate CreateQuarterlyItemTemplate()
         {
-            // The template calls CreateStarsItemView once per realized item, so each row gets its
+            // The template calls CreateQuarterlyItemView once per realized item, so each row gets its
             // own view tree and bindings.
-            return new DataTemplate(CreateStarsItemView);
+            return new DataTemplate(CreateQuarterlyItemView);
         }
 
-        private static object CreateStarsItemView()
+        private static object CreateQuarterlyItemView()
         {
             var descriptionLabel = new Label
             {

@@ -149,11 +149,11 @@ namespace SOLVATIA.Mobile.Views.Popups
             }
 
             // Tapping the selected row again toggles its images back to unselected and clears
-            // Reason through Test, so the same call both selects and deselects.
+            // Reason through ToggleReasonSelection, so the same call both selects and deselects.
             if (PreviousSelectedGrid == currentGrid.TabIndex)
             {
                 PreviousSelectedGrid = -1;
-                Test(currentGrid, true);
+                ToggleReasonSelection(currentGrid, true);
             }
             else
             {
@@ -161,14 +161,14 @@ namespace SOLVATIA.Mobile.Views.Popups
                 {
                     // The old row is toggled without setReason so only the new row updates Reason
                     // and the confirm button.
-                    Test(previousGrid, false);
+                    ToggleReasonSelection(previousGrid, false);
                 }
-                Test(currentGrid, true);
+                ToggleReasonSelection(currentGrid, true);
                 PreviousSelectedGrid = currentGrid.TabIndex;
             }
         }
 
-        private void Test(Grid grid, bool setReason = false)
+        private void ToggleReasonSelection(Grid grid, bool setReason = false)
         {
             // Child positions follow the Add order in FillReasons: 0 label, 1 unchecked image, 2
             // checked image, 3 line; changing that order breaks this lookup.

@@ -80,40 +80,40 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
         public static void SetStatusState(PhotoTaskCard photoTaskCard, PeriodicTaskStatusType periodicStatus, DateTime expirationDate)
         {
-            var statusStateVariable = string.Empty;
+            var state = string.Empty;
 
             switch (periodicStatus)
             {
                 case PeriodicTaskStatusType.Created:
                     // Both sides are local time. The task turns Expired once its end time has
                     // passed, though the status text still reads "active until".
-                    if (expirationDate < DateTime.Now) statusStateVariable = "Expired";
-                    else statusStateVariable = "Created";
+                    if (expirationDate < DateTime.Now) state = "Expired";
+                    else state = "Created";
                     break;
                 case PeriodicTaskStatusType.Completed:
                 case PeriodicTaskStatusType.ExecutedByAnotherMemberOfPOS:
-                    statusStateVariable = "Completed";
+                    state = "Completed";
                     break;
                 case PeriodicTaskStatusType.NotVerified:
-                    statusStateVariable = "NotVerified";
+                    state = "NotVerified";
                     break;
                 case PeriodicTaskStatusType.OnVerification:
-                    statusStateVariable = "OnVerification";
+                    state = "OnVerification";
                     break;
                 case PeriodicTaskStatusType.Verified:
-                    statusStateVariable = "Verified";
+                    state = "Verified";
                     break;
                 case PeriodicTaskStatusType.Canceled:
-                    statusStateVariable = "Canceled";
+                    state = "Canceled";
                     break;
                 default:
-                    statusStateVariable = "None";
+                    state = "None";
                     break;
 
             }
             // Each string must match a VisualState x:Name in the TaskStatusStates group in the
             // XAML. Renaming one side alone leaves the card's colors unchanged.
-            VisualStateManager.GoToState(photoTaskCard, statusStateVariable);
+            VisualStateManager.GoToState(photoTaskCard, state);
         }
 
         public static void SetStarsPerActivity(PhotoTaskCard photoTaskCard, PeriodicTask periodicTask)

@@ -66,7 +66,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
         public static void SetStatusState(ScanningTaskCard scanningTaskCard, PeriodicTaskStatusType periodicStatus, DateTime expirationDate, TaskTypeEnum taskType)
         {
-            string statesStr;
+            string state;
 
             switch (periodicStatus)
             {
@@ -74,33 +74,31 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
 
                     // A missing EndDate becomes DateTime.MinValue, so a created task without one
                     // shows as Expired.
-                    statesStr = expirationDate < DateTime.Now ? "Expired" : "Created";
+                    state = expirationDate < DateTime.Now ? "Expired" : "Created";
 
                     break;
 
                 case PeriodicTaskStatusType.Completed:
 
-                    string stringStatus = taskType == TaskTypeEnum.PlannedScanning ? "PlanCompleted" : "Completed";
-
-                    statesStr = stringStatus;
+                    state = taskType == TaskTypeEnum.PlannedScanning ? "PlanCompleted" : "Completed";
 
                     break;
 
                 case PeriodicTaskStatusType.Canceled:
 
-                    statesStr = "Canceled";
+                    state = "Canceled";
 
                     break;
 
                 default:
 
-                    statesStr = "None";
+                    state = "None";
 
                     break;
             }
 
             // Each string here must match an x:Name in the TaskStatusStates group of the XAML.
-            VisualStateManager.GoToState(scanningTaskCard, statesStr);
+            VisualStateManager.GoToState(scanningTaskCard, state);
         }
 
         private static void SetProgressBar(ScanningTaskCard scanningTaskCard, PeriodicTask periodicTask)
