@@ -42,7 +42,7 @@ if (string.IsNullOrEmpty(point.Name))
 return Translation.PointsReceivedTitle;
 }
 
-return $"{point.Name}";
+return point.Name;
 }
 
 case OperationType.WriteOff:
@@ -52,7 +52,7 @@ if (string.IsNullOrEmpty(point.Name))
 return Translation.PointsTransferredTitle;
 }
 
-return $"{point.Name}";
+return point.Name;
 }
 
 default:

@@ -76,9 +76,7 @@ namespace SOLVATIA.Mobile.Services
                 content.Add(new StringContent(blobFile.IsPrivate.ToString()), "IsPrivate");
                 // The multipart body goes through the untyped overload, so no JSON serialization
                 // happens; only the response string is parsed as JSON here.
-                var response = JsonConvert.DeserializeObject<UploadBlobResultDto>(await InvokeApiAsync(Constants.UploadBlobApiEndpoint, HttpMethod.Post, content));
-
-                return response;
+                return JsonConvert.DeserializeObject<UploadBlobResultDto>(await InvokeApiAsync(Constants.UploadBlobApiEndpoint, HttpMethod.Post, content));
             }
         }
 

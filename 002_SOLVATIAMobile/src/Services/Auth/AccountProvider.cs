@@ -14,8 +14,7 @@ namespace SOLVATIA.Mobile.Services.Auth
     {
         public static async Task<MobileUser> RetrieveAccountFromSecureStoreAsync()
         {
-            var context = await SecureStorageAccountStore.GetAccountAsync(Constants.AppName);
-            return context;
+            return await SecureStorageAccountStore.GetAccountAsync(Constants.AppName);
         }
 
         public static async Task StoreAccountInSecureStoreAsync(MobileUser mobileUser)

@@ -95,8 +95,7 @@ namespace SOLVATIA.Mobile.ViewModels.Intro
 
         private void MoveToNextPosition()
         {
-            int position = Position + 1;
-            Position = position;
+            Position++;
 
             OnboardItem = OnboardItems[Position];
         }

@@ -222,12 +222,11 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                     return;
                 }
 
-                // The status is set locally before the update call, and the merge builder is given
-                // the new status value.
+                // The status is set locally before the update call, and the update is given the new
+                // status value.
                 PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.OnVerification;
 
-                var mergeExpressionBuilder = new { PeriodicTask.PeriodicStatus };
-                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, mergeExpressionBuilder);
+                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, new { PeriodicTask.PeriodicStatus });
 
                 await ShowSuccessPageAsync();
             }

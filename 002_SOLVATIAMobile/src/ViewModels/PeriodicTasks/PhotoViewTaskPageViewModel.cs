@@ -199,8 +199,6 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                 parameters.Add("FilePathCollection", SourceItems);
             }
         }
-        #endregion Protected Methods
-        #region Protected Methods
 
         protected async Task TakeNextPhotoAsync()
         {
@@ -391,8 +389,7 @@ namespace SOLVATIA.Mobile.ViewModels.PeriodicTasks
                 // the task unsent.
                 PeriodicTask.PeriodicStatus = PeriodicTaskStatusType.OnVerification;
 
-                var taskStates = new { PeriodicTask.PeriodicStatus };
-                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, taskStates);
+                await ApiService.UpdatePeriodicTaskAsync(PeriodicTask, new { PeriodicTask.PeriodicStatus });
                 await ShowSuccessPageAsync();
             }
             catch (Exception ex)

@@ -44,7 +44,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         public IAsyncCommand GoBackCommand { get; }
 
-        public AcceptedPointsDetailsViewModel() : base(null, null, null, null)
+        public AcceptedPointsDetailsViewModel() : base()
         {
             Items = new ObservableCollection<TaskReportFileElement>();
 

@@ -53,7 +53,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         public IAsyncCommand GoBackCommand { get; }
 
-        public DeclinedPointsDetailsViewModel() : base(null, null, null, null)
+        public DeclinedPointsDetailsViewModel() : base()
         {
             Items = new ObservableCollection<TaskReportFileElementGroup>();
 

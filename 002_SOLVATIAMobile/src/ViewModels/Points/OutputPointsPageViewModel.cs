@@ -37,7 +37,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         #endregion
 
-        public OutputPointsPageViewModel() : base(null, null, null, null)
+        public OutputPointsPageViewModel() : base()
         {
             BackCommand = new AsyncCommand(() => NavigationService.TryNavigateModallyBackAsync());
         }

@@ -37,7 +37,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         public IAsyncCommand<RegisteredDevice> OpenPointsSummaryPageCommand { get; }
 
-        public PloomStatisticViewModel() : base(null, null, null, null)
+        public PloomStatisticViewModel() : base()
         {
             Items = new ObservableCollection<RegisteredDeviceGroup>();
             IsCollectionEmpty = false;

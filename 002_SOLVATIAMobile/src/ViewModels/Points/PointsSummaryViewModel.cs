@@ -46,7 +46,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
 
         public IAsyncCommand OpenDeclinedPointsDetailsCommand { get; }
 
-        public PointsSummaryViewModel() : base(null, null, null, null)
+        public PointsSummaryViewModel() : base()
         {
             Calculated = true;
             OpenAcceptedPointsDetailsCommand = new AsyncCommand(() => OpenDetailsAsync("AcceptedPointsDetailsPage", TaskReport?.AcceptedCount ?? 0));

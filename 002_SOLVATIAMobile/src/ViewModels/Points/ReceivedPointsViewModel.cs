@@ -72,7 +72,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
         public IAsyncCommand OpenScanReportsPage { get; }
         public IAsyncCommand OpenPloomInformationPage { get; }
 
-        public ReceivedPointsViewModel() : base(null, null, null, null)
+        public ReceivedPointsViewModel() : base()
         {
             Items = new ObservableCollection<PointGroup>();
             IsCollectionEmpty = false;
@@ -158,8 +158,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
             // with forceRefresh false.
             if (forceRefresh)
             {
-                var result = ValidateInternetConnection();
-                if (!result)
+                if (!ValidateInternetConnection())
                 {
                     return;
                 }
@@ -309,8 +308,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
                 return;
             }
 
-            var result = ValidateInternetConnection();
-            if (!result)
+            if (!ValidateInternetConnection())
             {
                 return;
             }

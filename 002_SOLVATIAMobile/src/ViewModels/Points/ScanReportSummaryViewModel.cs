@@ -42,7 +42,7 @@ namespace SOLVATIA.Mobile.ViewModels.Points
         }
 
 
-        public ScanReportSummaryViewModel() : base(null, null, null, null)
+        public ScanReportSummaryViewModel() : base()
         {
             RefreshCommand = new AsyncCommand(RefreshAsync);
 

@@ -127,7 +127,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
                 { "PosDtoCollection", Items}
             };
 
-            await NavigationService.NavigateAsync($"{nameof(PosSelectionPage)}", navigationParams);
+            await NavigationService.NavigateAsync(nameof(PosSelectionPage), navigationParams);
         }
 
         private async Task EditGeolocationAsync()
@@ -138,7 +138,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
                     { "Longitude", Longitude.ToString(CultureInfo.InvariantCulture) }
                 };
 
-            await NavigationService.NavigateAsync($"{nameof(EditGeolocationPage)}", navigationParams);
+            await NavigationService.NavigateAsync(nameof(EditGeolocationPage), navigationParams);
 
         }
 
@@ -244,7 +244,7 @@ namespace SOLVATIA.Mobile.ViewModels.Pos
                                     { "PosDtoCollection", correctPos }
                                 };
 
-                                await NavigationService.NavigateAsync($"{nameof(PosSelectionPage)}", navigationParams);
+                                await NavigationService.NavigateAsync(nameof(PosSelectionPage), navigationParams);
                                 return;
                             }
 

@@ -65,7 +65,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
         public IAsyncCommand<string> SetGenderCommand { get; }
 
         public ProfileEditDataPageViewModel()
-        : base(null, null, null, null)
+        : base()
         {
             LastName = new ValidatableObject<string>();
             FirstName = new ValidatableObject<string>();

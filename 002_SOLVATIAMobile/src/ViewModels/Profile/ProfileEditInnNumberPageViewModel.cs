@@ -35,7 +35,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
         public IAsyncCommand SendCommand { get; set; }
 
         public ProfileEditInnNumberPageViewModel()
-        : base(null, null, null, null)
+        : base()
         {
             InnNumber = new ValidatableObject<string>();
 

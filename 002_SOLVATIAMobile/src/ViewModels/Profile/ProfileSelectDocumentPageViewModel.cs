@@ -56,13 +56,13 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
             // opened on top of this page.
             if (parameters.TryGetValue("ViewInnPhoto", out NavigationParameters viewPhotoParams))
             {
-                _ = NavigationService.TryNavigateModallyAsync($"{nameof(ProfileViewInnPhotoPage)}", viewPhotoParams);
+                _ = NavigationService.TryNavigateModallyAsync(nameof(ProfileViewInnPhotoPage), viewPhotoParams);
                 return;
             }
 
             if (parameters.TryGetValue("ViewIdCardPhoto", out NavigationParameters viewIdCardPhotoParams))
             {
-                _ = NavigationService.TryNavigateModallyAsync($"{nameof(ProfileViewIdCardPhotoPage)}", viewIdCardPhotoParams);
+                _ = NavigationService.TryNavigateModallyAsync(nameof(ProfileViewIdCardPhotoPage), viewIdCardPhotoParams);
                 return;
             }
 
@@ -93,7 +93,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                 { "Contact", Contact}
             };
 
-            await NavigationService.TryNavigateModallyAsync($"{nameof(ProfileStartInnPhotoPage)}", navigationParams);
+            await NavigationService.TryNavigateModallyAsync(nameof(ProfileStartInnPhotoPage), navigationParams);
 
             IsRunning = false;
         }
@@ -114,7 +114,7 @@ namespace SOLVATIA.Mobile.ViewModels.Profile
                 { "IdCardSideType", IdCardSideType.Front}
             };
 
-            await NavigationService.TryNavigateModallyAsync($"{nameof(ProfileStartIdCardPhotoPage)}", navigationParams);
+            await NavigationService.TryNavigateModallyAsync(nameof(ProfileStartIdCardPhotoPage), navigationParams);
 
             IsRunning = false;
         }

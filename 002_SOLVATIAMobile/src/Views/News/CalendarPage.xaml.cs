@@ -4,8 +4,8 @@ using Xamarin.Forms.Xaml;
 namespace SOLVATIA.Mobile.Views.News {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class CalendarPage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CalendarPage : ContentPage {
 
         public CalendarPage() {
             // Loads the compiled XAML, whose AutowireViewModel setting attaches the view model.

@@ -1,10 +1,11 @@
 namespace SOLVATIA.Mobile.Views.News
 {
+    using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NewsItemPage : global::Xamarin.Forms.ContentPage
+    public partial class NewsItemPage : ContentPage
     {
         public NewsItemPage()
         {

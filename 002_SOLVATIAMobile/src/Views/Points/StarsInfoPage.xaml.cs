@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -261,22 +262,22 @@ namespace SOLVATIA.Mobile.Views.Points
             return (Color)Application.Current.Resources[key];
         }
 
-        private global::Xamarin.Forms.DataTemplate CreateDateHeaderTemplate() {
-            return new global::Xamarin.Forms.DataTemplate(() => {
-                var label = new global::Xamarin.Forms.Label {
-                    Padding = new global::Xamarin.Forms.Thickness(10d, 5d),
-                    FontAttributes = global::Xamarin.Forms.FontAttributes.Bold,
+        private DataTemplate CreateDateHeaderTemplate() {
+            return new DataTemplate(() => {
+                var label = new Label {
+                    Padding = new Thickness(10d, 5d),
+                    FontAttributes = FontAttributes.Bold,
                     FontSize = 20d
                 };
                 // The header shows CreatedAt formatted by the converter with "d MMMM", so a date
                 // such as the fifth of March shows as day then month name, with no year.
-                label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new global::Xamarin.Forms.Binding(
+                label.SetBinding(Label.TextProperty, new Binding(
                     "CreatedAt",
-                    converter: (global::Xamarin.Forms.IValueConverter)this.FindStaticResource("PointsHistoryDateTimeConverter"),
+                    converter: (IValueConverter)this.FindStaticResource("PointsHistoryDateTimeConverter"),
                     converterParameter: "d MMMM"));
                 // The colour is read from resources each time the template creates a label; if the
                 // resource is not a Color, the cast throws.
-                label.TextColor = (global::Xamarin.Forms.Color)this.FindStaticResource("BlackColor");
+                label.TextColor = (Color)this.FindStaticResource("BlackColor");
                 return label;
             });
         }
@@ -290,12 +291,12 @@ namespace SOLVATIA.Mobile.Views.Points
             if (this.Resources != null && this.Resources.TryGetValue(key, out value)) {
                 return value;
             }
-            if (global::Xamarin.Forms.Application.Current != null && global::Xamarin.Forms.Application.Current.Resources.TryGetValue(key, out value)) {
+            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value)) {
                 return value;
             }
             // A missing key throws rather than returning null, so a misspelt resource name fails
             // when the template is built instead of showing a blank or default value.
-            throw new global::System.Collections.Generic.KeyNotFoundException("StaticResource not found for key " + key);
+            throw new KeyNotFoundException("StaticResource not found for key " + key);
         }
     }
 }

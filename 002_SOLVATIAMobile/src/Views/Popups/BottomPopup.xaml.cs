@@ -1,8 +1,11 @@
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms.Xaml;
+
 namespace SOLVATIA.Mobile.Views.Popups {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class BottomPopup : global::Rg.Plugins.Popup.Pages.PopupPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BottomPopup : PopupPage {
         
         public BottomPopup(SOLVATIA.Mobile.Models.PopupParameters parameters) {
             this.InitializeComponent();

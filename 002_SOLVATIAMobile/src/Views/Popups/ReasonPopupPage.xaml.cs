@@ -1,5 +1,6 @@
 using SOLVATIA.Common.Enums;
 using SOLVATIA.Mobile.Localization;
+using Prism.Ioc;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
@@ -46,7 +47,7 @@ namespace SOLVATIA.Mobile.Views.Popups
 
         private async System.Threading.Tasks.Task ConfirmAsync()
         {
-            var apiService = Prism.Ioc.IContainerProviderExtensions.Resolve<Interfaces.IJTIApiService>(Prism.PrismApplicationBase.Current.Container);
+            var apiService = Prism.PrismApplicationBase.Current.Container.Resolve<Interfaces.IJTIApiService>();
             var contact = await apiService.GetContactAsync(false);
             // The reason code and the declined flag, under the contact's field names.
             var reasonData = new { DeclineParticipationReasoncode = Reason, DeclinedParticipationProgram = true };
@@ -199,9 +200,9 @@ namespace SOLVATIA.Mobile.Views.Popups
             else
             {
                 confirmButton.IsEnabled = false;
-                // Zero is stored when nothing is selected; the button is disabled at the same
+                // None is stored when nothing is selected; the button is disabled at the same
                 // time, so ConfirmAsync cannot send it.
-                Reason = 0;
+                Reason = DeclineParticipationReasoncode.None;
             }
         }
     }

@@ -1,7 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace SOLVATIA.Mobile.Views.Profile
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class ProfileIntroPage : global::Xamarin.Forms.ContentPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ProfileIntroPage : ContentPage
 	{
 		
 		public ProfileIntroPage()

@@ -43,7 +43,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
         {
             // A fixed pattern is used, so the date looks the same in every culture, e.g.
             // 05.03.2024.
-            photoTaskCard.Date.Text = expirationDate.ToLocalTime().ToString($"dd.MM.yyyy");
+            photoTaskCard.Date.Text = expirationDate.ToLocalTime().ToString("dd.MM.yyyy");
         }
 
         public static void SetStatus(PhotoTaskCard photoTaskCard, PeriodicTaskStatusType periodicStatus, DateTime expirationDate)

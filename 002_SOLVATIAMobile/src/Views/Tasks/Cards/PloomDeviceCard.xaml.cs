@@ -13,7 +13,7 @@ namespace SOLVATIA.Mobile.Views.Tasks.Cards
     public partial class PloomDeviceCard : ContentView
     {
         public static readonly BindableProperty PeriodicTaskProperty = BindableProperty.Create(nameof(PeriodicTask), typeof(PeriodicTask),
-            typeof(PloomDeviceCard), null, BindingMode.OneWay, null, new BindableProperty.BindingPropertyChangedDelegate(TaskChanged));
+            typeof(PloomDeviceCard), null, BindingMode.OneWay, null, TaskChanged);
 
         public PeriodicTask PeriodicTask
         {
