@@ -16,8 +16,8 @@ namespace SOLVATIA.Mobile.Services
         }
 
         /// <summary>
-        /// The server's address. The setting SOLVATIA_API_URL, when set, points every server the
-        /// app calls at that one address, e.g. a stand-in on this machine.
+        /// The server's address. The environment variable SOLVATIA_API_URL, when set, points every
+        /// server the app calls at that one address, e.g. a local development server.
         /// </summary>
         protected static Uri ServerUri(string defaultAddress)
         {
