@@ -146,8 +146,8 @@ namespace SOLVATIA.Mobile.Views.Points
 
         internal static DataTemplate CreateQuarterlyItemTemplate()
         {
-            // The template calls CreateQuarterlyItemView once per realized item, so each row gets its
-            // own view tree and bindings.
+            // The template calls CreateQuarterlyItemView once per realized item, so each row gets
+            // its own view tree and bindings.
             return new DataTemplate(CreateQuarterlyItemView);
         }
 
